@@ -1,0 +1,9 @@
+/// <summary>
+/// None is zero, the value of an unset field.
+/// </summary>
+public enum DailyRewardState
+{ 
+    None,
+    Reward,
+    Give,
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+/// <summary>
+/// Attach this to a camera that maps to the specified viewport rectangle.
+/// This can be useful when you mix a 3D FOV camera showing 3D stuff, and a 2D orthographic camera showing some UI.
+/// Without this script you don't have much control over sizing a 2D camera to the specified region.
+/// </summary>
+
+[RequireComponent(typeof(Camera))]
+[AddComponentMenu("NGUI/UI/Viewport Camera")]
+[ExecuteInEditMode]
+public class UIViewport : MonoBehaviour
+{
+	public Camera sourceCamera;
+	public Transform topLeft;
+	public Transform bottomRight;
+	public float fullSize = 1f;
+
+	Camera mCam;
+
+	void Start ()
+	{
+		mCam = GetComponent<Camera>();
+		
+		if (sourceCamera == null)
+		{
+			sourceCamera = Camera.main;
+		}	
+	}
+
+	void LateUpdate ()
+	{
+		if (topLeft != null && bottomRight != null)
+		{
+			Vector3 tl = sourceCamera.WorldToScreenPoint(topLeft.position);
+			Vector3 br = sourceCamera.WorldToScreenPoint(bottomRight.position);
+			
+			Rect rect = new Rect(tl.x / Screen.width, br.y / Screen.height,
+				(br.x - tl.x) / Screen.width, (tl.y - br.y) / Screen.height);
+			
+			float size = fullSize * rect.height;
+			
+			if (rect != mCam.rect) mCam.rect = rect;
+			if (mCam.orthographicSize != size) mCam.orthographicSize = size;
+		}
+	}
+}
