@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using UnityEngine.SocialPlatforms;
 
 /// <summary>

@@ -201,7 +201,7 @@ public class AudioManager : MonoBehaviour
     }
 
 	// 일회성 사운드 재생
-	public void PlaySimpleSound(string path, float vol)
+	public void PlaySimpleSound(string path, float vol = 1f)
 	{
 		AudioClip audioClip = (AudioClip)Resources.Load(path);
 

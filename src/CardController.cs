@@ -2002,7 +2002,7 @@ public class CardController : MonoBehaviour
 	/// Merge clear. Non-root tiles fly into the root and add their level to it. A fire card instead
 	/// resets the root to level 1. The root stays on the board.
 	/// </summary>
-	public void SumTweenMatchingCard(bool isRoot, Vector3 Targetposition, CardController Rootctrl) 
+	public void SumTweenMatchingCard(bool isRoot, Vector3 Targetposition, CardController Rootctrl = null) 
 	{
 		if (_IsLock)
 		{

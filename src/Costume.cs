@@ -6,6 +6,7 @@ public class Costume {
         Lock,
         Unlock,
         Own,
+        Buy = Lock,
     }
 
     OwnType _ownType;

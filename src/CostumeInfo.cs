@@ -9,6 +9,12 @@ public class CostumeInfo
         Attend
     }
 
+    public enum CostumePriceType
+    {
+        Coin = 3,
+        Gem = 4,
+    }
+
     int _index;
     int _unlockPrice;
     /// <summary>

@@ -119,8 +119,8 @@ public class DailyMissionItem : MonoBehaviour {
 	
 	private void ProcessRewardButton(GameObject obj)
 	{
-		// Finish blocks the claim; any other state, including Give, still sends the request if the
-		// button is tapped.
+		// Finish (the same value as Give, already claimed) blocks the claim; any other state still
+		// sends the request if the button is tapped.
 		if (_mission.state == DailyRewardState.Finish) {
 						return;
 				}

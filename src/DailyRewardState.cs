@@ -6,4 +6,6 @@ public enum DailyRewardState
     None,
     Reward,
     Give,
+    Locked = None,
+    Finish = Give,
 }

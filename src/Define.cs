@@ -21,6 +21,8 @@ public enum PvPTicketType
     NORMAL,
     GOLD,
     EVENT,
+    HEART = NORMAL,
+    NONE = NORMAL,
 }
 
 public enum PvEMatchType
@@ -147,6 +149,7 @@ public enum MoneyType
     Star,
     Gem,
     Cash,
+    Gold,
 }
 #endregion
 

@@ -3,8 +3,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using Common;
-using SolroNix;
-using Common.BoardGenerator;
 
 public partial class GameCardManager : MonoBehaviour
 {
@@ -12,7 +10,7 @@ public partial class GameCardManager : MonoBehaviour
 	/// Coroutine that resolves every group in _allMatchingList, then starts exactly one follow-up
 	/// coroutine: the ten-streak event when _GoCount reaches 10, otherwise ProcessDropCard.
 	/// </summary>
-	IEnumerator ProcessMatching ()
+	public IEnumerator ProcessMatching ()
 	{
 		print ("ProcessMatching");
 

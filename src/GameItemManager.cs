@@ -1009,7 +1009,7 @@ public class GameItemManager : MonoBehaviour
        
     }
 
-    public void CancelItem(GameObject go)
+    public void CancelItem(GameObject go = null)
     {
         if (_currentItemType == ItemType.CARD1PLUS)
         {

@@ -727,7 +727,7 @@ public class GameTutorialManager : MonoBehaviour
 	/// Next-button handler. It restores the current step's UI, then runs its timing action, and the
 	/// step either ends, waits for gameplay, or moves on to the next step.
 	/// </summary>
-	public void TutorialNext(GameObject obj)
+	public void TutorialNext(GameObject obj = null)
 	{
 		// TutorialStepPlay reaches MaxTutorialCount only after the final increment below, so a
 		// late click just closes the popup.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using WebProtocol.ToServer;
 using WebProtocol.ToClient;
-using Packet.WebSocket.Struct;
 using Common;
 
 /// <summary>

@@ -355,7 +355,7 @@ public class GlobalGameClearController : SceneBehaviour
 
         if(GlobalTopGoodController.GetInstance() != null)
         {
-            Common.UserInformationManager.GetSharedInstance().GetWallet().AddGoods(Common.WalletItemType.Coin, _bonusCoin);
+            UserInformationManager.GetSharedInstance().GetWallet().AddGoods(Common.WalletItemType.Coin, _bonusCoin);
             GlobalTopGoodController.GetInstance().UpdateMoney();
         }
 

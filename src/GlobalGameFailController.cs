@@ -106,7 +106,7 @@ public class GlobalGameFailController : SceneBehaviour
                         UISprite _goalIconSprite = _missionItem.transform.FindChild("Sprite_Goal").GetComponent<UISprite>();
                         UISprite _checkIconSprite = _missionItem.transform.FindChild("Sprite_Check").GetComponent<UISprite>();
 
-                        Common.StageAchieve _achieveInfo = GamePlayManager.Instance._stageData.achieveList[i];
+                        StageAchieve _achieveInfo = GamePlayManager.Instance._stageData.achieveList[i];
 
                         _goalIconSprite.spriteName = StageUIManager.GetSharedInstance().GetPuzzleSpriteName(_achieveInfo.CardType);
 

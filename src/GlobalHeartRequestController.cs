@@ -151,7 +151,7 @@ public class GlobalHeartRequestController : SceneBehaviour
 			// pop-up appears only when the error manager does not handle the code.
 			if (response.code != 0)
 			{
-				EndCloseTween(null, null);
+				EndCloseTween(null);
 				if (WebProtocolErrorManager.ManagingWebWebProtocolError(transform.parent, response.code))
 				{
 					return;
@@ -308,13 +308,13 @@ public class GlobalHeartRequestController : SceneBehaviour
 
 		// Disabled so a second tap during the 0.3 second close tween cannot start another close.
 		_CloseButton.isEnabled = false;
-		TweenManager.GetSharedInstance().PositionEase( _TweenObject, TweenManager.EaseType.EaseInBack, new Vector3(0f, 1000f, 0f), 0.3f, true, new System.EventHandler( EndCloseTween ), null );
+		TweenManager.GetSharedInstance().PositionEase( _TweenObject, TweenManager.EaseType.EaseInBack, new Vector3(0f, 1000f, 0f), 0.3f, true, new EventHandler( EndCloseTween ), null );
 		UISoundManager.GetShardInstance().PlayEffect( UISoundManager.SoundType.Popup );
 
 		AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent( BackButtonEvent );
 	}
 
-	void EndCloseTween( object sender, System.EventArgs e )
+	void EndCloseTween( object sender )
 	{
 		Destroy( gameObject );
 	}

@@ -248,7 +248,7 @@ public class GlobalHeartShopController : SceneBehaviour
 		AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent( BackButtonEvent );
 	}
 
-	void EndCloseTween( object sender, EventArgs e )
+	void EndCloseTween( object sender )
 	{
 		Destroy( gameObject );
 	}

@@ -198,7 +198,7 @@ public class GlobalItemBuyController : SceneController
 
             UISoundManager.GetShardInstance().PlayEffect( UISoundManager.SoundType.Button );
 
-            TweenManager.GetSharedInstance().PositionEase( _tweenObject, TweenManager.EaseType.EaseInExpo, new Vector3( 0f, 1000f, 0f ), 0.3f, true, new System.EventHandler( EndCloseTween ), null );
+            TweenManager.GetSharedInstance().PositionEase( _tweenObject, TweenManager.EaseType.EaseInExpo, new Vector3( 0f, 1000f, 0f ), 0.3f, true, new EventHandler( EndCloseTween ), null );
             UISoundManager.GetShardInstance().PlayEffect( UISoundManager.SoundType.Popup );
             _callback( true );
         }
@@ -220,13 +220,13 @@ public class GlobalItemBuyController : SceneController
 
         UISoundManager.GetShardInstance().PlayEffect( UISoundManager.SoundType.Button );
 
-        TweenManager.GetSharedInstance().PositionEase( _tweenObject, TweenManager.EaseType.EaseInExpo, new Vector3( 0f, 1000f, 0f ), 0.3f, true, new System.EventHandler( EndCloseTween ), null );
+        TweenManager.GetSharedInstance().PositionEase( _tweenObject, TweenManager.EaseType.EaseInExpo, new Vector3( 0f, 1000f, 0f ), 0.3f, true, new EventHandler( EndCloseTween ), null );
         UISoundManager.GetShardInstance().PlayEffect( UISoundManager.SoundType.Popup );
 
         AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent( BackButtonEvent );
     }
 
-    void EndCloseTween( object sender, System.EventArgs e )
+    void EndCloseTween( object sender )
     {
         Destroy( gameObject );
     }

@@ -281,7 +281,7 @@ public class GlobalMailBoxController : SceneBehaviour
                                 // a new gate-opened notice is set for registration time plus 12
                                 // hours per filled slot. For example, one slot gives +12 h and two
                                 // give +24 h.
-                                LocalNotificationManager.GetSharedInstance().RemoveLocalNotification(LocalNotificationManager.LocalNotificationID.GateOpened, null);
+                                LocalNotificationManager.GetSharedInstance().RemoveLocalNotification(LocalNotificationManager.LocalNotificationID.GateOpened);
                                 if (num == 3)
                                 {
                                     gatewayInfomation.SetIsGateWayOpen(true);

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SocketProtocol;
-using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine.Analytics;
 
 public class GlobalPvPItemReadyController : SceneBehaviour

@@ -1049,7 +1049,7 @@ public class GlobalReadyController : SceneBehaviour
         }
 
         // Closing from StageScene also leaves the stage back to Main.
-        if (SceneManager.GetActiveScene().name == "StageScene")
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "StageScene")
         {
             GlobalMainMenuManager.GetInstance().SetEnableTkUIManager(true);
 

@@ -573,7 +573,7 @@ public class IapPopupController : MonoBehaviour
 		
 		WebServerManagerInstance.RequstDelegate request = () =>
 		{
-			ToServer.PuchasePackage rtnRequest = new ToServer.PuchasePackage();
+			WebProtocol.ToServer.PuchasePackage rtnRequest = new WebProtocol.ToServer.PuchasePackage();
 			
 			Debug.Log((_productID + 1).ToString()); 
 			rtnRequest.package_idx = (_productID + 1).ToString();
@@ -588,7 +588,7 @@ public class IapPopupController : MonoBehaviour
 		
 		WebServerManagerInstance.ResponseDelegate response = (WebProtocol.Response res) =>
 		{
-			ToClient.PuchasePackage rtnResponse = res as ToClient.PuchasePackage;
+			WebProtocol.ToClient.PuchasePackage rtnResponse = res as WebProtocol.ToClient.PuchasePackage;
 
 			if(rtnResponse.code == 0)
 			{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Teldetec.Framework.Stage;
 
 public class KakaoProtocolErrorManager : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using PelmeRioLib;
 
 /// <summary>
 /// Singleton that carries a scene change through the "0. Loading" scene, surviving level loads via

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-using Teldetec.UI;
 
-using Teldetec.Framework.Stage;
-using Prologue;
 
 //this is a Prologue :)
 public class PrologueSceneManager : MonoBehaviour {

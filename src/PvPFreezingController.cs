@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Utility;
-using UISpace;
 
 public class PvPFreezingController : MonoBehaviour
 {

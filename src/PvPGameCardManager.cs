@@ -10,8 +10,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using Common;
-using UserInformation;
-using AssetBundles;
 
 public class PvPGameCardManager : GameCardManager {
 	public PvPGameCardManager() {
@@ -110,7 +108,7 @@ public class PvPGameCardManager : GameCardManager {
 		// The array slots are exchanged only after the 0.2 s wait. Until then, each controller
 		// still sits in its old slot.
 		if (GamePlayManager.Instance.GetPvPTurn () == Phase.EnemyTurn) {
-			StageUIManager.GetSharedInstance().PvPCharacterAnimation(GamePlayManager.Instance.GetPvPTurn(), AnimationState.AttackReady);
+			StageUIManager.GetSharedInstance().PvPCharacterAnimation(GamePlayManager.Instance.GetPvPTurn(), Common.AnimationState.AttackReady);
 			CardPosition pickposition = PvPPlayManager.Instance._CardSet._pickCard;
 			CardPosition targetpostion =  PvPPlayManager.Instance._CardSet._targetCard;
 			CardController tempCardController = GameCardManager.Instance._cardArray [pickposition.x, pickposition.y];

@@ -355,7 +355,7 @@ public class PvPGameLoadingContoller : MonoBehaviour
                 continue;
             }
 
-            CostumeInfo costume = UserInformationManager.GetSharedInstance().GetCostumesInfo()[info._costume];
+            CostumeInfo costume = UserInformationManager.GetSharedInstance().GetCostumesInfo()[(int)info._costume];
             string character = "Costume " + costume.GetCostumeIndex();
             Debug.Log("Character : Selected Character - " + character);
             Analytics.CustomEvent("Character",

@@ -1,7 +1,5 @@
 using Common;
-using LitJson;
 using System.Collections;
-using UI;
 using UnityEngine;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Popup for choosing a normal or gold match ticket. It checks grade and hearts before opening item

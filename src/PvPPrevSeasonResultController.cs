@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Popup showing last season's results: the player's own row, plus one spawned row per ranker in

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Text;
-using Pathfinding.Serialization.JsonFx;
 using System.Collections.Generic;
 using SimpleJSON;
  

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using SimpleJSON;
 using System.Text;
-using Tacticsoft;
 using Common;
 
 public class PvpMainSceneController : MonoBehaviour {

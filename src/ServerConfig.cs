@@ -32,6 +32,13 @@ public class ServerConfig
             // stays 9000.
             _instance._pvpServerAddress.address = "203.0.113.20";
 			_instance._stageServerAddress = "http://game-lb.example/";
+			// Settings GAME_WEB_SERVER (base URL) and GAME_SOCKET_SERVER (host:port) win where set.
+			string web = Environment.GetEnvironmentVariable("GAME_WEB_SERVER");
+			if (!string.IsNullOrEmpty(web))
+				_instance._stageServerAddress = web.EndsWith("/") ? web : web + "/";
+			string socket = Environment.GetEnvironmentVariable("GAME_SOCKET_SERVER");
+			if (!string.IsNullOrEmpty(socket))
+				_instance._pvpServerAddress = new AddressPort(socket.Substring(0, socket.LastIndexOf(':')), int.Parse(socket.Substring(socket.LastIndexOf(':') + 1)));
         }
 
         return _instance;

@@ -135,10 +135,8 @@ public class SocketServerManagerInstance : MonoBehaviour
 	public void Connect( ResponseDelegate response )
 	{
 		_responseDelegate += response;
+		// Reading starts in Update once the connection is up (BeginReceive), the one reader of the stream.
 		Connect();
-
-		var responseThread = new Thread( RecevieLoop );
-		responseThread.Start();
 	}
 	
 	private void ProcessResponse( IAsyncResult result )
@@ -251,19 +249,22 @@ public class SocketServerManagerInstance : MonoBehaviour
 		try
 		{
 			int receiveSize = readInfo.Stream.EndRead( r );
+			if( receiveSize == 0 )
+				return;
 			readInfo.Stream.Flush();
 			
 			byte []receiveCopy = new byte[ receiveSize ];
 			System.Array.Copy(readInfo.ByteArray, receiveCopy, receiveSize );
 			Debug.Log ( "Recevie 1size : " + receiveSize );
 
-			_bufferQueue.AddRange( receiveCopy );
+			lock( _bufferQueue )
+				_bufferQueue.AddRange( receiveCopy );
 
-			// Re-arms the read after each chunk, so reading goes on until an IOException.
+			// Re-arms the read after each chunk, so reading goes on until the stream ends or fails.
 			BeginReceive ();
 
 		}
-		catch (System.IO.IOException)
+		catch (System.Exception)
 		{
 			readInfo.Stream.Close();
 			if( ServerConfig.Instance().GetIsLog() )
@@ -293,6 +294,7 @@ public class SocketServerManagerInstance : MonoBehaviour
 		}
 
 
+        lock( _bufferQueue )
         if (_bufferQueue.Count > 0 )
         {
           	int lengthPacketSize = (int)_lengthPacketSize;

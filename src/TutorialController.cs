@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Common;
-using WebLitJson;
-using Teldetec.Framework.Stage;
 
 /// <summary>
 /// Popup that walks through one item slot (5, 22, 35) on the ready screen or through opening versus

@@ -58,7 +58,7 @@ public class WebProtocolErrorManager : MonoBehaviour
 		/// <param name="rootTransform">Root transform.</param>
 		/// <param name="errorNumber">Error code.</param>
 		/// <param name="callback">Called on retry.</param>
-		public static bool  ManagingWebWebProtocolError(Transform rootTransform, int errorNumber, CallButton callback)
+		public static bool  ManagingWebWebProtocolError(Transform rootTransform, int errorNumber, CallButton callback = null)
     {
         Debug.Log(rootTransform.name);
         AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SE/resuseSE/Pmg_e_warning", 1f);

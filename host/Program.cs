@@ -1,0 +1,95 @@
+// The start: plays the Unity player's part. Starts the web and socket server stand-ins on free
+// loopback ports, points the game at them, loads the first scene and runs frames; then takes
+// commands on standard input (see README).
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+static class Program
+{
+	static int Main(string[] args)
+	{
+		string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		if (string.IsNullOrEmpty(dataDir)) Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath("userdata"));
+
+		var web = new Servers.WebServer(Environment.GetEnvironmentVariable("GAME_SERVER_STATE"));
+		web.Start();
+		var socket = new Servers.SocketServer();
+		socket.Start();
+		Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + web.Port + "/");
+		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
+
+		Scenes.Register();
+		Driver.LoadScene(Scenes.First);
+
+		string line = Console.In.ReadLine();
+		if (line == null)
+			Until("NewTitleScene", 30);
+		for (; line != null && !Driver.QuitRequested; line = Console.In.ReadLine())
+		{
+			if (!Run(line.Trim())) break;
+		}
+		socket.Stop();
+		web.Stop();
+		return 0;
+	}
+
+	static bool Run(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#")) return true;
+		Console.WriteLine("> " + line);
+		string[] w = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		string rest = w.Length > 1 ? w[1].Trim() : "";
+		switch (w[0])
+		{
+		case "wait":
+			Driver.RunSeconds(Number(rest, 1));
+			break;
+		case "until":
+			{
+				string[] a = rest.Split(' ');
+				float max = a.Length > 1 ? Number(a[a.Length - 1], 30) : 30;
+				string scene = a.Length > 1 && Number(a[a.Length - 1], -1) >= 0 ? rest.Substring(0, rest.LastIndexOf(' ')) : rest;
+				Until(scene, max);
+				break;
+			}
+		case "click":
+			if (!Driver.Click(rest)) Console.WriteLine("no clickable object at " + rest);
+			Driver.Step();
+			break;
+		case "drag":
+			{
+				string[] a = rest.Split(' ');
+				string path = string.Join(" ", a, 0, a.Length - 2);
+				if (a.Length < 3 || !Driver.Drag(path, Number(a[a.Length - 2], 0), Number(a[a.Length - 1], 0)))
+					Console.WriteLine("no draggable object at " + rest);
+				break;
+			}
+		case "back":
+			Driver.Back();
+			break;
+		case "tree":
+			Console.Write(Driver.Tree(rest.Length > 0 ? rest : null));
+			break;
+		case "quit":
+			return false;
+		default:
+			Console.WriteLine("unknown command: " + w[0]);
+			break;
+		}
+		return true;
+	}
+
+	static void Until(string scene, float max)
+	{
+		bool reached = Driver.RunUntil(() => Application.loadedLevelName == scene, max);
+		Console.WriteLine(reached ? "scene " + scene : "scene " + scene + " not reached; now " + Application.loadedLevelName);
+	}
+
+	static float Number(string s, float fallback)
+	{
+		float f;
+		return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : fallback;
+	}
+}

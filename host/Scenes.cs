@@ -1,0 +1,57 @@
+// The scene table: what each Unity scene of the game holds (its root objects and the controllers
+// on them). Scenes are not written; their other content is made of placeholders on lookup.
+using System;
+using UnityEngine;
+
+static class Scenes
+{
+	public const string First = "Logo";
+
+	public static void Register()
+	{
+		Driver.RegisterScene(First, () => Build<GlobalLogoSceneController>("UI Root"));
+		Driver.RegisterScene("3.Prologue_New", () => Build<GlobalPrologueSceneManager>("UI Root"));
+		Driver.RegisterScene("3.Prologue", () => Build<PrologueSceneManager>("UI Root"));
+		Driver.RegisterScene("NewTitleScene", () => Build<GlobalTitleSceneController>("UI Root"));
+		Driver.RegisterScene("0. Loading", () => Build<LoadingSceneController>("UI Root"));
+		Driver.RegisterScene("NewMapScene", () => Build<GlobalMainMenuManager>("UI Root/MainMenu"));
+		Driver.RegisterScene("StageScene", () =>
+		{
+			Build<StageUIManager>("UI Root");
+			Add<GamePlayManager>("GamePlayManager");
+		});
+		Driver.RegisterScene("4.battle", () => Build<PvpMainSceneController>("PvpMainScene"));
+		Driver.RegisterScene("5.ingametutorialload", () => Build<PvPInGameLoadingTutorialController>("PvPInGameTutorial"));
+		Driver.RegisterScene("4.Cdn", () => Build<SceneBehaviour>(null));
+		Driver.RegisterScene("StageSelectScene", () =>
+		{
+			Build<SceneManager>("SceneManager");
+			Add<StageSelectManager>("UI Root/StageSelect");
+		});
+		Driver.RegisterScene("StageLoadingScene", () => Build<SceneManager>("SceneManager"));
+	}
+
+	// Every scene of the game has the NGUI root with its camera, the tk2d camera, the effect
+	// camera and the tk2d input manager; then the scene's controller.
+	static void Build<T>(string path) where T : Component
+	{
+		Add<UIRoot>("UI Root");
+		Add<UIPanel>("UI Root");
+		Add<Camera>("UI Root/Camera");
+		Add<UICamera>("UI Root/Camera");
+		Add<Camera>("tk2dCamera");
+		Add<tk2dCamera>("tk2dCamera");
+		Add<Camera>("EffectCamera");
+		Add<tk2dUIManager>("tk2dUIManager");
+		if (path != null) Add<T>(path);
+	}
+
+	static T Add<T>(string path) where T : Component
+	{
+		int slash = path.IndexOf('/');
+		GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
+		Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
+		T existing = t.gameObject.GetComponent<T>();
+		return existing != null ? existing : t.gameObject.AddComponent<T>();
+	}
+}

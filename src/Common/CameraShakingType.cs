@@ -1,0 +1,9 @@
+namespace Common
+{
+	public enum CameraShakingType
+	{
+		ONLY_Y,
+		ONLY_X,
+		RANDOM,
+	}
+}

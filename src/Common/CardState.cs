@@ -1,0 +1,13 @@
+namespace Common
+{
+	public enum CardState
+	{
+		NORMAL,
+		ICE,
+		BRICK,
+		STEP,
+		SWITCH,
+		ADDEFFECT,
+		FIRE,
+	}
+}

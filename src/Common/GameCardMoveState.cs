@@ -1,0 +1,9 @@
+namespace Common
+{
+	public enum GameCardMoveState
+	{
+		NONE,
+		None = NONE,
+		MOVE,
+	}
+}

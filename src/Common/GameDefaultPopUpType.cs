@@ -1,0 +1,11 @@
+namespace Common
+{
+	public enum GameDefaultPopUpType
+	{
+		Retry,
+		GameRetry,
+		GameOut,
+		AppQuit,
+		PVPLose,
+	}
+}

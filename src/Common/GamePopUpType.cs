@@ -1,0 +1,10 @@
+namespace Common
+{
+	public enum GamePopUpType
+	{
+		FiveMove,
+		Wall,
+		OneBlock,
+		ItemLock,
+	}
+}

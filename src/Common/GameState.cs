@@ -1,0 +1,11 @@
+namespace Common
+{
+	public enum GameState
+	{
+		GamePlay,
+		GameItem,
+		GamePause,
+		GameEnd,
+		GameResult,
+	}
+}

@@ -1,0 +1,9 @@
+namespace Common
+{
+	public enum WalletItemType
+	{
+		Coin,
+		Gem,
+		Heart,
+	}
+}

@@ -1,0 +1,145 @@
+// Part of the Unity stand-in's Driver: the host's input commands (click, drag, back) and a printout of the object tree.
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+	public static partial class Driver
+	{
+		const int DragFrames = 5;
+
+		// A tap on the object at path: its tk2dUIItem gets OnDown, OnUp and OnClick (the pointer at the
+		// object), then its UIEventListener.onClick and uGUI Button.onClick run. Nothing happens on a
+		// missing or inactive object or a disabled UIButton. False when nothing handled the tap.
+		public static bool Click(string path)
+		{
+			GameObject go = FindPath(path);
+			if (go == null || !go.activeInHierarchy)
+			{
+				return false;
+			}
+			UIButton button = Existing<UIButton>(go);
+			if (button != null && !button.isEnabled)
+			{
+				return false;
+			}
+			bool handled = false;
+			Vector3 pos = go.transform.position;
+			tk2dUIItem item = Existing<tk2dUIItem>(go);
+			if (item != null && item.HasHandlers)
+			{
+				SetPointer(pos, true, true, false);
+				item.RaiseDown();
+				SetPointer(pos, false, false, true);
+				item.RaiseUp();
+				item.RaiseClick();
+				handled = true;
+			}
+			UIEventListener listener = Existing<UIEventListener>(go);
+			if (listener != null && listener.onClick != null)
+			{
+				listener.onClick(go);
+				handled = true;
+			}
+			Button uguiButton = Existing<Button>(go);
+			if (uguiButton != null && uguiButton.onClick.ListenerCount > 0)
+			{
+				uguiButton.onClick.Invoke();
+				handled = true;
+			}
+			return handled;
+		}
+
+		// A press on the object at path (its tk2dUIItem gets OnDown), a move by dx,dy over a few frames,
+		// then a release (OnUp). False on a missing or inactive object.
+		public static bool Drag(string path, float dx, float dy)
+		{
+			GameObject go = FindPath(path);
+			if (go == null || !go.activeInHierarchy)
+			{
+				return false;
+			}
+			tk2dUIItem item = Existing<tk2dUIItem>(go);
+			Vector3 start = go.transform.position;
+			SetPointer(start, true, true, false);
+			if (item != null) item.RaiseDown();
+			Step();
+			for (int i = 1; i <= DragFrames; i++)
+			{
+				SetPointer(start + new Vector3(dx * i / DragFrames, dy * i / DragFrames, 0f), false, true, false);
+				Step();
+			}
+			SetPointer(start + new Vector3(dx, dy, 0f), false, false, true);
+			if (item != null) item.RaiseUp();
+			Step();
+			return true;
+		}
+
+		public static void Back()
+		{
+			PressKey(KeyCode.Escape);
+			Step();
+		}
+
+		// One line an object, indented two spaces a level: name, "[off]" when inactive, then what the
+		// player sees on it: label/text "...", sprite=..., tk2d=..., "[disabled]" for a disabled button.
+		public static string Tree(string path)
+		{
+			StringBuilder sb = new StringBuilder();
+			if (string.IsNullOrEmpty(path))
+			{
+				foreach (GameObject root in Roots())
+				{
+					AppendTree(sb, root.transform, 0);
+				}
+			}
+			else
+			{
+				GameObject go = FindPath(path);
+				if (go != null)
+				{
+					AppendTree(sb, go.transform, 0);
+				}
+			}
+			return sb.ToString();
+		}
+
+		static void AppendTree(StringBuilder sb, Transform t, int depth)
+		{
+			GameObject go = t.gameObject;
+			sb.Append(' ', depth * 2).Append(go.name);
+			if (!go.activeSelf) sb.Append(" [off]");
+			UILabel label = Existing<UILabel>(go);
+			if (label != null) sb.Append(" label=").Append(Quote(label.text));
+			UISprite sprite = Existing<UISprite>(go);
+			if (sprite != null && sprite.spriteName != null) sb.Append(" sprite=").Append(sprite.spriteName);
+			tk2dBaseSprite tk2dSprite = Existing<tk2dBaseSprite>(go);
+			if (tk2dSprite != null && tk2dSprite.GetCurrentSpriteDef().name != null) sb.Append(" tk2d=").Append(tk2dSprite.GetCurrentSpriteDef().name);
+			tk2dTextMesh textMesh = Existing<tk2dTextMesh>(go);
+			if (textMesh != null) sb.Append(" text=").Append(Quote(textMesh.text));
+			Text text = Existing<Text>(go);
+			if (text != null) sb.Append(" text=").Append(Quote(text.text));
+			UIButton button = Existing<UIButton>(go);
+			if (button != null && !button.isEnabled) sb.Append(" [disabled]");
+			sb.Append('\n');
+			for (int i = 0; i < t.childCount; i++)
+			{
+				AppendTree(sb, t.GetChild(i), depth + 1);
+			}
+		}
+
+		static string Quote(string s)
+		{
+			return "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
+		}
+
+		// The component of type T that the object already has; unlike GetComponent it never adds one.
+		static T Existing<T>(GameObject go) where T : Component
+		{
+			foreach (Component c in go.components)
+				if (c is T && !c.destroyed) return (T)c;
+			return null;
+		}
+	}
+}

@@ -1,0 +1,35 @@
+// Stand-in for NGUI's TweenAlpha: fades the alpha of the widget or panel on its object.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+
+	float _value = 1f;
+
+	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha tween = go.GetComponent<TweenAlpha>();
+		if (tween == null)
+		{
+			tween = go.AddComponent<TweenAlpha>();
+		}
+		UIRect rect = go.GetComponent<UIRect>();
+		tween.from = rect != null ? rect.alpha : tween._value;
+		tween.to = alpha;
+		tween.duration = duration;
+		tween.Restart();
+		return tween;
+	}
+
+	protected override void Sample(float factor)
+	{
+		_value = from + (to - from) * factor;
+		UIRect rect = GetComponent<UIRect>();
+		if (rect != null)
+		{
+			rect.alpha = _value;
+		}
+	}
+}

@@ -1,0 +1,37 @@
+// Stand-in for NGUI's TweenWidth: changes a widget's width.
+using System;
+
+public class TweenWidth : UITweener
+{
+	public int from;
+	public int to;
+
+	UIWidget _widget;
+
+	public static TweenWidth Begin(UIWidget widget, float duration, int width)
+	{
+		TweenWidth tween = widget.GetComponent<TweenWidth>();
+		if (tween == null)
+		{
+			tween = widget.gameObject.AddComponent<TweenWidth>();
+		}
+		tween._widget = widget;
+		tween.from = widget.width;
+		tween.to = width;
+		tween.duration = duration;
+		tween.Restart();
+		return tween;
+	}
+
+	protected override void Sample(float factor)
+	{
+		if (_widget == null)
+		{
+			_widget = GetComponent<UIWidget>();
+		}
+		if (_widget != null)
+		{
+			_widget.width = (int)Math.Round(from + (to - from) * factor);
+		}
+	}
+}

@@ -1,0 +1,131 @@
+// Stands in for Unity's engine: Resources.Load over the data files in the Resources folder, and the asset types (missing art is a blank placeholder).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+		// <output>/Resources, or GAME_RESOURCES_DIR.
+		static string Dir
+		{
+			get { return Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
+		}
+
+		// A data file (any extension) gives a TextAsset; a sound path an AudioClip; an animation clip
+		// path an AnimationClip; anything else a blank prefab named after the path's last part.
+		public static Object Load(string path)
+		{
+			Object o;
+			if (cache.TryGetValue(path, out o) && o != null) return o;
+			string last = path.Substring(path.LastIndexOf('/') + 1);
+			string file = FindFile(path);
+			if (path.StartsWith("Sounds/") || (file != null && IsAudio(file))) o = new AudioClip();
+			else if (file != null) o = new TextAsset(File.ReadAllBytes(file));
+			else if (last.StartsWith("Anim_")) o = new AnimationClip();
+			else o = GameObject.Placeholder(last, null, true);
+			o.name = last;
+			cache[path] = o;
+			return o;
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path) as T;
+		}
+
+		static bool IsAudio(string file)
+		{
+			string ext = Path.GetExtension(file).ToLowerInvariant();
+			return ext == ".wav" || ext == ".mp3" || ext == ".ogg";
+		}
+
+		static string FindFile(string path)
+		{
+			string full = Path.Combine(Dir, path);
+			string dir = Path.GetDirectoryName(full), name = Path.GetFileName(full);
+			if (!Directory.Exists(dir)) return null;
+			string loose = null;
+			foreach (string f in Directory.GetFiles(dir))
+			{
+				if (f.EndsWith(".meta")) continue;
+				string n = Path.GetFileNameWithoutExtension(f), whole = Path.GetFileName(f);
+				if (n == name || whole == name) return f;
+				if (loose == null && (string.Equals(n, name, StringComparison.OrdinalIgnoreCase) || string.Equals(whole, name, StringComparison.OrdinalIgnoreCase))) loose = f;
+			}
+			return loose;
+		}
+
+		internal static void Clear() { cache.Clear(); }
+	}
+
+	public class TextAsset : Object
+	{
+		readonly byte[] _bytes;
+
+		internal TextAsset(byte[] bytes) { _bytes = bytes; }
+
+		public byte[] bytes { get { return _bytes; } }
+
+		public string text
+		{
+			get
+			{
+				using (StreamReader r = new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true))
+					return r.ReadToEnd();
+			}
+		}
+
+		public override string ToString() { return text; }
+	}
+
+	public class AudioClip : Object
+	{
+	}
+
+	public class AnimationClip : Object
+	{
+	}
+
+	public class Texture : Object
+	{
+	}
+
+	public enum TextureFormat
+	{
+		RGB24,
+	}
+
+	// Blank: no pixels are kept.
+	public class Texture2D : Texture
+	{
+		internal Texture2D() { }
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { }
+
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+
+		public void Apply() { }
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+		public void SetTexture(string name, Texture value) { textures[name] = value; }
+	}
+
+	// No bundles are built here: a named asset is a blank prefab.
+	public class AssetBundle : Object
+	{
+		public Object LoadAsset(string name) { return GameObject.Placeholder(name, null, true); }
+
+		public Object[] LoadAllAssets() { return new Object[0]; }
+
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+}

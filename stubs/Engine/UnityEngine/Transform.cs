@@ -1,0 +1,129 @@
+// Stands in for Unity's engine: Transform, the hierarchy with name paths; a missing child on lookup is made as a blank placeholder.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component
+	{
+		Transform _parent;
+		internal readonly List<Transform> children = new List<Transform>();
+		Vector3 _localPosition = Vector3.zero;
+		Quaternion _localRotation = Quaternion.identity;
+		Vector3 _localScale = Vector3.one;
+
+		internal Transform() { }
+
+		public Transform parent
+		{
+			get { return _parent; }
+			set { SetParent(value, true); }
+		}
+
+		public void SetParent(Transform parent) { SetParent(parent, true); }
+
+		public void SetParent(Transform parent, bool worldPositionStays)
+		{
+			if (ReferenceEquals(parent, _parent)) return;
+			for (Transform t = parent; t != null; t = t._parent)
+				if (t == this) return;
+			Vector3 pos = position, scale = lossyScale;
+			Quaternion rot = rotation;
+			Detach();
+			if (parent != null) AttachQuiet(parent);
+			if (worldPositionStays)
+			{
+				position = pos;
+				rotation = rot;
+				Vector3 ps = parent != null ? parent.lossyScale : Vector3.one;
+				_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+			}
+			Lifecycle.Refresh(gameObject);
+		}
+
+		static float Div(float a, float b) { return b == 0f ? a : a / b; }
+
+		internal void AttachQuiet(Transform parent)
+		{
+			_parent = parent;
+			parent.children.Add(this);
+		}
+
+		internal void Detach()
+		{
+			if (_parent != null) _parent.children.Remove(this);
+			_parent = null;
+		}
+
+		public int childCount { get { return children.Count; } }
+
+		public Transform GetChild(int index)
+		{
+			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
+			return children[index];
+		}
+
+		// Scenes and prefabs are not here: each missing part of the path is made as a blank placeholder child.
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				Transform next = null;
+				foreach (Transform child in t.children)
+					if (child.gameObject.name == part) { next = child; break; }
+				if (next == null) next = GameObject.Placeholder(part, t, t.gameObject.asset).transform;
+				t = next;
+			}
+			return t;
+		}
+
+		public Transform FindChild(string name) { return Find(name); }
+
+		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+
+		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
+
+		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
+
+		internal Vector3 lossyScale
+		{
+			get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
+		}
+
+		public Vector3 position
+		{
+			get { return _parent == null ? _localPosition : _parent.position + _parent.rotation * Vector3.Scale(_parent.lossyScale, _localPosition); }
+			set
+			{
+				if (_parent == null) { _localPosition = value; return; }
+				Vector3 s = _parent.lossyScale;
+				Vector3 p = Quaternion.Inverse(_parent.rotation) * (value - _parent.position);
+				_localPosition = new Vector3(Div(p.x, s.x), Div(p.y, s.y), Div(p.z, s.z));
+			}
+		}
+
+		public Quaternion rotation
+		{
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		}
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			_localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
+		}
+
+		public void Translate(Vector3 translation)
+		{
+			position = position + rotation * translation;
+		}
+	}
+}
