@@ -13,9 +13,9 @@ static class Program
 		string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 		if (string.IsNullOrEmpty(dataDir)) Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath("userdata"));
 
-		var web = new Servers.WebServer(Environment.GetEnvironmentVariable("GAME_SERVER_STATE"));
+		var web = new WebServer(Environment.GetEnvironmentVariable("GAME_SERVER_STATE"));
 		web.Start();
-		var socket = new Servers.SocketServer();
+		var socket = new SocketServer(web);
 		socket.Start();
 		Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + web.Port + "/");
 		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);

@@ -2,6 +2,7 @@
 // on them). Scenes are not written; their other content is made of placeholders on lookup.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 static class Scenes
 {
@@ -10,7 +11,7 @@ static class Scenes
 	public static void Register()
 	{
 		Driver.RegisterScene(First, () => Build<GlobalLogoSceneController>("UI Root"));
-		Driver.RegisterScene("3.Prologue_New", () => Build<GlobalPrologueSceneManager>("UI Root"));
+		Driver.RegisterScene("3.Prologue_New", Prologue);
 		Driver.RegisterScene("3.Prologue", () => Build<PrologueSceneManager>("UI Root"));
 		Driver.RegisterScene("NewTitleScene", () => Build<GlobalTitleSceneController>("UI Root"));
 		Driver.RegisterScene("0. Loading", () => Build<LoadingSceneController>("UI Root"));
@@ -29,6 +30,28 @@ static class Scenes
 			Add<StageSelectManager>("UI Root/StageSelect");
 		});
 		Driver.RegisterScene("StageLoadingScene", () => Build<SceneManager>("SceneManager"));
+	}
+
+	// The uGUI prologue: its controller's fields are the scene's buttons, page texts and book,
+	// set before its Awake as the scene file would.
+	static void Prologue()
+	{
+		Build<Component>(null);
+		Button[] buttons = { Add<Button>("Canvas/Button_Prev"), Add<Button>("Canvas/Button_Next"), Add<Button>("Canvas/Button_Start"), Add<Button>("Canvas/Button_Skip") };
+		Text[] pages = new Text[6];
+		for (int i = 0; i < pages.Length; i++)
+			pages[i] = Add<Text>("Canvas/Book/Page" + (i + 1) + "/Text");
+		Book book = Add<Book>("Canvas/Book");
+		GameObject canvas = GameObject.Find("Canvas");
+		canvas.SetActive(false);
+		GlobalPrologueSceneManager prologue = canvas.AddComponent<GlobalPrologueSceneManager>();
+		prologue._prevButton = buttons[0];
+		prologue._nextButton = buttons[1];
+		prologue._startButton = buttons[2];
+		prologue._skipButton = buttons[3];
+		prologue._pageTexts = pages;
+		prologue._bookController = book;
+		canvas.SetActive(true);
 	}
 
 	// Every scene of the game has the NGUI root with its camera, the tk2d camera, the effect
