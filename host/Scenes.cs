@@ -10,7 +10,14 @@ static class Scenes
 
 	public static void Register()
 	{
-		Driver.RegisterScene(First, () => Build<GlobalLogoSceneController>("UI Root"));
+		Driver.RegisterScene(First, () =>
+		{
+			// The phone's plug-in bridges live in the first scene and stay (DontDestroyOnLoad).
+			Add<PlugInManager>("PlugInManager");
+			Add<DrarolioPluginController>("DrarolioPluginController");
+			NativeAndroidHandler.Instance.Init();
+			Build<GlobalLogoSceneController>("UI Root");
+		});
 		Driver.RegisterScene("3.Prologue_New", Prologue);
 		Driver.RegisterScene("3.Prologue", () => Build<PrologueSceneManager>("UI Root"));
 		Driver.RegisterScene("NewTitleScene", () => Build<GlobalTitleSceneController>("UI Root"));
