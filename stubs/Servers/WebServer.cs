@@ -26,7 +26,6 @@ public class WebServer
 	const int MaxHeart = 5;
 	const int HeartSeconds = 30 * 60;
 
-	readonly string _statePath;
 	readonly object _lock = new object();
 	readonly Dictionary<string, Handler> _routes = new Dictionary<string, Handler>();
 	readonly Dictionary<string, ulong> _sessions = new Dictionary<string, ulong>();
@@ -43,10 +42,10 @@ public class WebServer
 	/// </summary>
 	public WebServer(string statePath = null)
 	{
-		_statePath = statePath ?? Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
-		if (string.IsNullOrEmpty(_statePath))
-			_statePath = Path.Combine(Path.GetDirectoryName(typeof(WebServer).Assembly.Location), "default-state.json");
-		_state = JsonNode.Parse(File.ReadAllText(_statePath)).AsObject();
+		statePath = statePath ?? Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
+		if (string.IsNullOrEmpty(statePath))
+			statePath = Path.Combine(Path.GetDirectoryName(typeof(WebServer).Assembly.Location), "default-state.json");
+		_state = JsonNode.Parse(File.ReadAllText(statePath)).AsObject();
 		Routes();
 	}
 
@@ -78,16 +77,6 @@ public class WebServer
 	public bool IsIssuedAuth(ulong userIndex, string auth)
 	{
 		lock (_lock) return auth != null && _sessions.TryGetValue(auth, out ulong idx) && idx == userIndex;
-	}
-
-	/// <summary>A copy of the user's state, null for an unknown user.</summary>
-	public JsonObject GetUser(ulong userIndex)
-	{
-		lock (_lock)
-		{
-			var user = FindUser(userIndex.ToString());
-			return user == null ? null : user.DeepClone().AsObject();
-		}
 	}
 
 	/// <summary>The profile the socket stand-in sends in UserSearch / JoinAiPlay.</summary>
@@ -160,7 +149,6 @@ public class WebServer
 					user = CookieUser(ctx.Request.Headers["Cookie"]);
 					data = _routes[path](user, req) ?? new JsonObject();
 				}
-				Save();
 			}
 		}
 		catch (Refused r)
@@ -203,12 +191,6 @@ public class WebServer
 		return end < 0 ? null : body.Substring(start, end - start);
 	}
 
-	/// <summary>The state file is written back only when it is not the shipped default.</summary>
-	void Save()
-	{
-		if (Path.GetFileName(_statePath) != "default-state.json")
-			File.WriteAllText(_statePath, _state.ToJsonString());
-	}
 	#endregion
 
 	#region - users, sessions, values
@@ -894,6 +876,9 @@ public class WebServer
 	JsonObject EndStage(JsonObject u, JsonNode r)
 	{
 		int stage = Int(r["stage_idx"]);
+		// The same play reported again gets the same answer, with nothing given twice.
+		if (Int(u["playing"]) != stage && u["last_end"] != null && Int(u["last_end"]["stage_idx"]) == stage)
+			return u["last_end"].DeepClone().AsObject();
 		if (Int(u["playing"]) != stage) throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidTry);
 		u["playing"] = 0;
 		bool clear = Int(r["clear"]) == 1;
@@ -911,7 +896,12 @@ public class WebServer
 			reply["coin"] = coin;
 			reply["roulette"] = Roulette(u);
 			SetClear(u, stage, rate, score);
+			// Past every 15th stage stands a gate: reaching it starts the gate's clock (reg_date) with three open locks.
+			var gates = u["gateway"].AsArray();
+			if (stage % 15 == 0 && !gates.Any(g => Int(g["gateway_idx"]) == stage / 15))
+				gates.Add(new JsonObject { ["gateway_idx"] = stage / 15, ["lock1"] = 0, ["lock2"] = 0, ["lock3"] = 0, ["reg_date"] = Now() });
 		}
+		u["last_end"] = reply.DeepClone();
 		return reply;
 	}
 

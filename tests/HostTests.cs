@@ -1,0 +1,32 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+public class HostTests
+{
+	// The start as the README gives it: the logo, the prologue on a first run, then the title.
+	[Fact]
+	public void TheStartGoesFromTheLogoThroughThePrologueToTheTitle()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+		{
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			WorkingDirectory = AppContext.BaseDirectory,
+		};
+		start.Environment["GAME_DATA_DIR"] = data;
+		using (Process host = Process.Start(start))
+		{
+			host.StandardInput.Write("until 3.Prologue_New 10\nclick Canvas/Button_Skip\nuntil NewTitleScene 20\ntree UI Root/Camera\nquit\n");
+			host.StandardInput.Close();
+			string output = host.StandardOutput.ReadToEnd();
+			Assert.True(host.WaitForExit(60000));
+			Assert.Contains("scene 3.Prologue_New", output);
+			Assert.Contains("scene NewTitleScene", output);
+			Assert.Contains("GamePlay", output);
+		}
+		Directory.Delete(data, true);
+	}
+}
