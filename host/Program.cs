@@ -84,6 +84,7 @@ static class Program
 	static void Until(string scene, float max)
 	{
 		bool reached = Driver.RunUntil(() => Application.loadedLevelName == scene, max);
+		if (reached) Driver.Step(); // the scene's first frame: its Start runs
 		Console.WriteLine(reached ? "scene " + scene : "scene " + scene + " not reached; now " + Application.loadedLevelName);
 	}
 
