@@ -21,6 +21,7 @@ static class Program
 		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
 
 		Scenes.Register();
+		Driver.RealTime = true;
 		Driver.LoadScene(Scenes.First);
 
 		string line = Console.In.ReadLine();

@@ -12,10 +12,7 @@ public static class Scenes
 	{
 		Driver.RegisterScene(First, () =>
 		{
-			// The phone's plug-in bridges live in the first scene and stay (DontDestroyOnLoad).
-			Add<PlugInManager>("PlugInManager");
-			Add<DrarolioPluginController>("DrarolioPluginController");
-			NativeAndroidHandler.Instance.Init();
+			PlugIns();
 			Build<GlobalLogoSceneController>("UI Root");
 		});
 		Driver.RegisterScene("3.Prologue_New", Prologue);
@@ -37,6 +34,14 @@ public static class Scenes
 			Add<StageSelectManager>("UI Root/StageSelect");
 		});
 		Driver.RegisterScene("StageLoadingScene", () => Build<SceneManager>("SceneManager"));
+	}
+
+	// The phone's plug-in bridges live in the first scene and stay (DontDestroyOnLoad).
+	public static void PlugIns()
+	{
+		Add<PlugInManager>("PlugInManager");
+		Add<DrarolioPluginController>("DrarolioPluginController");
+		NativeAndroidHandler.Instance.Init();
 	}
 
 	// The uGUI prologue: its controller's fields are the scene's buttons, page texts and book,

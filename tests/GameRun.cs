@@ -21,12 +21,14 @@ public static class GameRun
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
 	}
 
-	// A new start: nothing left of the last test's objects, saves or settings.
+	// A new start: nothing left of the last test's objects, saves or settings; the first scene's
+	// plug-in bridges are up, as after the logo.
 	public static void Fresh()
 	{
 		Driver.Reset();
 		if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
 		Directory.CreateDirectory(DataDir);
 		Scenes.Register();
+		Scenes.PlugIns();
 	}
 }

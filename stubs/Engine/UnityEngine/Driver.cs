@@ -64,9 +64,20 @@ namespace UnityEngine
 
 		// One frame: Start of new components, FixedUpdate, Update, coroutines, LateUpdate,
 		// end-of-frame coroutines, then deferred Destroy and a pending scene load.
+		// Frames at the pace of the clock on the wall, as a player's device runs them (the host: the
+		// socket server answers in real time).
+		public static bool RealTime;
+		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
 		public static void Step()
 		{
 			WWW.WaitPending();
+			if (RealTime)
+			{
+				int left = (int)(FrameStep * 1000 - clock.ElapsedMilliseconds);
+				if (left > 0) System.Threading.Thread.Sleep(left);
+				clock.Restart();
+			}
 			Time.Advance();
 			MonoBehaviour[] all = behaviours.ToArray();
 			foreach (MonoBehaviour mb in all)
@@ -141,6 +152,7 @@ namespace UnityEngine
 			Resources.Clear();
 			PlayerPrefs.Unload();
 			QuitRequested = false;
+			RealTime = false;
 			Application.loadedLevelName = "";
 			Application.loadedLevel = 0;
 		}
