@@ -110,9 +110,7 @@ public class GlobalBottomMenuController : SceneBehaviour
 		// guest or the PvP window has minutes left; the same checks guard the button itself.
 		if (UserInformationManager.GetSharedInstance().GetStageClearInfos().ContainsKey(14))
 		{
-			// Minutes is the minutes part of the span, not its total, so a window of exactly one
-			// hour or with under a minute left counts as closed.
-			if (UserInformationManager.GetSharedInstance().GetIsGuestMode() || UserInformationManager.GetSharedInstance().GetPvpInfo().GetLeftTimeSpan().Minutes > 0)
+			if (UserInformationManager.GetSharedInstance().GetIsGuestMode() || UserInformationManager.GetSharedInstance().GetPvpInfo().GetLeftTimeSpan().TotalMinutes > 0)
 			{
 				_pvpButton.transform.FindChild("Sprite_PvpLock").gameObject.SetActive(false);
 			}
@@ -289,7 +287,7 @@ public class GlobalBottomMenuController : SceneBehaviour
 		if (!UserInformationManager.GetSharedInstance().GetIsGuestMode())
 		{
 			// Non-guests are stopped first by the PvP window check, ahead of the stage check.
-			if (UserInformationManager.GetSharedInstance().GetPvpInfo().GetLeftTimeSpan().Minutes <= 0)
+			if (UserInformationManager.GetSharedInstance().GetPvpInfo().GetLeftTimeSpan().TotalMinutes <= 0)
 			{
 				PopUpController.Instance(transform.parent, TextManager.Instance.GetText("ERR_POP_TITLE_PVP_MAINTENANCE"), TextManager.Instance.GetText("ERR_POP_TEXT_PVP_MAINTENANCE"), false, null);
 				return;

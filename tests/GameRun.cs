@@ -30,5 +30,6 @@ public static class GameRun
 		Directory.CreateDirectory(DataDir);
 		Scenes.Register();
 		Scenes.PlugIns();
+		DefineManager.Instance().Init(); // its defaults, as on a process's first use
 	}
 }

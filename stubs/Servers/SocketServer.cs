@@ -347,7 +347,7 @@ public class SocketServer
 	/// <summary>
 	/// MoveCardSet i32 pick, i32 target (flat index y*7+x): the swap must be of neighbours. No run of
 	/// three answers "no match"; runs are removed, the cards above fall and new ones fill in, until no
-	/// run is left. Either way the turn passes once both sides answer ClientPrcComplete.
+	/// run is left, and the next turn waits for both sides' ClientPrcComplete. Either way the turn passes.
 	/// </summary>
 	void Move(Session s, byte[] body)
 	{
@@ -369,18 +369,20 @@ public class SocketServer
 		Swap(room, pick, target);
 		var reply = Bytes(pick, target, (byte)s.Slot);
 		bool[] runs = Runs(room);
+		room.Turn = 1 - room.Turn;
 		if (!runs.Contains(true))
 		{
+			// No match: the cards go back and the other side's clock starts at once.
 			Swap(room, pick, target);
 			reply.Add(0);
+			room.Deadline = DateTime.Now.AddSeconds(TurnSeconds);
 		}
 		else
 		{
 			reply.AddRange(Bytes((byte)1, (byte)Common.BonusCardType.MAX, (byte)0, (byte)0, pick));
-			reply.AddRange(Cascade(room, s.Slot, runs, 0));
+			reply.AddRange(Cascade(room, s.Slot, runs));
+			AwaitAck(room);
 		}
-		room.Turn = 1 - room.Turn;
-		AwaitAck(room);
 		SendBoth(room, (byte)HeaderType.GAME, (byte)GameHeaderType.MOVE, reply);
 		if (room.Over) EndRoom(room);
 	}
@@ -432,7 +434,7 @@ public class SocketServer
 		for (int p = 0; p < 2; p++)
 			reply.AddRange(Bytes(room.Sunche[p].Sum(), room.Sunche[p][0], room.Sunche[p][1], room.Sunche[p][2], room.Sunche[p][3], room.Sunche[p][4]));
 		reply.AddRange(Snapshot(room));
-		reply.AddRange(Cascade(room, slot, removed, 0));
+		reply.AddRange(Cascade(room, slot, removed));
 		AwaitAck(room);
 		SendBoth(room, game, useItem, reply);
 		if (room.Over) EndRoom(room);
@@ -607,7 +609,7 @@ public class SocketServer
 	/// them to the mover's suit counters, deals damage, drops the cards above toward higher y and
 	/// fills the top; then the shuffle flag (and board), both HPs, and the game end with the winner.
 	/// </summary>
-	List<byte> Cascade(Room room, int mover, bool[] removed, int directDamage)
+	List<byte> Cascade(Room room, int mover, bool[] removed)
 	{
 		var events = new List<byte>();
 		int count = 0;

@@ -473,14 +473,17 @@ public class WebServer
 	JsonObject PvPInfo(JsonObject user)
 	{
 		var pvp = user["pvp"];
+		// A season that began this month and always has a week and half an hour left.
 		var begin = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+		var now = DateTime.Now;
+		var end = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddDays(7).AddMinutes(30);
 		var info = new JsonObject
 		{
 			["grade"] = Int(pvp["grade"]), ["grade_star"] = Int(pvp["grade_star"]), ["continue_win"] = Int(pvp["continue_win"]),
 			["maximum_cwin"] = Int(pvp["maximum_cwin"]), ["attend_count"] = Int(pvp["attend_count"]), ["play_count"] = Int(pvp["play_count"]),
 			["use_item_count"] = Int(pvp["use_item_count"]), ["win_count"] = Int(pvp["win_count"]), ["comment"] = Str(pvp["comment"]),
 			["max_damage"] = Int(pvp["max_damage"]), ["show_pic"] = Int(pvp["show_pic"]), ["season_idx"] = begin.Year * 100 + begin.Month,
-			["season_begin"] = begin.ToString(DateFormat), ["season_end"] = begin.AddMonths(1).ToString(DateFormat), ["alarm"] = new JsonArray(),
+			["season_begin"] = begin.ToString(DateFormat), ["season_end"] = end.ToString(DateFormat), ["alarm"] = new JsonArray(),
 		};
 		return info;
 	}
@@ -494,7 +497,7 @@ public class WebServer
 		_routes["authorized/check_dlc.php"] = (u, r) => new JsonObject { ["version"] = Str(_state["dlc"]["version"]), ["dlc"] = _state["dlc"]["list"].DeepClone() };
 		_routes["authorized/get_user_info.php"] = (u, r) => UserInfo(u);
 		_routes["authorized/get_friends_info.php"] = FriendsInfo;
-		_routes["authorized/get_stage_info.php"] = (u, r) => new JsonObject { ["stage_info"] = _state["stage_info"].DeepClone() };
+		_routes["authorized/get_stage_info.php"] = (u, r) => new JsonObject { ["stage_info"] = StageInfo() };
 		_routes["authorized/set_review.php"] = (u, r) => { u["review"] = Int(r["review"]); return null; };
 		_routes["authorized/set_tutorial.php"] = (u, r) => { u["tutorial"] = Int(r["tutorial"]); return null; };
 		// Store purchases: the receipt cannot be verified here, so the purchase check refuses them.
@@ -547,7 +550,8 @@ public class WebServer
 			u["ads_roulette_cool"] = DateTime.Now.AddMinutes(30).ToString(DateFormat);
 			return new JsonObject { ["cool"] = 30 * 60 };
 		};
-		_routes["maptool/get.php"] = (u, r) => new JsonObject { ["data"] = StageFile(Int(r["stage_idx"])) };
+		// Stage 0 is a versus match, whose 7x7 board the client deals itself: it has no stage file.
+		_routes["maptool/get.php"] = (u, r) => new JsonObject { ["data"] = Int(r["stage_idx"]) == 0 ? new JsonObject { ["stage_idx"] = 0 } : StageFile(Int(r["stage_idx"])) };
 		_routes["main/get_mail.php"] = (u, r) =>
 			new JsonObject { ["mail"] = new JsonArray(u["mail"].AsArray().Where(m => Date(m["enable_date"]) <= DateTime.Now).Select(m => m.DeepClone()).ToArray()) };
 		_routes["main/accept_mail.php"] = AcceptMail;
@@ -708,7 +712,7 @@ public class WebServer
 		if (SentToday(u, kind, tid)) throw new Refused(tooSoon);
 		if (kind == "heart" && Int(target["receive_heart"]) == 0) throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidTry);
 		MarkSent(u, kind, tid);
-		Mail(target, u, message.Length > 0 ? message + Str(u["name"]) : kind, (int)itemType, count);
+		Mail(target, u, message + Str(u["name"]), (int)itemType, count);
 		return null;
 	}
 
@@ -794,15 +798,30 @@ public class WebServer
 		return new JsonObject { ["costume"] = u["costume"].DeepClone(), ["wallet"] = Wallet(u), ["pvp_info"] = PvPInfo(u) };
 	}
 
-	/// <summary>A guest's local save moves into this account: wallet, items, stage clears and selected costume.</summary>
+	/// <summary>
+	/// A guest's local save moves into this account: wallet ("coin" is coins), items (the save keeps
+	/// them one index lower), stage clears (by position, stage = position + 1), owned costumes and the
+	/// selected one.
+	/// </summary>
 	JsonObject Publishing(JsonObject u, JsonNode r)
 	{
 		var w = r["wallet"];
 		u["wallet"] = new JsonObject { ["star"] = Int(w["coin"]), ["gem"] = Int(w["gem"]), ["heart"] = Int(w["heart"]) };
-		foreach (var p in r["item"].AsObject()) u["item"][p.Key] = Int(p.Value is JsonObject o ? o["count"] : p.Value);
-		foreach (var p in r["stageData"].AsObject())
-			if (p.Value is JsonObject s && Int(s["clear"]) == 1 && int.TryParse(p.Key, out int stage))
-				SetClear(u, stage + 1, Int(s["star"]), Int(s["bestScore"]));
+		foreach (var item in Values(r["item"]))
+			u["item"][(Int(item["item_idx"]) + 1).ToString()] = Int(item["count"]);
+		int position = 0;
+		foreach (var clear in Values(r["stageData"]))
+		{
+			position++;
+			if (Int(clear["clear"]) == 1) SetClear(u, position, Int(clear["star"]), Int(clear["bestScore"]));
+		}
+		foreach (var c in Values(r["costume"]))
+			if (Int(c["own_type"]) == (int)Costume.OwnType.Own && !u["costume"].AsArray().Any(o => Int(o["costume_idx"]) == Int(c["costume_idx"])))
+				u["costume"].AsArray().Add(new JsonObject
+				{
+					["costume_idx"] = Int(c["costume_idx"]), ["own_type"] = (int)Costume.OwnType.Own,
+					["hp_level"] = Int(c["hp_level"]), ["skill1_level"] = Int(c["skill1_level"]), ["skill2_level"] = Int(c["skill2_level"]),
+				});
 		u["selected_costume"] = Int(r["costumeSelect"]);
 		return null;
 	}
@@ -925,6 +944,16 @@ public class WebServer
 		if (!Directory.Exists(folder)) return null;
 		string file = Directory.GetFiles(folder, Path.GetFileName(path) + ".*").FirstOrDefault();
 		return file == null ? null : JsonNode.Parse(File.ReadAllText(file));
+	}
+
+	/// <summary>Stage number, mode and missions: the state's own list, else those of the game's bundled stage files.</summary>
+	JsonArray StageInfo()
+	{
+		if (_state["stage_info"] is JsonArray own) return own.DeepClone().AsArray();
+		var list = new JsonArray();
+		for (int stage = 1; ResourceJson("StageData/Local/stage_" + stage.ToString("0000")) is JsonNode file; stage++)
+			list.Add(new JsonObject { ["stage_idx"] = stage, ["mode"] = Int(file["mode"]), ["mission"] = file["mission"]?.DeepClone() ?? new JsonArray() });
+		return list;
 	}
 
 	static JsonNode StageFile(int stage)

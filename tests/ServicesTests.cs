@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+	// The first scene makes the phone's bridges; then a guest plays from the title to the map.
+	static void GuestOnTheMap(Action inFirstScene = null)
+	{
+		GameRun.Fresh();
+		Driver.LoadScene(Scenes.First);
+		if (inFirstScene != null) inFirstScene();
+		Driver.Step();
+		Driver.Step();
+		Driver.Step();
+		Driver.LoadScene("NewTitleScene");
+		Driver.Step();
+		Assert.True(Driver.Click("UI Root/Camera/GamePlay"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
+		Driver.Step();
+	}
+
+	static int Gems()
+	{
+		return UserInformationManager.GetSharedInstance().GetWallet().GetGem();
+	}
+
+	[Fact]
+	public void TheReplyEnvelopeGivesDataOnCodeZeroInvalidWhenAFieldIsMissingAndTheErrorCodeElse()
+	{
+		GameRun.Fresh();
+		// Our replies on main/, beside the web stand-in that keeps the rest of its address.
+		var replies = new Queue<string>();
+		using (var listener = new HttpListener())
+		{
+			listener.Prefixes.Add(ServerConfig.Instance().GetWebServerAddress() + "main/");
+			listener.Start();
+			var answering = new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = listener.GetContext();
+						byte[] body = Encoding.UTF8.GetBytes(Encoder.AES_encrypt(replies.Dequeue()));
+						ctx.Response.OutputStream.Write(body, 0, body.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (Exception) { }
+			}) { IsBackground = true };
+			answering.Start();
+
+			Func<string, WebProtocol.Response> send = reply =>
+			{
+				replies.Enqueue(reply);
+				WebProtocol.Response got = null;
+				Assert.True(WebServerManagerInstance.Instance().AsyncProcess(() => new WebProtocol.ToServer.GetWallet(), r => got = r));
+				Assert.True(Driver.RunUntil(() => got != null, 10));
+				return got;
+			};
+
+			WebProtocol.Response ok = send("{\"code\":0,\"message\":\"success\",\"data\":{\"wallet\":{\"star\":7,\"gem\":12,\"heart\":5,\"heart_timer\":0}}}");
+			Assert.Equal(0, ok.code);
+			Assert.Equal(12, Gems());
+
+			foreach (string missing in new[] { "{\"message\":\"m\",\"data\":{}}", "{\"code\":0,\"data\":{}}", "{\"code\":0,\"message\":\"m\"}" })
+			{
+				WebProtocol.Response invalid = send(missing);
+				Assert.Equal(-100, invalid.code);
+				Assert.Equal("invalid response", invalid.message);
+			}
+
+			WebProtocol.Response refused = send("{\"code\":9,\"message\":\"NotEnoughGem\",\"data\":{\"wallet\":{\"gem\":99}}}");
+			Assert.Equal((int)WebProtocolErrorManager.ErrorCode.NotEnoughGem, refused.code);
+			Assert.Equal("NotEnoughGem", refused.message);
+			Assert.Equal(12, Gems());
+			listener.Stop();
+		}
+	}
+
+	[Fact]
+	public void AGuestGemPurchaseTheStoreRefusesLeavesTheWalletAsItWas()
+	{
+		// The Google Play logo asks the store for its products, as the game's first screens do.
+		GuestOnTheMap(() => new GameObject("GoogleLogoMovie").AddComponent<GoogleLogoMovieContolller>());
+		// The shop prefab's first gem row (the art is blank placeholders).
+		((GameObject)Resources.Load("Prefabs/00_UI_New/UI_GoodsShop")).transform.Find("TweenObject/UI_GoodsShop_Ruby/Sprite_Ruby_01/Button_Buy");
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Goods(Clone)/Sprite_CrystalBg/Button_Plus"));
+		Driver.Step();
+		string buy = "UI Root/MainMenu/UI_GoodsShop(Clone)/TweenObject/UI_GoodsShop_Ruby/Sprite_Ruby_01/Button_Buy";
+		int gems = Gems();
+
+		Assert.True(Driver.Click(buy));
+		Driver.RunSeconds(0.2f);
+		Assert.Equal(gems, Gems());
+
+		AndroidJavaObject.TestPayNextPurchase();
+		Assert.True(Driver.Click(buy));
+		Driver.RunSeconds(0.2f);
+		Assert.Equal(gems + 10, Gems());
+	}
+
+	[Fact]
+	public void TheBackKeyClosesOnlyTheTopPopup()
+	{
+		GuestOnTheMap();
+		const string settings = "UI Root/Camera/UI_Setting(Clone)", language = "UI Root/Camera/UI_Setting_Language(Clone)";
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomLeft/Button_Option"));
+		Driver.Step();
+		Assert.True(Driver.Click(settings + "/TweenObject/Button_Language"));
+		Driver.Step();
+
+		Driver.Back();
+		Driver.RunSeconds(0.5f);
+		Assert.Null(Driver.FindPath(language));
+		Assert.NotNull(Driver.FindPath(settings));
+
+		Driver.Back();
+		Driver.RunSeconds(0.5f);
+		Assert.Null(Driver.FindPath(settings));
+	}
+}
