@@ -31,5 +31,7 @@ public static class GameRun
 		Scenes.Register();
 		Scenes.PlugIns();
 		DefineManager.Instance().Init(); // its defaults, as on a process's first use
+		// The sound table of a new start: Reset took the AudioManager whose music list it filled.
+		typeof(UISoundManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 }

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using SocketProtocol;
+using UnityEngine;
+using Xunit;
+
+// PvP over the socket stand-in (issue 10): a player signed in through the title's Facebook button
+// as pvp-user (15 stages cleared) opens the PvP lobby and presses Ready, then Start.
+public class SocketServerTests
+{
+	const string Lobby = "UI Root/UI_PVP_Lobby(Clone)/Anchor_BottomRight/Button_Ready";
+	const string Start = "UI Root/UI_PVP_Ready(Clone)/TweenObject/Button_Start";
+
+	static void InThePvPLobby()
+	{
+		GameRun.Fresh();
+		Environment.SetEnvironmentVariable("GAME_FB_USER_ID", "pvp-user");
+		try
+		{
+			Driver.LoadScene(Scenes.First);
+			Driver.RunSeconds(0.1f);
+			Driver.LoadScene("NewTitleScene");
+			Driver.RunSeconds(0.5f);
+			Assert.True(Driver.Click("UI Root/Camera/FaceBook"));
+			Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_FB_USER_ID", null);
+		}
+		Driver.Step();
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomRight/Button_PVP"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "4.battle", 20));
+		Assert.True(Driver.Click(Lobby));
+		Driver.RunSeconds(0.5f);
+	}
+
+	// Frames with short waits until done: socket replies come in real time, frames run at once.
+	static bool Pump(Func<bool> done, float wallSeconds = 3)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			if (clock.Elapsed.TotalSeconds > wallSeconds) return false;
+			Driver.Step();
+			Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	[Fact]
+	public void WithNoHumanToPairTheSearchFallsBackToAnAIMatchOnTheStageScene()
+	{
+		InThePvPLobby();
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
+		Driver.RunSeconds(9.5f);
+		Assert.Equal("4.battle", Application.loadedLevelName);
+
+		Driver.RunSeconds(0.5f);
+		Assert.True(Pump(() => Application.loadedLevelName == "StageScene" && GamePlayManager.Instance != null, 5));
+		Assert.Equal(VersusMode.AI, UserInformationManager.GetSharedInstance().GetVersusInfo().GetMode());
+		Assert.Equal(Common.GameType.PVE, GamePlayManager.Instance.GetGameType());
+		Assert.True(GamePlayManager.Instance._isPlayerAI);
+		Assert.Equal(new ulong[] { 1003, 900000001 }, PvPPlayManager.Instance.userinfo.info.Select(i => i._idx).OrderBy(i => i));
+	}
+
+	[Fact]
+	public void ALoginWithAnAuthTheWebServerDidNotIssueIsRefusedAndTheSearchIsCancelled()
+	{
+		InThePvPLobby();
+		Cookie.Instance().SetCookie("auth=1003-forged");
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => Driver.FindPath("UI Root/Camera/UI_Popup_Default(Clone)") != null));
+		Assert.False(PvPSocketManager.Instance.GetIsLogin());
+		Assert.False(PvPPlayManager.Instance.GetIsLogIn());
+		Assert.Contains("label=\"" + TextManager.Instance.GetText("PVPNOTICE_TITLE") + "\"", Driver.Tree("UI Root/Camera/UI_Popup_Default(Clone)"));
+
+		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_Default(Clone)/TweenObject/Button_Ok"));
+		Driver.RunSeconds(11);
+		Assert.True(PvPGameLoadingContoller.GetSharedInstance() == null);
+		Assert.False(GlobalPvPItemReadyController.GetInstance()._isReady);
+		Assert.Equal("4.battle", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AnEmoticonSentByOneSideOfAPairedMatchReachesTheOther()
+	{
+		InThePvPLobby();
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
+		using (var friend = new RawClient("friend-user", 1002))
+		{
+			Assert.Equal(new byte[] { 2, 0, 1 }, friend.Read());
+			Assert.Equal(new byte[] { 2, 1 }, friend.Read().Take(2));
+			Assert.True(Pump(() => Application.loadedLevelName == "StageScene" && StageUIManager.GetSharedInstance() != null, 5));
+			Assert.Equal(Common.GameType.PVP, GamePlayManager.Instance.GetGameType());
+
+			friend.Send((byte)HeaderType.REQUEST, (byte)RequestHeaderType.EMOTICON, (byte)Common.PvPEmoticonType.SAD);
+			Assert.True(Pump(() => StageUIManager.GetSharedInstance()._EnemyemoticonList.Count == 1));
+			Assert.Equal(Common.Phase.EnemyTurn, StageUIManager.GetSharedInstance()._EnemyemoticonList[0].GetComponent<PvPEmoticon>().turn);
+
+			PvPPlayManager.Instance.SendPvPEmoticon(Common.PvPEmoticonType.LIKE);
+			byte[] packet;
+			do packet = friend.Read();
+			while (!(packet[0] == 1 && packet[1] == 6 && packet[2] == 0));
+			Assert.Equal((byte)Common.PvPEmoticonType.LIKE, packet[3]);
+			PvPPlayManager.Instance.PvPSocketDisconnect();
+		}
+	}
+
+	// A second player's device: signed in on the web stand-in, then the socket framing as the game
+	// client speaks it ([i16 length][packet], the packet ciphered with the game's Encoder).
+	sealed class RawClient : IDisposable
+	{
+		readonly TcpClient _tcp = new TcpClient();
+		readonly NetworkStream _stream;
+
+		public RawClient(string externId, ulong userIndex)
+		{
+			string auth;
+			using (var http = new HttpClient(new HttpClientHandler { UseCookies = false }))
+			{
+				var form = new FormUrlEncodedContent(new Dictionary<string, string>
+				{
+					{ "request", Encoder.AES_encrypt("{\"extern_id\":\"" + externId + "\",\"game_version\":\"1\"}") },
+				});
+				HttpResponseMessage reply = http.PostAsync(GameRun.Web.BaseUrl + "authorized/authorized.php", form).Result;
+				auth = reply.Headers.GetValues("Set-Cookie").First().Split(';')[0].Split('-')[1];
+			}
+			_tcp.Connect("127.0.0.1", GameRun.Socket.Port);
+			_stream = _tcp.GetStream();
+			_stream.ReadTimeout = 3000;
+			var login = new List<byte>(BitConverter.GetBytes(userIndex)) { (byte)auth.Length };
+			login.AddRange(System.Text.Encoding.ASCII.GetBytes(auth));
+			login.Add(0);
+			login.AddRange(BitConverter.GetBytes(0));
+			Send(1, 0, login.ToArray());
+		}
+
+		public void Send(byte main, byte sub, params byte[] body)
+		{
+			byte[] packet = new[] { main, sub }.Concat(body).ToArray();
+			Encoder.EncryptPacket(ref packet);
+			_stream.Write(BitConverter.GetBytes((short)packet.Length).Concat(packet).ToArray());
+		}
+
+		public byte[] Read()
+		{
+			byte[] length = new byte[2];
+			_stream.ReadExactly(length);
+			byte[] packet = new byte[BitConverter.ToInt16(length)];
+			_stream.ReadExactly(packet);
+			Encoder.DecryptPacket(ref packet);
+			return packet;
+		}
+
+		public void Dispose()
+		{
+			_tcp.Close();
+		}
+	}
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The web stand-in (issue 9) as a signed-in player meets it: the title's Facebook button signs in
+// the Facebook stand-in's user (GAME_FB_USER_ID), then Authorized, and the loading scene's
+// GetUserInfo and the rest bring the player to the map.
+public class WebServerTests
+{
+	const string Goods = "UI Root/MainMenu/UI_Goods(Clone)";
+
+	static void SignInToTheMap(string externId)
+	{
+		GameRun.Fresh();
+		Environment.SetEnvironmentVariable("GAME_FB_USER_ID", externId);
+		try
+		{
+			Driver.LoadScene(Scenes.First);
+			Driver.RunSeconds(0.1f);
+			Driver.LoadScene("NewTitleScene");
+			Driver.RunSeconds(0.5f);
+			Assert.True(Driver.Click("UI Root/Camera/FaceBook"));
+			Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_FB_USER_ID", null);
+		}
+		Driver.RunSeconds(0.2f);
+	}
+
+	static Wallet Wallet()
+	{
+		return UserInformationManager.GetSharedInstance().GetWallet();
+	}
+
+	[Fact]
+	public void SigningInFillsTheWalletAndItemsFromTheServerAndTheCookieCarriesTheNextRequests()
+	{
+		SignInToTheMap("test-user");
+		UserInformationManager user = UserInformationManager.GetSharedInstance();
+		Assert.False(user.GetIsGuestMode());
+		Assert.Equal("1001", user.GetUserIndex());
+		Assert.StartsWith("auth=1001-", (string)Cookie.Instance().GetCookie["Cookie"]);
+		Assert.Equal(new[] { 50, 5, 5000 }, new[] { Wallet().GetGem(), Wallet().GetHeart(), Wallet().GetCoin() });
+		Assert.Equal(new[] { 1, 3, 3, 3 }, new[] { user.GetItems()[1], user.GetItems()[4], user.GetItems()[5], user.GetItems()[7] });
+		string goods = Driver.Tree(Goods);
+		Assert.Contains("label=\"50\"", goods);
+		Assert.Contains("label=\"5,000\"", goods);
+		// The mail count came from GetMail, a request the server answers only with the cookie.
+		Assert.Contains("label=\"1\"", Driver.Tree("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomLeft/Button_Mail"));
+	}
+
+	// A new player (10 gems, 5 hearts) spends a heart on stage 1, leaves it for the map and buys
+	// five hearts in the heart shop: the server takes 10 gems and gives the hearts.
+	[Fact]
+	public void TheHeartShopBuysFiveHeartsForTenGemsOnTheServer()
+	{
+		SignInToTheMap("t5-hearts-" + Guid.NewGuid().ToString("N"));
+		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "StageScene" && GamePlayManager.Instance != null, 20));
+		// The pause popup's Main button, confirmed.
+		GamePlayManager.Instance.GameOut(SceneType.Main);
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
+		Driver.Step();
+		Assert.Equal(new[] { 10, 4 }, new[] { Wallet().GetGem(), Wallet().GetHeart() });
+
+		Assert.True(Driver.Click(Goods + "/Sprite_HeartBg/Button_Plus"));
+		Driver.RunSeconds(0.5f);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_HeartShop(Clone)/TweenObject/Button_BuyHeart"));
+		Driver.RunSeconds(0.5f);
+		Assert.Equal(new[] { 0, 9 }, new[] { Wallet().GetGem(), Wallet().GetHeart() });
+		Assert.Contains("label=\"9\"", Driver.Tree(Goods + "/Sprite_HeartBg/Sprite_Heart"));
+		Assert.Contains("label=\"0\"", Driver.Tree(Goods + "/Sprite_CrystalBg"));
+	}
+
+	// A session the server did not issue: the mail box's request is refused with InvalidCookie and
+	// WebProtocolErrorManager's restart popup takes the player back to the title.
+	[Fact]
+	public void ARequestWithASessionTheServerDidNotIssueEndsInTheRestartPopupAndTheTitle()
+	{
+		SignInToTheMap("test-user");
+		Cookie.Instance().SetCookie("auth=1001-forged");
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomLeft/Button_Mail"));
+		Driver.RunSeconds(0.5f);
+		const string popup = "UI Root/UI_Popup_Default(Clone)";
+		Assert.Contains("label=\"" + TextManager.Instance.GetText("ERR_POP_TITLE_RESTART_GAME") + "\"", Driver.Tree(popup));
+
+		Assert.True(Driver.Click(popup + "/TweenObject/Button_Ok"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewTitleScene", 20));
+		Assert.Equal(new[] { 0, 0 }, new[] { Wallet().GetGem(), Wallet().GetCoin() });
+	}
+}
