@@ -8,22 +8,6 @@ using Xunit;
 
 public class ServicesTests
 {
-	// The first scene makes the phone's bridges; then a guest plays from the title to the map.
-	static void GuestOnTheMap(Action inFirstScene = null)
-	{
-		GameRun.Fresh();
-		Driver.LoadScene(Scenes.First);
-		if (inFirstScene != null) inFirstScene();
-		Driver.Step();
-		Driver.Step();
-		Driver.Step();
-		Driver.LoadScene("NewTitleScene");
-		Driver.Step();
-		Assert.True(Driver.Click("UI Root/Camera/GamePlay"));
-		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
-		Driver.Step();
-	}
-
 	static int Gems()
 	{
 		return UserInformationManager.GetSharedInstance().GetWallet().GetGem();
@@ -87,7 +71,7 @@ public class ServicesTests
 	public void AGuestGemPurchaseTheStoreRefusesLeavesTheWalletAsItWas()
 	{
 		// The Google Play logo asks the store for its products, as the game's first screens do.
-		GuestOnTheMap(() => new GameObject("GoogleLogoMovie").AddComponent<GoogleLogoMovieContolller>());
+		GameRun.GuestOnTheMap(() => new GameObject("GoogleLogoMovie").AddComponent<GoogleLogoMovieContolller>());
 		// The shop prefab's first gem row (the art is blank placeholders).
 		((GameObject)Resources.Load("Prefabs/00_UI_New/UI_GoodsShop")).transform.Find("TweenObject/UI_GoodsShop_Ruby/Sprite_Ruby_01/Button_Buy");
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Goods(Clone)/Sprite_CrystalBg/Button_Plus"));
@@ -108,7 +92,7 @@ public class ServicesTests
 	[Fact]
 	public void TheBackKeyClosesOnlyTheTopPopup()
 	{
-		GuestOnTheMap();
+		GameRun.GuestOnTheMap();
 		const string settings = "UI Root/Camera/UI_Setting(Clone)", language = "UI Root/Camera/UI_Setting_Language(Clone)";
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomLeft/Button_Option"));
 		Driver.Step();

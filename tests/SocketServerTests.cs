@@ -17,21 +17,7 @@ public class SocketServerTests
 
 	static void InThePvPLobby()
 	{
-		GameRun.Fresh();
-		Environment.SetEnvironmentVariable("GAME_FB_USER_ID", "pvp-user");
-		try
-		{
-			Driver.LoadScene(Scenes.First);
-			Driver.RunSeconds(0.1f);
-			Driver.LoadScene("NewTitleScene");
-			Driver.RunSeconds(0.5f);
-			Assert.True(Driver.Click("UI Root/Camera/FaceBook"));
-			Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_FB_USER_ID", null);
-		}
+		GameRun.SignInToTheMap("pvp-user");
 		Driver.Step();
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomRight/Button_PVP"));
 		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "4.battle", 20));

@@ -9,15 +9,7 @@ public class TextAndTweenTests
 	// the language popup, as the player does.
 	static void OpenLanguagePopup()
 	{
-		GameRun.Fresh();
-		TextManager.ReLoad();
-		Driver.LoadScene(Scenes.First);
-		Driver.Step();
-		Driver.LoadScene("NewTitleScene");
-		Driver.Step();
-		Assert.True(Driver.Click("UI Root/Camera/GamePlay"));
-		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
-		Driver.Step();
+		GameRun.GuestOnTheMap(TextManager.ReLoad);
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomLeft/Button_Option"));
 		Driver.Step();
 		Assert.True(Driver.Click("UI Root/Camera/UI_Setting(Clone)/TweenObject/Button_Language"));

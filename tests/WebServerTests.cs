@@ -10,26 +10,6 @@ public class WebServerTests
 {
 	const string Goods = "UI Root/MainMenu/UI_Goods(Clone)";
 
-	static void SignInToTheMap(string externId)
-	{
-		GameRun.Fresh();
-		Environment.SetEnvironmentVariable("GAME_FB_USER_ID", externId);
-		try
-		{
-			Driver.LoadScene(Scenes.First);
-			Driver.RunSeconds(0.1f);
-			Driver.LoadScene("NewTitleScene");
-			Driver.RunSeconds(0.5f);
-			Assert.True(Driver.Click("UI Root/Camera/FaceBook"));
-			Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_FB_USER_ID", null);
-		}
-		Driver.RunSeconds(0.2f);
-	}
-
 	static Wallet Wallet()
 	{
 		return UserInformationManager.GetSharedInstance().GetWallet();
@@ -38,7 +18,7 @@ public class WebServerTests
 	[Fact]
 	public void SigningInFillsTheWalletAndItemsFromTheServerAndTheCookieCarriesTheNextRequests()
 	{
-		SignInToTheMap("test-user");
+		GameRun.SignInToTheMap("test-user");
 		UserInformationManager user = UserInformationManager.GetSharedInstance();
 		Assert.False(user.GetIsGuestMode());
 		Assert.Equal("1001", user.GetUserIndex());
@@ -57,7 +37,7 @@ public class WebServerTests
 	[Fact]
 	public void TheHeartShopBuysFiveHeartsForTenGemsOnTheServer()
 	{
-		SignInToTheMap("t5-hearts-" + Guid.NewGuid().ToString("N"));
+		GameRun.SignInToTheMap("t5-hearts-" + Guid.NewGuid().ToString("N"));
 		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
 		Driver.RunSeconds(1);
 		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
@@ -82,7 +62,7 @@ public class WebServerTests
 	[Fact]
 	public void ARequestWithASessionTheServerDidNotIssueEndsInTheRestartPopupAndTheTitle()
 	{
-		SignInToTheMap("test-user");
+		GameRun.SignInToTheMap("test-user");
 		Cookie.Instance().SetCookie("auth=1001-forged");
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomLeft/Button_Mail"));
 		Driver.RunSeconds(0.5f);
