@@ -57,8 +57,10 @@ namespace UnityEngine
 
 		public int childCount { get { return children.Count; } }
 
+		// A placeholder's missing children are made blank, as the prefab would have held them.
 		public Transform GetChild(int index)
 		{
+			while (gameObject.placeholder && index >= children.Count) GameObject.Placeholder("Child" + children.Count, this, gameObject.asset);
 			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
 			return children[index];
 		}
