@@ -26,7 +26,11 @@ static class Program
 
 		string line = Console.In.ReadLine();
 		if (line == null)
-			Until("NewTitleScene", 30);
+		{
+			// No commands: up to the title, or on a first run the prologue, which waits for the player.
+			Driver.RunUntil(() => Application.loadedLevelName == "NewTitleScene" || Application.loadedLevelName == "3.Prologue_New", 30);
+			Console.WriteLine("scene " + Application.loadedLevelName);
+		}
 		for (; line != null && !Driver.QuitRequested; line = Console.In.ReadLine())
 		{
 			if (!Run(line.Trim())) break;
