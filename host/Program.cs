@@ -3,17 +3,13 @@
 // commands on standard input (see README).
 using System;
 using System.Globalization;
-using System.IO;
 using UnityEngine;
 
 static class Program
 {
 	static int Main(string[] args)
 	{
-		string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-		if (string.IsNullOrEmpty(dataDir)) Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath("userdata"));
-
-		var web = new WebServer(Environment.GetEnvironmentVariable("GAME_SERVER_STATE"));
+		var web = new WebServer();
 		web.Start();
 		var socket = new SocketServer(web);
 		socket.Start();
@@ -53,10 +49,9 @@ static class Program
 			break;
 		case "until":
 			{
-				string[] a = rest.Split(' ');
-				float max = a.Length > 1 ? Number(a[a.Length - 1], 30) : 30;
-				string scene = a.Length > 1 && Number(a[a.Length - 1], -1) >= 0 ? rest.Substring(0, rest.LastIndexOf(' ')) : rest;
-				Until(scene, max);
+				int space = rest.LastIndexOf(' ');
+				float max = space < 0 ? -1 : Number(rest.Substring(space + 1), -1);
+				Until(max < 0 ? rest : rest.Substring(0, space), max < 0 ? 30 : max);
 				break;
 			}
 		case "click":
@@ -66,8 +61,7 @@ static class Program
 		case "drag":
 			{
 				string[] a = rest.Split(' ');
-				string path = string.Join(" ", a, 0, a.Length - 2);
-				if (a.Length < 3 || !Driver.Drag(path, Number(a[a.Length - 2], 0), Number(a[a.Length - 1], 0)))
+				if (a.Length < 3 || !Driver.Drag(string.Join(" ", a, 0, a.Length - 2), Number(a[a.Length - 2], 0), Number(a[a.Length - 1], 0)))
 					Console.WriteLine("no draggable object at " + rest);
 				break;
 			}

@@ -9,12 +9,10 @@ using Common;
 public class BonusCardController : MonoBehaviour
 {
 	public BonusCardType _bonusCardType = BonusCardType.MAX;
-	public CardType _cardType = CardType.Blank;
 	/// <summary>
 	/// The cell the card lies on; a match rooted here gets PlusTwo, Double or AllOne.
 	/// </summary>
 	public CardPosition _cardposition = new CardPosition(-1, -1);
-	private CardPosition _targetPosition = new CardPosition(-1, -1);
 	private bool _isHide;
 	private tk2dSprite _cardSprite;
 
@@ -29,17 +27,12 @@ public class BonusCardController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A bonus without a card face; isEffect plays its effect at once.
+	/// A bonus without a card face; its effect plays when it lands (the board asks for no other).
 	/// </summary>
 	public void SetBonusCardType(BonusCardType type, bool isEffect)
 	{
 		_bonusCardType = type;
-		_cardType = CardType.Blank;
 		_cardSprite.SetSprite("img_bonus_card_" + (int)type);
-		if (isEffect)
-		{
-			EffectManager.GetSharedInstance().BonusCardEffectsPlay(type, transform.position);
-		}
 	}
 
 	/// <summary>
@@ -47,7 +40,6 @@ public class BonusCardController : MonoBehaviour
 	/// </summary>
 	public void SetCardType(CardType type, BonusCardType bonusType)
 	{
-		_cardType = type;
 		_bonusCardType = bonusType;
 		_cardSprite.SetSprite("img_puzzle_card_type_" + (int)type);
 	}
@@ -60,10 +52,6 @@ public class BonusCardController : MonoBehaviour
 	public void SetHide(bool isHide)
 	{
 		_isHide = isHide;
-		if (isHide)
-		{
-			transform.localScale = Vector3.zero;
-		}
 	}
 
 	/// <summary>
@@ -71,7 +59,7 @@ public class BonusCardController : MonoBehaviour
 	/// </summary>
 	public CardPosition GetTargetPosition()
 	{
-		return _targetPosition;
+		return _cardposition;
 	}
 
 	/// <summary>
@@ -81,7 +69,6 @@ public class BonusCardController : MonoBehaviour
 	{
 		CardPosition index = PvPPlayManager.Instance._CardSet._BounsCardIndex;
 		_cardposition.SetIndex(index.x, index.y);
-		_targetPosition.SetIndex(index.x, index.y);
 
 		AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SE/Pmg_e_bonuscardtext");
 		TweenManager.GetSharedInstance().ScaleEase(gameObject, TweenManager.EaseType.EaseOutBack, Vector3.one, 0.3f);

@@ -5,12 +5,4 @@ public class IntDimension2
 {
 	public int x;
 	public int y;
-
-	public IntDimension2() { }
-
-	public IntDimension2(int indexX, int indexY)
-	{
-		x = indexX;
-		y = indexY;
-	}
 }

@@ -287,27 +287,14 @@ public class PVEObjectAIController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The selector is on the goal card: it is swiped toward goalMoveType.
+	/// The selector is on the goal card: it is swiped toward goalMoveType (a swipe up goes to the
+	/// row above).
 	/// </summary>
 	void TweenYEnd(object obj)
 	{
 		_selectObject.SetActive(false);
-		Vector2 delta = Vector2.zero;
-		switch (goalMoveType)
-		{
-		case CardAIMoveType.Right:
-			delta = new Vector2(10, 0);
-			break;
-		case CardAIMoveType.Left:
-			delta = new Vector2(-10, 0);
-			break;
-		case CardAIMoveType.Top:
-			delta = new Vector2(0, 10);
-			break;
-		case CardAIMoveType.Bottom:
-			delta = new Vector2(0, -10);
-			break;
-		}
+		CardPosition target = MovePosition(goalposition, goalMoveType);
+		Vector2 delta = new Vector2((target.x - goalposition.x) * 10, (goalposition.y - target.y) * 10);
 		GameCardManager.Instance._cardArray[goalposition.x, goalposition.y].ProcessManualCardPress(delta);
 	}
 	#endregion

@@ -24,10 +24,8 @@ public class PlugInManager : MonoBehaviour
 	private Dictionary<string, string> _productPrice = new Dictionary<string, string>();
 
 	private VoidCallback _initSuccess;
-	private VoidCallback _initFail;
 	private StringCallback _purchaseSuccess;
 	private StringCallback _purchaseFail;
-	private StringCallback _purchaseCancel;
 
 	void Awake()
 	{
@@ -41,7 +39,6 @@ public class PlugInManager : MonoBehaviour
 	public void InitInAppPurchase(VoidCallback ok, VoidCallback fail)
 	{
 		_initSuccess = ok;
-		_initFail = fail;
 		_plugin.CallStatic("InitInAppPurchase", gameObject.name);
 	}
 
@@ -60,13 +57,12 @@ public class PlugInManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ok gets "productId|signed data|signature"; fail and cancel get the product id.
+	/// ok gets "productId|signed data|signature"; fail gets the product id; cancel is not called.
 	/// </summary>
 	public void PurchaseProduct(string productId, StringCallback ok, StringCallback fail, StringCallback cancel)
 	{
 		_purchaseSuccess = ok;
 		_purchaseFail = fail;
-		_purchaseCancel = cancel;
 		_plugin.CallStatic("PurchaseProduct", gameObject.name, productId);
 	}
 	#endregion
@@ -94,12 +90,6 @@ public class PlugInManager : MonoBehaviour
 			_initSuccess();
 	}
 
-	public void InAppInitFailed(string message)
-	{
-		if (_initFail != null)
-			_initFail();
-	}
-
 	// "productId|price"
 	public void ProductData(string data)
 	{
@@ -123,19 +113,10 @@ public class PlugInManager : MonoBehaviour
 			callback(productId);
 	}
 
-	public void PurchaseCancelled(string productId)
-	{
-		StringCallback callback = _purchaseCancel;
-		ClearPurchaseCallbacks();
-		if (callback != null)
-			callback(productId);
-	}
-
 	private void ClearPurchaseCallbacks()
 	{
 		_purchaseSuccess = null;
 		_purchaseFail = null;
-		_purchaseCancel = null;
 	}
 	#endregion
 }

@@ -128,7 +128,6 @@ public class PvPSocketManager : MonoBehaviour {
 				//LogIn 성공실패를 알려주는 FLag
 				SocketProtocol.ToClient.Login _login = response as SocketProtocol.ToClient.Login;
 				Debug.Log("LogIn " + _login._successCode);
-				_IsLogin = _login._successCode == 1;
 				if(_loginEvent != null)
 					_loginEvent(_login._successCode);
 			}
@@ -637,7 +636,7 @@ public class PvPSocketManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// True after the server answered the login with code 1.
+	/// _IsLogin is never set in this class, so this returns false unless it is changed elsewhere.
 	/// </summary>
 	public bool GetIsLogin()
 	{

@@ -62,7 +62,6 @@ public class SocketServerTests
 		Cookie.Instance().SetCookie("auth=1003-forged");
 		Assert.True(Driver.Click(Start));
 		Assert.True(Pump(() => Driver.FindPath("UI Root/Camera/UI_Popup_Default(Clone)") != null));
-		Assert.False(PvPSocketManager.Instance.GetIsLogin());
 		Assert.False(PvPPlayManager.Instance.GetIsLogIn());
 		Assert.Contains("label=\"" + TextManager.Instance.GetText("PVPNOTICE_TITLE") + "\"", Driver.Tree("UI Root/Camera/UI_Popup_Default(Clone)"));
 

@@ -19,30 +19,30 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			UIButton button = Existing<UIButton>(go);
+			UIButton button = go.Existing<UIButton>();
 			if (button != null && !button.isEnabled)
 			{
 				return false;
 			}
 			bool handled = false;
 			Vector3 pos = go.transform.position;
-			tk2dUIItem item = Existing<tk2dUIItem>(go);
+			tk2dUIItem item = go.Existing<tk2dUIItem>();
 			if (item != null && item.HasHandlers)
 			{
-				SetPointer(pos, true, true, false);
+				SetPointer(pos, true, false);
 				item.RaiseDown();
-				SetPointer(pos, false, false, true);
+				SetPointer(pos, false, true);
 				item.RaiseUp();
 				item.RaiseClick();
 				handled = true;
 			}
-			UIEventListener listener = Existing<UIEventListener>(go);
+			UIEventListener listener = go.Existing<UIEventListener>();
 			if (listener != null && listener.onClick != null)
 			{
 				listener.onClick(go);
 				handled = true;
 			}
-			Button uguiButton = Existing<Button>(go);
+			Button uguiButton = go.Existing<Button>();
 			if (uguiButton != null && uguiButton.onClick.ListenerCount > 0)
 			{
 				uguiButton.onClick.Invoke();
@@ -60,17 +60,17 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			tk2dUIItem item = Existing<tk2dUIItem>(go);
+			tk2dUIItem item = go.Existing<tk2dUIItem>();
 			Vector3 start = go.transform.position;
-			SetPointer(start, true, true, false);
+			SetPointer(start, true, false);
 			if (item != null) item.RaiseDown();
 			Step();
 			for (int i = 1; i <= DragFrames; i++)
 			{
-				SetPointer(start + new Vector3(dx * i / DragFrames, dy * i / DragFrames, 0f), false, true, false);
+				SetPointer(start + new Vector3(dx * i / DragFrames, dy * i / DragFrames, 0f), false, false);
 				Step();
 			}
-			SetPointer(start + new Vector3(dx, dy, 0f), false, false, true);
+			SetPointer(start + new Vector3(dx, dy, 0f), false, true);
 			if (item != null) item.RaiseUp();
 			Step();
 			return true;
@@ -110,17 +110,17 @@ namespace UnityEngine
 			GameObject go = t.gameObject;
 			sb.Append(' ', depth * 2).Append(go.name);
 			if (!go.activeSelf) sb.Append(" [off]");
-			UILabel label = Existing<UILabel>(go);
+			UILabel label = go.Existing<UILabel>();
 			if (label != null) sb.Append(" label=").Append(Quote(label.text));
-			UISprite sprite = Existing<UISprite>(go);
+			UISprite sprite = go.Existing<UISprite>();
 			if (sprite != null && sprite.spriteName != null) sb.Append(" sprite=").Append(sprite.spriteName);
-			tk2dBaseSprite tk2dSprite = Existing<tk2dBaseSprite>(go);
+			tk2dBaseSprite tk2dSprite = go.Existing<tk2dBaseSprite>();
 			if (tk2dSprite != null && tk2dSprite.GetCurrentSpriteDef().name != null) sb.Append(" tk2d=").Append(tk2dSprite.GetCurrentSpriteDef().name);
-			tk2dTextMesh textMesh = Existing<tk2dTextMesh>(go);
+			tk2dTextMesh textMesh = go.Existing<tk2dTextMesh>();
 			if (textMesh != null) sb.Append(" text=").Append(Quote(textMesh.text));
-			Text text = Existing<Text>(go);
+			Text text = go.Existing<Text>();
 			if (text != null) sb.Append(" text=").Append(Quote(text.text));
-			UIButton button = Existing<UIButton>(go);
+			UIButton button = go.Existing<UIButton>();
 			if (button != null && !button.isEnabled) sb.Append(" [disabled]");
 			sb.Append('\n');
 			for (int i = 0; i < t.childCount; i++)
@@ -132,14 +132,6 @@ namespace UnityEngine
 		static string Quote(string s)
 		{
 			return "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
-		}
-
-		// The component of type T that the object already has; unlike GetComponent it never adds one.
-		static T Existing<T>(GameObject go) where T : Component
-		{
-			foreach (Component c in go.components)
-				if (c is T && !c.destroyed) return (T)c;
-			return null;
 		}
 	}
 }

@@ -21,6 +21,12 @@ public class SocketServer
 	const int DamagePerCard = 2;
 	const int ItemDamage = 5;
 	const int HpRecoverPercent = 40;
+	/// <summary>A turn with no move passes to the other side (TurnOff) after this long.</summary>
+	const float TurnSeconds = 30f;
+	/// <summary>A client that does not answer ClientPrcComplete (or load) in this time is timed out.</summary>
+	const float AliveSeconds = 20f;
+	/// <summary>A logged-in client that is neither matched nor playing is disconnected after this long.</summary>
+	const float WaitSeconds = 60f;
 
 	class Session
 	{
@@ -40,9 +46,7 @@ public class SocketServer
 		public int Id;
 		public ulong Owner;
 		public Session[] Players = new Session[2];
-		public JsonObject[] Profiles = new JsonObject[2];
 		public byte[] Types = new byte[Cells];
-		public byte[] Levels = new byte[Cells];
 		public int[] Hp = new int[2];
 		public int[] MaxHp = new int[2];
 		public int[] MaxDamage = new int[2];
@@ -66,12 +70,6 @@ public class SocketServer
 	Timer _timer;
 
 	public int Port { get; private set; }
-	/// <summary>A turn with no move passes to the other side (TurnOff) after this long.</summary>
-	public float TurnSeconds = 30f;
-	/// <summary>A client that does not answer ClientPrcComplete (or load) in this time is timed out.</summary>
-	public float AliveSeconds = 20f;
-	/// <summary>A logged-in client that is neither matched nor playing is disconnected after this long.</summary>
-	public float WaitSeconds = 60f;
 
 	public SocketServer(WebServer web)
 	{
@@ -153,8 +151,9 @@ public class SocketServer
 		byte[] data = packet.ToArray();
 		lock (typeof(Encoder)) Encoder.EncryptPacket(ref data);
 		byte[] frame = new byte[data.Length + 2];
-		BitConverter.GetBytes((short)data.Length).CopyTo(frame, 0);
-		data.CopyTo(frame, 2);
+		int index = 0;
+		Util.SetBuffer(ref frame, (short)data.Length, ref index);
+		data.CopyTo(frame, index);
 		try { lock (s.SendLock) s.Stream.Write(frame, 0, frame.Length); }
 		catch (Exception) { }
 	}
@@ -167,8 +166,7 @@ public class SocketServer
 	/// <summary>The error packet: main 100, then the request's own header as sub and third, then a code.</summary>
 	void Error(Session s, byte main, byte sub, byte code)
 	{
-		var packet = new List<byte> { sub, code };
-		Send(s, 100, main, packet);
+		Send(s, 100, main, Bytes(sub, code));
 	}
 
 	static List<byte> Bytes(params object[] values)
@@ -227,11 +225,7 @@ public class SocketServer
 			else if (main == (byte)HeaderType.ENDPROC && sub == (byte)EndHeaderType.ENDDISCONNECT) LoseCancle(s);
 			else Error(s, main, sub, 0);
 		}
-		catch (ArgumentException)
-		{
-			Error(s, main, sub, 0);
-		}
-		catch (IndexOutOfRangeException)
+		catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException)
 		{
 			Error(s, main, sub, 0);
 		}
@@ -311,17 +305,18 @@ public class SocketServer
 		room.Players[1] = b;
 		room.Started = true;
 		room.Deadline = DateTime.Now.AddSeconds(AliveSeconds * 3);
+		var profiles = new JsonObject[2];
 		for (int i = 0; i < 2; i++)
 		{
 			var p = room.Players[i];
 			p.Room = room;
 			p.Slot = i;
 			p.Waiting = false;
-			room.Profiles[i] = _web.GetProfile(p.User);
-			room.MaxHp[i] = room.Hp[i] = Int(room.Profiles[i]["max_hp"]);
+			profiles[i] = _web.GetProfile(p.User);
+			room.MaxHp[i] = room.Hp[i] = Int(profiles[i]["max_hp"]);
 		}
 		NewBoard(room);
-		var body = Bytes(Profile(room.Profiles[0], 0), Profile(room.Profiles[1], 1), room.Types);
+		var body = Bytes(Profile(profiles[0], 0), Profile(profiles[1], 1), room.Types);
 		SendBoth(room, 2, 1, body);
 	}
 
@@ -499,7 +494,7 @@ public class SocketServer
 			foreach (var s in _sessions.ToList())
 			{
 				// Logged in, never matched: AliveDisconnect (1,8) and close.
-				if (s.Login && s.Waiting && s.Room == null && (now - s.WaitingSince).TotalSeconds > WaitSeconds)
+				if (s.Waiting && s.Room == null && (now - s.WaitingSince).TotalSeconds > WaitSeconds)
 				{
 					Send(s, 1, 8);
 					Drop(s);
@@ -552,7 +547,6 @@ public class SocketServer
 		{
 			for (int i = 0; i < Cells; i++)
 			{
-				room.Levels[i] = 0;
 				do room.Types[i] = (byte)_random.Next(Suits);
 				while (Runs(room)[i]);
 			}
@@ -563,7 +557,6 @@ public class SocketServer
 	static void Swap(Room room, int a, int b)
 	{
 		byte t = room.Types[a]; room.Types[a] = room.Types[b]; room.Types[b] = t;
-		byte l = room.Levels[a]; room.Levels[a] = room.Levels[b]; room.Levels[b] = l;
 	}
 
 	/// <summary>Cells in a row or column run of three or more cards of one suit.</summary>
@@ -597,10 +590,11 @@ public class SocketServer
 		return false;
 	}
 
+	/// <summary>Each cell's type and level; no card here ever gains a level.</summary>
 	List<byte> Snapshot(Room room)
 	{
 		var list = new List<byte>();
-		for (int i = 0; i < Cells; i++) { list.Add(room.Types[i]); list.Add(room.Levels[i]); }
+		for (int i = 0; i < Cells; i++) { list.Add(room.Types[i]); list.Add(0); }
 		return list;
 	}
 
@@ -613,13 +607,14 @@ public class SocketServer
 	{
 		var events = new List<byte>();
 		int count = 0;
-		while (removed.Contains(true) && count < 20 && !room.Over)
+		bool over = false;
+		while (removed.Contains(true) && count < 20 && !over)
 		{
 			count++;
 			var cells = Enumerable.Range(0, Cells).Where(i => removed[i]).ToList();
 			events.Add(1);
 			events.Add((byte)cells.Count);
-			foreach (int i in cells) events.AddRange(Bytes(i, room.Levels[i]));
+			foreach (int i in cells) events.AddRange(Bytes(i, (byte)0));
 			events.Add(0);
 			foreach (int i in cells)
 				if (room.Types[i] < Suits) room.Sunche[mover][room.Types[i]]++;
@@ -637,29 +632,24 @@ public class SocketServer
 					int from = y * Side + x;
 					if (removed[from]) continue;
 					room.Types[write * Side + x] = room.Types[from];
-					room.Levels[write * Side + x] = room.Levels[from];
 					write--;
 				}
 				for (; write >= 0; write--)
-				{
 					room.Types[write * Side + x] = (byte)_random.Next(Suits);
-					room.Levels[write * Side + x] = 0;
-				}
 			}
 			events.AddRange(Snapshot(room));
-			if (room.Hp[1 - mover] <= 0) room.Over = true;
+			over = room.Hp[1 - mover] <= 0;
 			removed = Runs(room);
 		}
 		var reply = Bytes((byte)count, events);
-		bool shuffle = !room.Over && !HasMove(room);
+		bool shuffle = !over && !HasMove(room);
 		if (shuffle) NewBoard(room);
 		reply.Add((byte)(shuffle ? 1 : 0));
 		if (shuffle) reply.AddRange(Snapshot(room));
-		reply.AddRange(Bytes(room.Hp[0], room.Hp[1], (byte)(room.Over ? 1 : 0)));
-		if (room.Over)
+		reply.AddRange(Bytes(room.Hp[0], room.Hp[1], (byte)(over ? 1 : 0)));
+		if (over)
 		{
 			reply.Add((byte)mover);
-			room.Over = false;
 			Finish(room, mover);
 		}
 		return reply;

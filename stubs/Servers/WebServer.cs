@@ -11,6 +11,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Web;
 
 public class WebServer
 {
@@ -37,12 +38,10 @@ public class WebServer
 	public int Port { get; private set; }
 	public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
 
-	/// <summary>
-	/// statePath null: env GAME_SERVER_STATE, else default-state.json beside this assembly.
-	/// </summary>
-	public WebServer(string statePath = null)
+	/// <summary>The state file: env GAME_SERVER_STATE, else default-state.json beside this assembly.</summary>
+	public WebServer()
 	{
-		statePath = statePath ?? Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
+		string statePath = Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
 		if (string.IsNullOrEmpty(statePath))
 			statePath = Path.Combine(Path.GetDirectoryName(typeof(WebServer).Assembly.Location), "default-state.json");
 		_state = JsonNode.Parse(File.ReadAllText(statePath)).AsObject();
@@ -76,7 +75,7 @@ public class WebServer
 	/// <summary>True when authorized.php issued this auth (the cookie part after '-') to this user.</summary>
 	public bool IsIssuedAuth(ulong userIndex, string auth)
 	{
-		lock (_lock) return auth != null && _sessions.TryGetValue(auth, out ulong idx) && idx == userIndex;
+		lock (_lock) return _sessions.TryGetValue(auth, out ulong idx) && idx == userIndex;
 	}
 
 	/// <summary>The profile the socket stand-in sends in UserSearch / JoinAiPlay.</summary>
@@ -133,22 +132,18 @@ public class WebServer
 		try
 		{
 			string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-			string field = FormField(body, "request");
+			string field = HttpUtility.ParseQueryString(body)["request"];
 			if (field == null || !_routes.ContainsKey(path))
 				throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidParameter);
 			JsonNode req = JsonNode.Parse(Encoder.AES_decrypt(field)) ?? new JsonObject();
 			lock (_lock)
 			{
-				JsonObject user = null;
 				if (path == "authorized/authorized.php")
 					data = Authorized(req, ctx.Response);
 				else if (path == "authorized/user_restore.php")
 					data = UserRestore(req);
 				else
-				{
-					user = CookieUser(ctx.Request.Headers["Cookie"]);
-					data = _routes[path](user, req) ?? new JsonObject();
-				}
+					data = _routes[path](CookieUser(ctx.Request.Headers["Cookie"]), req) ?? new JsonObject();
 			}
 		}
 		catch (Refused r)
@@ -175,31 +170,15 @@ public class WebServer
 		catch (Exception) { }
 	}
 
-	/// <summary>The value of one field of an urlencoded or multipart form body.</summary>
-	static string FormField(string body, string name)
-	{
-		foreach (string pair in body.Split('&'))
-		{
-			int eq = pair.IndexOf('=');
-			if (eq > 0 && Uri.UnescapeDataString(pair.Substring(0, eq).Replace('+', ' ')) == name)
-				return Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' '));
-		}
-		int at = body.IndexOf("name=\"" + name + "\"", StringComparison.Ordinal);
-		if (at < 0) return null;
-		int start = body.IndexOf("\r\n\r\n", at, StringComparison.Ordinal) + 4;
-		int end = body.IndexOf("\r\n--", start, StringComparison.Ordinal);
-		return end < 0 ? null : body.Substring(start, end - start);
-	}
-
 	#endregion
 
 	#region - users, sessions, values
 	JsonObject Users { get { return _state["users"].AsObject(); } }
 
-	/// <summary>Costumes: the state's own table, else the game's bundled StageData/CostumeInfo.</summary>
-	JsonArray CostumeTable()
+	/// <summary>Costumes: the game's bundled StageData/CostumeInfo.</summary>
+	static JsonArray CostumeTable()
 	{
-		return _state["costume_info"] as JsonArray ?? ResourceJson("StageData/CostumeInfo") as JsonArray ?? new JsonArray();
+		return ResourceJson("StageData/CostumeInfo") as JsonArray ?? new JsonArray();
 	}
 
 	JsonObject FindUser(string idxOrExternId)
@@ -226,7 +205,7 @@ public class WebServer
 			string p = part.Trim();
 			if (!p.StartsWith("auth=")) continue;
 			string[] v = p.Substring(5).Split('-');
-			if (v.Length == 2 && _sessions.TryGetValue(v[1], out ulong idx) && idx.ToString() == v[0])
+			if (v.Length == 2 && ulong.TryParse(v[0], out ulong idx) && IsIssuedAuth(idx, v[1]))
 			{
 				var user = FindUser(v[0]);
 				if (user != null && Int(user["dropped"]) == 0) return user;
@@ -474,10 +453,10 @@ public class WebServer
 	{
 		var pvp = user["pvp"];
 		// A season that began this month and always has a week and half an hour left.
-		var begin = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
 		var now = DateTime.Now;
+		var begin = new DateTime(now.Year, now.Month, 1);
 		var end = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddDays(7).AddMinutes(30);
-		var info = new JsonObject
+		return new JsonObject
 		{
 			["grade"] = Int(pvp["grade"]), ["grade_star"] = Int(pvp["grade_star"]), ["continue_win"] = Int(pvp["continue_win"]),
 			["maximum_cwin"] = Int(pvp["maximum_cwin"]), ["attend_count"] = Int(pvp["attend_count"]), ["play_count"] = Int(pvp["play_count"]),
@@ -485,7 +464,6 @@ public class WebServer
 			["max_damage"] = Int(pvp["max_damage"]), ["show_pic"] = Int(pvp["show_pic"]), ["season_idx"] = begin.Year * 100 + begin.Month,
 			["season_begin"] = begin.ToString(DateFormat), ["season_end"] = end.ToString(DateFormat), ["alarm"] = new JsonArray(),
 		};
-		return info;
 	}
 	#endregion
 
@@ -850,10 +828,11 @@ public class WebServer
 		}
 		var ladder = Ladder(Users.Select(p => p.Value.AsObject()));
 		var first = ladder[0];
+		int rank = ladder.IndexOf(u) + 1;
 		return new JsonObject
 		{
 			["pvp_info"] = PvPInfo(u), ["wallet"] = Wallet(u), ["daily_mission"] = u["daily_mission"].DeepClone(),
-			["ladder_rank"] = ladder.IndexOf(u) + 1, ["percent"] = (float)(ladder.IndexOf(u) + 1) * 100f / ladder.Count, ["coin_buff_event"] = 0,
+			["ladder_rank"] = rank, ["percent"] = (float)rank * 100f / ladder.Count, ["coin_buff_event"] = 0,
 			["1st"] = new JsonObject
 			{
 				["extern_name"] = Str(first["name"]), ["extern_pic"] = Str(first["pic"]), ["selected_costume"] = Int(first["selected_costume"]), ["keys"] = Int(first["pvp"]["grade_star"]),
@@ -946,10 +925,9 @@ public class WebServer
 		return file == null ? null : JsonNode.Parse(File.ReadAllText(file));
 	}
 
-	/// <summary>Stage number, mode and missions: the state's own list, else those of the game's bundled stage files.</summary>
-	JsonArray StageInfo()
+	/// <summary>Stage number, mode and missions of the game's bundled stage files.</summary>
+	static JsonArray StageInfo()
 	{
-		if (_state["stage_info"] is JsonArray own) return own.DeepClone().AsArray();
 		var list = new JsonArray();
 		for (int stage = 1; ResourceJson("StageData/Local/stage_" + stage.ToString("0000")) is JsonNode file; stage++)
 			list.Add(new JsonObject { ["stage_idx"] = stage, ["mode"] = Int(file["mode"]), ["mission"] = file["mission"]?.DeepClone() ?? new JsonArray() });

@@ -1,12 +1,10 @@
-// Stand-in for the page-curl Book plug-in: the page it is open at (pages are not turned in the stand-in).
+// Stand-in for the page-curl Book plug-in: pages are not turned in the stand-in, so it stays open at the first.
 using UnityEngine;
 
 public class Book : MonoBehaviour
 {
-	public int currentPage;
-
 	public int GetPage()
 	{
-		return currentPage;
+		return 0;
 	}
 }

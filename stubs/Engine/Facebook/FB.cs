@@ -107,7 +107,7 @@ namespace Facebook.Unity
 
 		static string Quote(string s)
 		{
-			return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+			return ((SimpleJSON.JSONNode)s).ToString();
 		}
 	}
 }

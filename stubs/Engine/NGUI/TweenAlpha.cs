@@ -6,8 +6,6 @@ public class TweenAlpha : UITweener
 	public float from = 1f;
 	public float to = 1f;
 
-	float _value = 1f;
-
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
 		TweenAlpha tween = go.GetComponent<TweenAlpha>();
@@ -16,7 +14,10 @@ public class TweenAlpha : UITweener
 			tween = go.AddComponent<TweenAlpha>();
 		}
 		UIRect rect = go.GetComponent<UIRect>();
-		tween.from = rect != null ? rect.alpha : tween._value;
+		if (rect != null)
+		{
+			tween.from = rect.alpha;
+		}
 		tween.to = alpha;
 		tween.duration = duration;
 		tween.Restart();
@@ -25,11 +26,10 @@ public class TweenAlpha : UITweener
 
 	protected override void Sample(float factor)
 	{
-		_value = from + (to - from) * factor;
 		UIRect rect = GetComponent<UIRect>();
 		if (rect != null)
 		{
-			rect.alpha = _value;
+			rect.alpha = from + (to - from) * factor;
 		}
 	}
 }

@@ -6,8 +6,6 @@ public class TweenWidth : UITweener
 	public int from;
 	public int to;
 
-	UIWidget _widget;
-
 	public static TweenWidth Begin(UIWidget widget, float duration, int width)
 	{
 		TweenWidth tween = widget.GetComponent<TweenWidth>();
@@ -15,7 +13,6 @@ public class TweenWidth : UITweener
 		{
 			tween = widget.gameObject.AddComponent<TweenWidth>();
 		}
-		tween._widget = widget;
 		tween.from = widget.width;
 		tween.to = width;
 		tween.duration = duration;
@@ -25,13 +22,10 @@ public class TweenWidth : UITweener
 
 	protected override void Sample(float factor)
 	{
-		if (_widget == null)
+		UIWidget widget = GetComponent<UIWidget>();
+		if (widget != null)
 		{
-			_widget = GetComponent<UIWidget>();
-		}
-		if (_widget != null)
-		{
-			_widget.width = (int)Math.Round(from + (to - from) * factor);
+			widget.width = (int)Math.Round(from + (to - from) * factor);
 		}
 	}
 }

@@ -8,8 +8,6 @@ namespace SimpleJSON
 	{
 		List<JSONNode> _items = new List<JSONNode>();
 
-		public JSONArray() { }
-
 		public override JSONNode this[int aIndex]
 		{
 			get

@@ -9,8 +9,6 @@ namespace SimpleJSON
 		// An entry added without a key (Add(item)) has the key "" and never replaces another.
 		List<KeyValuePair<string, JSONNode>> _items = new List<KeyValuePair<string, JSONNode>>();
 
-		public JSONClass() { }
-
 		int IndexOf(string aKey)
 		{
 			if (string.IsNullOrEmpty(aKey)) return -1;

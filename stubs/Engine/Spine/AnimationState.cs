@@ -7,9 +7,9 @@ namespace Spine
 	{
 		readonly Dictionary<int, TrackEntry> _tracks = new Dictionary<int, TrackEntry>();
 
-		internal TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+		internal TrackEntry SetAnimation(int trackIndex, string animationName)
 		{
-			TrackEntry entry = new TrackEntry(animationName, loop);
+			TrackEntry entry = new TrackEntry(animationName);
 			_tracks[trackIndex] = entry;
 			return entry;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for Spine's SkeletonAnimation: setting AnimationName starts that animation on track 0 with the current loop flag.
+// Stand-in for Spine's SkeletonAnimation (it implements the game's copy of Spine's ISkeletonAnimation): setting AnimationName starts that animation on track 0.
 using UnityEngine;
 
 public class SkeletonAnimation : SkeletonRenderer, ISkeletonAnimation
@@ -24,7 +24,7 @@ public class SkeletonAnimation : SkeletonRenderer, ISkeletonAnimation
 		}
 		set
 		{
-			state.SetAnimation(0, value, loop);
+			state.SetAnimation(0, value);
 		}
 	}
 

@@ -3,14 +3,12 @@ namespace Spine
 {
 	public class TrackEntry
 	{
-		public TrackEntry(string animationName, bool loop)
+		public TrackEntry(string animationName)
 		{
 			AnimationName = animationName;
-			Loop = loop;
 		}
 
 		public string AnimationName { get; private set; }
-		public bool Loop { get; private set; }
 
 		public float endTime
 		{

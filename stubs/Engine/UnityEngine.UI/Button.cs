@@ -9,11 +9,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		readonly ButtonClickedEvent _onClick = new ButtonClickedEvent();
-
-		public ButtonClickedEvent onClick
-		{
-			get { return _onClick; }
-		}
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AndroidJavaObject/AndroidJavaClass: the phone's Java side (the billing and notification plug-in and the Unity activity); keeps scheduled notifications and answers every purchase unpaid.
+// Stand-in for UnityEngine.AndroidJavaObject/AndroidJavaClass: the phone's Java side (the billing and notification plug-in and the Unity activity); logs the notification calls and answers every purchase unpaid.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace UnityEngine
 			{ "gem500", "$49.99" }, { "starter_package", "$2.99" }, { "special_package", "$9.99" },
 		};
 
-		static readonly Dictionary<string, string> _notifications = new Dictionary<string, string>();
 		static bool _payNextPurchase;
 		static int _orderCount;
 
@@ -27,15 +26,6 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// The local notifications the phone holds, by id (PlugInManager's tag, or LocalService,
-		/// FreeGacha, LocalPush): "date|title|message|when" or the service's values.
-		/// </summary>
-		public static IDictionary<string, string> ScheduledNotifications
-		{
-			get { return _notifications; }
-		}
-
-		/// <summary>
 		/// For tests only: the next purchase is paid. Nothing else makes a purchase pay.
 		/// </summary>
 		public static void TestPayNextPurchase()
@@ -43,25 +33,10 @@ namespace UnityEngine
 			_payNextPurchase = true;
 		}
 
-		// The activity's methods (NativeAndroidHandler).
+		// The activity's methods (NativeAndroidHandler): the local notification service.
 		public void Call(string methodName, params object[] args)
 		{
-			switch (methodName)
-			{
-				case "StartLocalService":
-					_notifications["LocalService"] = "timer=" + args[0] + "|heart=" + args[1];
-					break;
-				case "StartFreeGacha":
-					_notifications["FreeGacha"] = "delay_ms=" + args[0];
-					break;
-				case "StopLocalService":
-					_notifications.Remove("LocalService");
-					_notifications.Remove("FreeGacha");
-					break;
-				default:
-					Debug.Log("[Android] " + _className + "." + methodName + "(" + Join(args) + ")");
-					break;
-			}
+			Debug.Log("[Android] " + _className + "." + methodName + "(" + Join(args) + ")");
 		}
 
 		// The plug-in's static methods (PlugInManager, DrarolioPluginController).
@@ -81,18 +56,6 @@ namespace UnityEngine
 					break;
 				case "PurchaseProduct":
 					Purchase((string)args[0], (string)args[1]);
-					break;
-				case "RegistLocalNotification":
-					_notifications[(string)args[0]] = args[1] + "|" + args[2] + "|" + args[3] + "|" + args[4];
-					break;
-				case "RemoveLocalNotification":
-					_notifications.Remove((string)args[0]);
-					break;
-				case "StarLocalPush":
-					_notifications["LocalPush"] = (string)args[0];
-					break;
-				case "StopLocalPush":
-					_notifications.Remove("LocalPush");
 					break;
 				default:
 					Debug.Log("[Android] " + _className + "." + methodName + "(" + Join(args) + ") not answered");
@@ -133,9 +96,10 @@ namespace UnityEngine
 				return;
 			}
 
-			foreach (MonoBehaviour behaviour in target.GetComponentsInChildren<MonoBehaviour>())
+			foreach (Component component in target.components)
 			{
-				if (behaviour.gameObject != target)
+				MonoBehaviour behaviour = component as MonoBehaviour;
+				if (behaviour == null)
 					continue;
 				MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(string) }, null);
 				if (method != null)

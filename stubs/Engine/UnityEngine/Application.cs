@@ -7,16 +7,11 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		public static void LoadLevel(string name) { Driver.RequestLoad(name, null); }
+		public static void LoadLevel(string name) { Driver.RequestLoad(name); }
 
-		public static void LoadLevel(int index) { Driver.RequestLoad(Driver.SceneName(index), null); }
+		public static void LoadLevel(int index) { Driver.RequestLoad(Driver.SceneName(index)); }
 
-		public static AsyncOperation LoadLevelAsync(string levelName)
-		{
-			AsyncOperation op = new AsyncOperation();
-			Driver.RequestLoad(levelName, op);
-			return op;
-		}
+		public static void LoadLevelAsync(string levelName) { Driver.RequestLoad(levelName); }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
@@ -60,8 +55,6 @@ namespace UnityEngine
 
 		public static float realtimeSinceStartup { get { return (float)real; } }
 
-		public static int frameCount { get { return frames; } }
-
 		internal static void Advance()
 		{
 			frames++;
@@ -79,7 +72,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27,
 	}
 
@@ -87,14 +79,12 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static Vector3 pointer;
-		internal static bool down, held, up;
+		internal static bool down, up;
 		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get { return pointer; } }
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
-
-		public static bool GetMouseButton(int button) { return button == 0 && (held || down); }
 
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 
@@ -104,7 +94,7 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			down = held = up = false;
+			down = up = false;
 			keysDown.Clear();
 		}
 	}

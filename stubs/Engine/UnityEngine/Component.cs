@@ -45,7 +45,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		// awoken: Awake ran; live: OnEnable ran and OnDisable not since; started: Start ran.
+		// awoken: Awake ran; live: enabled on an active object (gets Update); started: Start ran.
 		internal bool awoken, live, started;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -75,7 +75,7 @@ namespace UnityEngine
 	{
 		internal sealed class Messages
 		{
-			public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+			public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationQuit;
 		}
 
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
@@ -116,7 +116,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Brings one component's Awake/OnEnable/OnDisable up to date with its object's state.
+		// Brings one component's Awake and live flag up to date with its object's state.
 		internal static void Update(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
@@ -130,17 +130,7 @@ namespace UnityEngine
 				if (mb.destroyed || mb.go == null) return;
 				active = mb.go.activeInHierarchy;
 			}
-			bool want = active && mb.enabled && mb.awoken;
-			if (want && !mb.live)
-			{
-				mb.live = true;
-				Call(mb, m.OnEnable);
-			}
-			else if (!want && mb.live)
-			{
-				mb.live = false;
-				Call(mb, m.OnDisable);
-			}
+			mb.live = active && mb.enabled && mb.awoken;
 			if (!active) Coroutine.StopAll(mb);
 		}
 
@@ -151,7 +141,7 @@ namespace UnityEngine
 			foreach (Transform child in g.transform.children.ToArray()) Refresh(child.gameObject);
 		}
 
-		// Destroys now (Unity does this at the end of the frame): OnDisable, OnDestroy, detached, == null.
+		// Destroys now (Unity does this at the end of the frame): OnDestroy, detached, == null.
 		internal static void DestroyNow(Object o)
 		{
 			if (o == null) return;
@@ -170,9 +160,7 @@ namespace UnityEngine
 			MonoBehaviour mb = comp as MonoBehaviour;
 			if (mb != null)
 			{
-				Messages m = For(mb.GetType());
-				if (mb.live) { mb.live = false; Call(mb, m.OnDisable); }
-				if (mb.awoken) Call(mb, m.OnDestroy);
+				if (mb.awoken) Call(mb, For(mb.GetType()).OnDestroy);
 				Coroutine.StopAll(mb);
 			}
 			if (comp != null && comp.go != null) comp.go.components.Remove(comp);
@@ -193,11 +181,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
-	}
-
-	public sealed class AsyncOperation : YieldInstruction
-	{
-		internal bool done;
 	}
 
 	// A running routine and what it waits for; the Driver resumes it each frame.
@@ -241,7 +224,6 @@ namespace UnityEngine
 		{
 			if (waitFor is Coroutine) return ((Coroutine)waitFor).done;
 			if (waitFor is WWW) return ((WWW)waitFor).isDone;
-			if (waitFor is AsyncOperation) return ((AsyncOperation)waitFor).done;
 			if (Time.frames <= startFrame) return false;
 			if (waitFor is WaitForSeconds) return Time.t >= resumeAt;
 			return true;

@@ -18,7 +18,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<string> sceneOrder = new List<string>();
 		static string pendingLoad;
-		static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 
 		#region scenes
 
@@ -34,11 +33,7 @@ namespace UnityEngine
 		}
 
 		// Application.LoadLevel: done at the end of the frame.
-		internal static void RequestLoad(string name, AsyncOperation op)
-		{
-			pendingLoad = name;
-			if (op != null) pendingOps.Add(op);
-		}
+		internal static void RequestLoad(string name) { pendingLoad = name; }
 
 		// Destroys every object not kept by DontDestroyOnLoad, then builds the scene from the table.
 		public static void LoadScene(string name)
@@ -54,8 +49,6 @@ namespace UnityEngine
 			Application.loadedLevelName = name;
 			Application.loadedLevel = sceneOrder.IndexOf(name);
 			build();
-			foreach (AsyncOperation op in pendingOps) op.done = true;
-			pendingOps.Clear();
 		}
 
 		#endregion
@@ -114,11 +107,7 @@ namespace UnityEngine
 				if (mb.live && mb.started && !mb.destroyed) Lifecycle.Call(mb, pick(Lifecycle.For(mb.GetType())));
 		}
 
-		public static void RunSeconds(float s)
-		{
-			int frames = (int)Math.Ceiling(s / FrameStep - 1e-3);
-			for (int i = 0; i < frames && !QuitRequested; i++) Step();
-		}
+		public static void RunSeconds(float s) { RunUntil(() => false, s); }
 
 		// Steps until done() holds or maxSeconds of frame time have passed; tells whether it held.
 		public static bool RunUntil(Func<bool> done, float maxSeconds)
@@ -144,7 +133,6 @@ namespace UnityEngine
 			scenes.Clear();
 			sceneOrder.Clear();
 			pendingLoad = null;
-			pendingOps.Clear();
 			Time.Reset();
 			Input.EndFrame();
 			Input.pointer = Vector3.zero;
@@ -171,28 +159,18 @@ namespace UnityEngine
 		{
 			string[] parts = path.Split('/');
 			Transform t = null;
-			foreach (GameObject g in live)
-				if (!g.destroyed && g.transform.parent == null && g.name == parts[0]) { t = g.transform; break; }
+			foreach (GameObject g in Roots())
+				if (g.name == parts[0]) { t = g.transform; break; }
 			for (int i = 1; i < parts.Length && t != null; i++)
-			{
-				if (parts[i].Length == 0) continue;
-				Transform next = null;
-				foreach (Transform child in t.children)
-					if (child.gameObject.name == parts[i]) { next = child; break; }
-				t = next;
-			}
+				if (parts[i].Length > 0) t = t.Child(parts[i]);
 			return t != null ? t.gameObject : null;
 		}
 
-		// True for blank stand-ins of scene or prefab content that is not here.
-		public static bool IsPlaceholder(GameObject go) { return go != null && go.placeholder; }
-
 		// Input for the next frame only (the position stays).
-		public static void SetPointer(Vector3 pos, bool down, bool held, bool up)
+		public static void SetPointer(Vector3 pos, bool down, bool up)
 		{
 			Input.pointer = pos;
 			Input.down = down;
-			Input.held = held;
 			Input.up = up;
 		}
 

@@ -93,12 +93,19 @@ namespace UnityEngine
 			return null;
 		}
 
-		// On placeholders only, a missing concrete component is added, as the prefab would have held it.
-		public T GetComponent<T>()
+		// The component of type T that the object has, or null; adds nothing.
+		internal T Existing<T>()
 		{
 			foreach (Component c in components)
 				if (c is T) return (T)(object)c;
-			return Missing<T>(this);
+			return default(T);
+		}
+
+		// On placeholders only, a missing concrete component is added, as the prefab would have held it.
+		public T GetComponent<T>()
+		{
+			T found = Existing<T>();
+			return found != null ? found : Missing<T>(this);
 		}
 
 		static T Missing<T>(GameObject owner)
@@ -112,22 +119,8 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			if (!activeInHierarchy) return default(T);
-			T found = FindInChildren<T>(this);
-			if (found != null) return found;
-			return Missing<T>(this);
-		}
-
-		static T FindInChildren<T>(GameObject g)
-		{
-			foreach (Component c in g.components)
-				if (c is T) return (T)(object)c;
-			foreach (Transform child in g.transform.children)
-			{
-				if (!child.gameObject._activeSelf) continue;
-				T found = FindInChildren<T>(child.gameObject);
-				if (found != null) return found;
-			}
-			return default(T);
+			T[] found = GetComponentsInChildren<T>();
+			return found.Length > 0 ? found[0] : Missing<T>(this);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -153,8 +146,8 @@ namespace UnityEngine
 			if (parts.Length > 1)
 			{
 				GameObject root = null;
-				foreach (GameObject g in Driver.live)
-					if (!g.destroyed && g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy) { root = g; break; }
+				foreach (GameObject g in Driver.Roots())
+					if (g.name == parts[0] && g.activeInHierarchy) { root = g; break; }
 				if (root == null) root = Placeholder(parts[0], null, false);
 				return root.transform.Find(name.Substring(parts[0].Length + 1)).gameObject;
 			}

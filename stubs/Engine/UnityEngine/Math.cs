@@ -177,14 +177,9 @@ namespace UnityEngine
 	// Deterministic: the same seed gives the same sequence on every run.
 	public static class Random
 	{
-		static int _seed;
 		static System.Random rng = new System.Random(0);
 
-		public static int seed
-		{
-			get { return _seed; }
-			set { _seed = value; rng = new System.Random(value); }
-		}
+		public static int seed { set { rng = new System.Random(value); } }
 
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 

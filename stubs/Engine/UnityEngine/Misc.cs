@@ -1,6 +1,5 @@
 // Stands in for Unity's engine: the built-in components (Camera, Animation, Animator, audio, colliders, particles, renderers), GUI and the attributes; they keep the state set and show nothing.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -40,33 +39,20 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		internal string playing;
+		public AnimationState this[string name] { get { return new AnimationState(); } }
 
-		public AnimationState this[string name]
-		{
-			get
-			{
-				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState();
-				return s;
-			}
-		}
+		public void AddClip(AnimationClip clip, string newName) { }
 
-		public void AddClip(AnimationClip clip, string newName) { AnimationState s = this[newName]; }
+		public bool Play() { return true; }
 
-		public bool Play() { playing = ""; return true; }
+		public bool Play(string animation) { return true; }
 
-		public bool Play(string animation) { playing = animation; this[animation].time = 0f; return true; }
-
-		public void Stop(string name) { if (playing == name) playing = null; }
+		public void Stop(string name) { }
 	}
 
 	public class Animator : Behaviour
 	{
-		internal string state;
-
-		public void Play(string stateName) { state = stateName; }
+		public void Play(string stateName) { }
 	}
 
 	public class AudioListener : Behaviour
@@ -97,13 +83,10 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip) { }
 	}
 
-	public class Collider : Component
+	public class BoxCollider : Component
 	{
 		public bool isTrigger { get; set; }
-	}
 
-	public class BoxCollider : Collider
-	{
 		public Vector3 center { get; set; }
 
 		public Vector3 size { get; set; } = Vector3.one;
@@ -111,11 +94,9 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		internal bool playing;
+		public void Play() { }
 
-		public void Play() { playing = true; }
-
-		public void Stop() { playing = false; }
+		public void Stop() { }
 	}
 
 	public class Renderer : Component

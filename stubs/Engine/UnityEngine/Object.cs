@@ -92,10 +92,6 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Instantiate((Object)original);
-		}
 
 		#region copying
 
@@ -107,7 +103,6 @@ namespace UnityEngine
 			copy.name = original.name + "(Clone)";
 			copy.transform.localPosition = original.transform.position;
 			copy.transform.localRotation = original.transform.rotation;
-			copy.transform.localScale = original.transform.localScale;
 			foreach (KeyValuePair<Component, Component> p in pairs)
 				CopyFields(p.Key, p.Value, map);
 			Lifecycle.Refresh(copy);

@@ -24,7 +24,7 @@ namespace UnityEngine
 			if (cache.TryGetValue(path, out o) && o != null) return o;
 			string last = path.Substring(path.LastIndexOf('/') + 1);
 			string file = FindFile(path);
-			if (path.StartsWith("Sounds/") || (file != null && IsAudio(file))) o = new AudioClip();
+			if (path.StartsWith("Sounds/")) o = new AudioClip();
 			else if (file != null) o = new TextAsset(File.ReadAllBytes(file));
 			else if (last.StartsWith("Anim_")) o = new AnimationClip();
 			else o = GameObject.Placeholder(last, null, true);
@@ -33,31 +33,14 @@ namespace UnityEngine
 			return o;
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path) as T;
-		}
-
-		static bool IsAudio(string file)
-		{
-			string ext = Path.GetExtension(file).ToLowerInvariant();
-			return ext == ".wav" || ext == ".mp3" || ext == ".ogg";
-		}
-
 		static string FindFile(string path)
 		{
 			string full = Path.Combine(Dir, path);
 			string dir = Path.GetDirectoryName(full), name = Path.GetFileName(full);
 			if (!Directory.Exists(dir)) return null;
-			string loose = null;
 			foreach (string f in Directory.GetFiles(dir))
-			{
-				if (f.EndsWith(".meta")) continue;
-				string n = Path.GetFileNameWithoutExtension(f), whole = Path.GetFileName(f);
-				if (n == name || whole == name) return f;
-				if (loose == null && (string.Equals(n, name, StringComparison.OrdinalIgnoreCase) || string.Equals(whole, name, StringComparison.OrdinalIgnoreCase))) loose = f;
-			}
-			return loose;
+				if (!f.EndsWith(".meta") && (Path.GetFileNameWithoutExtension(f) == name || Path.GetFileName(f) == name)) return f;
+			return null;
 		}
 
 		internal static void Clear() { cache.Clear(); }
@@ -68,8 +51,6 @@ namespace UnityEngine
 		readonly byte[] _bytes;
 
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
-
-		public byte[] bytes { get { return _bytes; } }
 
 		public string text
 		{
@@ -114,9 +95,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-
-		public void SetTexture(string name, Texture value) { textures[name] = value; }
+		public void SetTexture(string name, Texture value) { }
 	}
 
 	// No bundles are built here: a named asset is a blank prefab.

@@ -14,31 +14,25 @@ namespace UnityEngine
 
 		internal Transform() { }
 
+		// A new parent keeps the world position, rotation and scale.
 		public Transform parent
 		{
 			get { return _parent; }
-			set { SetParent(value, true); }
-		}
-
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
-		public void SetParent(Transform parent, bool worldPositionStays)
-		{
-			if (ReferenceEquals(parent, _parent)) return;
-			for (Transform t = parent; t != null; t = t._parent)
-				if (t == this) return;
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
-			Detach();
-			if (parent != null) AttachQuiet(parent);
-			if (worldPositionStays)
+			set
 			{
+				if (ReferenceEquals(value, _parent)) return;
+				for (Transform t = value; t != null; t = t._parent)
+					if (t == this) return;
+				Vector3 pos = position, scale = lossyScale;
+				Quaternion rot = rotation;
+				Detach();
+				if (value != null) AttachQuiet(value);
 				position = pos;
 				rotation = rot;
-				Vector3 ps = parent != null ? parent.lossyScale : Vector3.one;
+				Vector3 ps = value != null ? value.lossyScale : Vector3.one;
 				_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+				Lifecycle.Refresh(gameObject);
 			}
-			Lifecycle.Refresh(gameObject);
 		}
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
@@ -72,13 +66,18 @@ namespace UnityEngine
 			foreach (string part in name.Split('/'))
 			{
 				if (part.Length == 0) continue;
-				Transform next = null;
-				foreach (Transform child in t.children)
-					if (child.gameObject.name == part) { next = child; break; }
-				if (next == null) next = GameObject.Placeholder(part, t, t.gameObject.asset).transform;
-				t = next;
+				Transform next = t.Child(part);
+				t = next != null ? next : GameObject.Placeholder(part, t, t.gameObject.asset).transform;
 			}
 			return t;
+		}
+
+		// The existing child of that name, or null.
+		internal Transform Child(string name)
+		{
+			foreach (Transform child in children)
+				if (child.gameObject.name == name) return child;
+			return null;
 		}
 
 		public Transform FindChild(string name) { return Find(name); }

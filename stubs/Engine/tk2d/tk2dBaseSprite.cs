@@ -1,9 +1,8 @@
-// Stand-in for 2D Toolkit's tk2dBaseSprite: keeps the sprite last set, its collection, color and scale.
+// Stand-in for 2D Toolkit's tk2dBaseSprite: keeps the name of the sprite last set, its color and scale.
 using UnityEngine;
 
 public class tk2dBaseSprite : MonoBehaviour
 {
-	tk2dSpriteCollectionData _collection;
 	readonly tk2dSpriteDefinition _current = new tk2dSpriteDefinition();
 
 	public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
@@ -12,7 +11,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	public static T AddComponent<T>(GameObject go, tk2dSpriteCollectionData spriteCollection, int spriteId) where T : tk2dBaseSprite
 	{
 		T sprite = go.AddComponent<T>();
-		sprite._collection = spriteCollection;
 		sprite._current.name = spriteCollection != null ? spriteCollection.GetSpriteName(spriteId) : null;
 		return sprite;
 	}
@@ -25,7 +23,6 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
 	{
-		_collection = newCollection;
 		return SetSprite(spriteName);
 	}
 

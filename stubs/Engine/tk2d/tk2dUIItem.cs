@@ -11,11 +11,9 @@ public class tk2dUIItem : MonoBehaviour
 	public bool registerPressFromChildren;
 	public bool isHoverEnabled { get; set; }
 
-	bool _isChildOfAnotherUIItem;
-
+	// Driver.Click raises the item at the clicked path only, so nesting changes nothing.
 	public void InternalSetIsChildOfAnotherUIItem(bool state)
 	{
-		_isChildOfAnotherUIItem = state;
 	}
 
 	internal bool HasHandlers

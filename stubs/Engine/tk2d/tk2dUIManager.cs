@@ -31,14 +31,6 @@ public class tk2dUIManager : MonoBehaviour
 		get { return Instance; }
 	}
 
-	void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
-	}
-
 	void Update()
 	{
 		if (OnInputUpdate != null)
