@@ -14,6 +14,8 @@ public static class Scenes
 		{
 			PlugIns();
 			Build<GlobalLogoSceneController>("UI Root");
+			// The Android build's Google logo: starts billing and asks the product prices the shops show.
+			Add<GoogleLogoMovieContolller>("GoogleLogo");
 		});
 		Driver.RegisterScene("3.Prologue_New", Prologue);
 		Driver.RegisterScene("3.Prologue", () => Build<PrologueSceneManager>("UI Root"));
@@ -45,7 +47,7 @@ public static class Scenes
 	}
 
 	// The uGUI prologue: its controller's fields are the scene's buttons, page texts and book,
-	// set before its Awake as the scene file would.
+	// set before its Awake as the scene file would; Prev and Next also turn the book.
 	static void Prologue()
 	{
 		Build<Component>(null);
@@ -54,6 +56,8 @@ public static class Scenes
 		for (int i = 0; i < pages.Length; i++)
 			pages[i] = Add<Text>("Canvas/Book/Page" + (i + 1) + "/Text");
 		Book book = Add<Book>("Canvas/Book");
+		buttons[0].onClick.AddListener(() => book.Turn(-2));
+		buttons[1].onClick.AddListener(() => book.Turn(2));
 		GameObject canvas = GameObject.Find("Canvas");
 		canvas.SetActive(false);
 		GlobalPrologueSceneManager prologue = canvas.AddComponent<GlobalPrologueSceneManager>();

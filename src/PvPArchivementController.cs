@@ -87,6 +87,7 @@ public class PvPArchivementController : MonoBehaviour {
         _archivementPopupObject.transform.localScale = Vector3.one;
 
         _fxObject = _archivementPopupObject.transform.FindChild("PVP_ARCHIVEMENT/fx_frame").gameObject;
+        slider = _archivementPopupObject.transform.FindChild("PVP_ARCHIVEMENT/Slider").GetComponent<UISlider>();
        
     }
 

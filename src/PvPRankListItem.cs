@@ -75,6 +75,10 @@ public class PvPRankListItem : MonoBehaviour
         if (type == "friend")
         {
             _gradeLabel = transform.FindChild("Sprite_Grade/Label_Num").GetComponent<UILabel>();
+            _sendTicketButton = transform.FindChild("Button_SendTicket").GetComponent<UIButton>();
+            _TicketblockObject = transform.FindChild("Sprite_TicketBlock").gameObject;
+            _TicketTimeLeftObject = transform.FindChild("Sprite_TicketTime").gameObject;
+            _TimeLabel = transform.FindChild("Sprite_TicketTime/Label_Time").GetComponent<UILabel>();
         }
         else
         {
@@ -279,6 +283,7 @@ public class PvPRankListItem : MonoBehaviour
         badgeSprite.spriteName = GetBadgeName(_dataItem._grade);
 
         _Friend = friend;
+        UIEventListener.Get(_sendTicketButton.gameObject).onClick += SendTicket;
 
         // The player's own row keeps the send button in its prefab state and is never blocked.
         if (_Friend.user_idx == UserInformationManager.GetSharedInstance().GetUserIndex())
@@ -331,7 +336,7 @@ public class PvPRankListItem : MonoBehaviour
         // The button is disabled while the confirmation popup is open so it cannot be pressed
         // twice. Every path that does not send must turn it back on.
         _sendTicketButton.isEnabled = false;
-        PopUpController.Instance(UICamera.mainCamera.transform, TextManager.Instance.GetText("PVPNOTICE_TITLE"), _Friend.friendNickName + StageTextScirptController.Instance.GetTextIndex(171),
+        PopUpController.Instance(UICamera.mainCamera.transform, TextManager.Instance.GetText("PVPNOTICE_TITLE"), _Friend.friendFriendNickName + StageTextScirptController.Instance.GetTextIndex(171),
             true, SendTicketOk, false);
     }
 

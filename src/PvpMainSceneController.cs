@@ -203,6 +203,7 @@ public class PvpMainSceneController : MonoBehaviour {
 		UIEventListener.Get (_SeasonRewardButton.gameObject).onClick += SeasonRewardButton;
 		UIEventListener.Get (_MailButton.gameObject).onClick += MailRewardButton;
 		UIEventListener.Get ( _GuideBookButton.gameObject).onClick += GuideBookOpenButton;
+		UIEventListener.Get (_maingameObject.transform.FindChild("Anchor_Right/Button_Roulette").gameObject).onClick += ProcessRoulletButton;
 
 		_BadgeSprite = _maingameObject.transform.FindChild("Top_UserInfo/Badge").GetComponent<UISprite>();
 		_BadgeLabel = _maingameObject.transform.FindChild("Top_UserInfo/Badge/Label_Num").GetComponent<UILabel>();

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class HostTests
@@ -28,5 +29,22 @@ public class HostTests
 			Assert.Contains("GamePlay", output);
 		}
 		Directory.Delete(data, true);
+	}
+
+	// The prologue paged with Next: each press turns the book, so the sixth page shows Start in
+	// place of Next, and Start leads to the title.
+	[Fact]
+	public void PagingThePrologueWithNextReachesStartAndTheTitle()
+	{
+		GameRun.Fresh();
+		Driver.LoadScene("3.Prologue_New");
+		for (int i = 0; i < 5; i++)
+		{
+			Assert.True(Driver.Click("Canvas/Button_Next"));
+			Driver.RunSeconds(1.2f);
+		}
+		Assert.False(Driver.FindPath("Canvas/Button_Next").activeSelf);
+		Assert.True(Driver.Click("Canvas/Button_Start"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewTitleScene", 20));
 	}
 }

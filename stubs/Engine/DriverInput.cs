@@ -25,28 +25,36 @@ namespace UnityEngine
 				return false;
 			}
 			bool handled = false;
-			Vector3 pos = go.transform.position;
-			tk2dUIItem item = go.Existing<tk2dUIItem>();
-			if (item != null && item.HasHandlers)
+			// As in Unity, an exception in a click handler is logged and the game goes on.
+			try
 			{
-				SetPointer(pos, true, false);
-				item.RaiseDown();
-				SetPointer(pos, false, true);
-				item.RaiseUp();
-				item.RaiseClick();
-				handled = true;
+				Vector3 pos = go.transform.position;
+				tk2dUIItem item = go.Existing<tk2dUIItem>();
+				if (item != null && item.HasHandlers)
+				{
+					SetPointer(pos, true, false);
+					item.RaiseDown();
+					SetPointer(pos, false, true);
+					item.RaiseUp();
+					item.RaiseClick();
+					handled = true;
+				}
+				UIEventListener listener = go.Existing<UIEventListener>();
+				if (listener != null && listener.onClick != null)
+				{
+					handled = true;
+					listener.onClick(go);
+				}
+				Button uguiButton = go.Existing<Button>();
+				if (uguiButton != null && uguiButton.onClick.ListenerCount > 0)
+				{
+					handled = true;
+					uguiButton.onClick.Invoke();
+				}
 			}
-			UIEventListener listener = go.Existing<UIEventListener>();
-			if (listener != null && listener.onClick != null)
+			catch (System.Exception e)
 			{
-				listener.onClick(go);
-				handled = true;
-			}
-			Button uguiButton = go.Existing<Button>();
-			if (uguiButton != null && uguiButton.onClick.ListenerCount > 0)
-			{
-				uguiButton.onClick.Invoke();
-				handled = true;
+				Debug.LogError(e.ToString());
 			}
 			return handled;
 		}

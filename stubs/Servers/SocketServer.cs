@@ -260,6 +260,7 @@ public class SocketServer
 			return;
 		}
 		s.Waiting = false;
+		_web.SpendTicket(s.User);
 		byte myTurn = (byte)_random.Next(2);
 		Send(s, 1, 4, Bytes(Profile(_web.GetProfile(s.User), myTurn), Profile(_web.GetAiProfile(s.User), (byte)(1 - myTurn))));
 	}
@@ -313,6 +314,7 @@ public class SocketServer
 			p.Slot = i;
 			p.Waiting = false;
 			profiles[i] = _web.GetProfile(p.User);
+			_web.SpendTicket(p.User);
 			room.MaxHp[i] = room.Hp[i] = Int(profiles[i]["max_hp"]);
 		}
 		NewBoard(room);

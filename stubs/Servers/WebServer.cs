@@ -109,6 +109,16 @@ public class WebServer
 			if (user != null) PvPResult(user, win, maxDamage);
 		}
 	}
+
+	/// <summary>A match (or AI match) begins: the player's ticket, a heart, is spent.</summary>
+	public void SpendTicket(ulong userIndex)
+	{
+		lock (_lock)
+		{
+			var user = FindUser(userIndex.ToString());
+			if (user != null && Int(Wallet(user)["heart"]) > 0) Spend(user, "heart", 1);
+		}
+	}
 	#endregion
 
 	#region - HTTP
@@ -330,18 +340,19 @@ public class WebServer
 
 	JsonObject WalletReply(JsonObject user) { return new JsonObject { ["wallet"] = Wallet(user) }; }
 
-	/// <summary>A roulette board: the first entry is the prize, given at once; the rest are the other slots.</summary>
-	JsonArray Roulette(JsonObject user)
+	/// <summary>A roulette board: the first entry is the prize, given at once unless give is false; the rest are the other slots.</summary>
+	JsonArray Roulette(JsonObject user, bool give = true)
 	{
 		var table = _state["roulette_table"].AsArray();
 		var list = new JsonArray();
 		int prize = _random.Next(table.Count);
 		list.Add(table[prize].DeepClone());
 		for (int i = 0; i < table.Count; i++) if (i != prize) list.Add(table[i].DeepClone());
-		Give(user, Int(table[prize]["type"]), Int(table[prize]["count"]));
+		if (give) Give(user, Int(table[prize]["type"]), Int(table[prize]["count"]));
 		return list;
 	}
 
+	// A mail keeps a week: enable_date is its expiry, which the mail box counts down to.
 	void Mail(JsonObject to, JsonObject from, string message, int itemType, int count)
 	{
 		int post = Int(_state["next_post_idx"]);
@@ -349,7 +360,7 @@ public class WebServer
 		to["mail"].AsArray().Add(new JsonObject
 		{
 			["post_idx"] = post.ToString(), ["send_user_idx"] = Str(from["user_idx"]), ["message"] = message,
-			["item_type"] = itemType, ["item_count"] = count, ["enable_date"] = Now(),
+			["item_type"] = itemType, ["item_count"] = count, ["enable_date"] = DateTime.Now.AddDays(7).ToString(DateFormat),
 		});
 	}
 
@@ -429,23 +440,26 @@ public class WebServer
 		if (win)
 		{
 			pvp["win_count"] = Int(pvp["win_count"]) + 1;
+			Progress(user, "win");
 			pvp["continue_win"] = Int(pvp["continue_win"]) + 1;
 			pvp["maximum_cwin"] = Math.Max(Int(pvp["maximum_cwin"]), Int(pvp["continue_win"]));
 			pvp["grade_star"] = Int(pvp["grade_star"]) + 1;
 			pvp["lost_star"] = 0;
-			if (Int(pvp["grade_star"]) >= 5 && Int(pvp["grade"]) > 1)
+			// The stars a grade needs, as the lobby shows them: 1 at grade 10, 2 at 8-9, 3 at 6-7, 4 at 4-5, else 5.
+			int grade = Int(pvp["grade"]), need = grade >= 10 ? 1 : grade >= 8 ? 2 : grade >= 6 ? 3 : grade >= 4 ? 4 : 5;
+			if (Int(pvp["grade_star"]) >= need && grade > 1)
 			{
 				pvp["grade"] = Int(pvp["grade"]) - 1;
 				pvp["grade_star"] = 0;
 			}
-			Give(user, (int)UserItemType.COIN, 150);
+			Give(user, (int)UserItemType.COIN, 100);
 		}
 		else
 		{
 			pvp["continue_win"] = 0;
 			pvp["lost_star"] = Int(pvp["grade_star"]) > 0 ? 1 : 0;
 			pvp["grade_star"] = Math.Max(0, Int(pvp["grade_star"]) - 1);
-			Give(user, (int)UserItemType.COIN, 50);
+			Give(user, (int)UserItemType.COIN, 20);
 		}
 	}
 
@@ -521,17 +535,22 @@ public class WebServer
 		{
 			if (Str(u["ads_roulette_cool"]) != "0" && Date(u["ads_roulette_cool"]) > DateTime.Now)
 				return new JsonObject { ["cool"] = (int)(Date(u["ads_roulette_cool"]) - DateTime.Now).TotalSeconds };
-			return new JsonObject { ["roulette"] = Roulette(u) };
+			// The ad board's prize is kept until the spin after the ad is accepted.
+			var board = Roulette(u, false);
+			u["ads_prize"] = board[0].DeepClone();
+			return new JsonObject { ["roulette"] = board };
 		};
 		_routes["fts/accept_ads_roulette.php"] = (u, r) =>
 		{
 			u["ads_roulette_cool"] = DateTime.Now.AddMinutes(30).ToString(DateFormat);
+			if (u["ads_prize"] != null) Give(u, Int(u["ads_prize"]["type"]), Int(u["ads_prize"]["count"]));
+			u.Remove("ads_prize");
 			return new JsonObject { ["cool"] = 30 * 60 };
 		};
 		// Stage 0 is a versus match, whose 7x7 board the client deals itself: it has no stage file.
 		_routes["maptool/get.php"] = (u, r) => new JsonObject { ["data"] = Int(r["stage_idx"]) == 0 ? new JsonObject { ["stage_idx"] = 0 } : StageFile(Int(r["stage_idx"])) };
 		_routes["main/get_mail.php"] = (u, r) =>
-			new JsonObject { ["mail"] = new JsonArray(u["mail"].AsArray().Where(m => Date(m["enable_date"]) <= DateTime.Now).Select(m => m.DeepClone()).ToArray()) };
+			new JsonObject { ["mail"] = new JsonArray(u["mail"].AsArray().Where(m => Date(m["enable_date"]) > DateTime.Now).Select(m => m.DeepClone()).ToArray()) };
 		_routes["main/accept_mail.php"] = AcceptMail;
 		_routes["main/select_costume.php"] = (u, r) =>
 		{
@@ -847,6 +866,7 @@ public class WebServer
 			Spend(u, "star", Int(_state["gacha_price"]));
 		else
 			u["gacha_time"] = Now();
+		Progress(u, "gacha");
 		var table = _state["gacha_table"].AsArray();
 		int roll = _random.Next(table.Sum(t => Int(t["weight"])));
 		var pick = table.First(t => (roll -= Int(t["weight"])) < 0);
@@ -889,10 +909,13 @@ public class WebServer
 		};
 		if (clear)
 		{
-			int coin = Int(_state["clear_coin"][Math.Min(3, Math.Max(0, rate))]);
+			// The clear popup's reward (GlobalGameClearController): a first clear pays coins and a heart, a replay coins.
+			int coin = Int(_state["clear_coin"][Int(reply["new_clear"])]);
 			Give(u, (int)UserItemType.COIN, coin);
+			if (Int(reply["new_clear"]) == 1) Give(u, (int)UserItemType.HEART, 1);
 			reply["coin"] = coin;
-			reply["roulette"] = Roulette(u);
+			// The roulette is the boss's reward, as the guest's every 15th stage (GlobalGameClearController).
+			if (stage % 15 == 0) reply["roulette"] = Roulette(u);
 			SetClear(u, stage, rate, score);
 			// Past every 15th stage stands a gate: reaching it starts the gate's clock (reg_date) with three open locks.
 			var gates = u["gateway"].AsArray();

@@ -90,7 +90,8 @@ namespace Facebook.Unity
 
 		static string User(string id, string name)
 		{
-			return "{\"id\":" + Quote(id) + ",\"name\":" + Quote(name) + "}";
+			// Test users have no picture: the picture field the game asks for carries an empty URL.
+			return "{\"id\":" + Quote(id) + ",\"name\":" + Quote(name) + ",\"picture\":{\"data\":{\"url\":\"\"}}}";
 		}
 
 		static string Friends()
