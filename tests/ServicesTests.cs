@@ -70,8 +70,7 @@ public class ServicesTests
 	[Fact]
 	public void AGuestGemPurchaseTheStoreRefusesLeavesTheWalletAsItWas()
 	{
-		// The Google Play logo asks the store for its products, as the game's first screens do.
-		GameRun.GuestOnTheMap(() => new GameObject("GoogleLogoMovie").AddComponent<GoogleLogoMovieContolller>());
+		GameRun.GuestOnTheMap();
 		// The shop prefab's first gem row (the art is blank placeholders).
 		((GameObject)Resources.Load("Prefabs/00_UI_New/UI_GoodsShop")).transform.Find("TweenObject/UI_GoodsShop_Ruby/Sprite_Ruby_01/Button_Buy");
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Goods(Clone)/Sprite_CrystalBg/Button_Plus"));
