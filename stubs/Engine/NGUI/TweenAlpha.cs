@@ -8,19 +8,13 @@ public class TweenAlpha : UITweener
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
-		TweenAlpha tween = go.GetComponent<TweenAlpha>();
-		if (tween == null)
-		{
-			tween = go.AddComponent<TweenAlpha>();
-		}
+		TweenAlpha tween = Begin<TweenAlpha>(go, duration);
 		UIRect rect = go.GetComponent<UIRect>();
 		if (rect != null)
 		{
 			tween.from = rect.alpha;
 		}
 		tween.to = alpha;
-		tween.duration = duration;
-		tween.Restart();
 		return tween;
 	}
 

@@ -8,15 +8,9 @@ public class TweenPosition : UITweener
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
-		TweenPosition tween = go.GetComponent<TweenPosition>();
-		if (tween == null)
-		{
-			tween = go.AddComponent<TweenPosition>();
-		}
+		TweenPosition tween = Begin<TweenPosition>(go, duration);
 		tween.from = go.transform.localPosition;
 		tween.to = pos;
-		tween.duration = duration;
-		tween.Restart();
 		return tween;
 	}
 

@@ -8,15 +8,9 @@ public class TweenWidth : UITweener
 
 	public static TweenWidth Begin(UIWidget widget, float duration, int width)
 	{
-		TweenWidth tween = widget.GetComponent<TweenWidth>();
-		if (tween == null)
-		{
-			tween = widget.gameObject.AddComponent<TweenWidth>();
-		}
+		TweenWidth tween = Begin<TweenWidth>(widget.gameObject, duration);
 		tween.from = widget.width;
 		tween.to = width;
-		tween.duration = duration;
-		tween.Restart();
 		return tween;
 	}
 

@@ -31,10 +31,19 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
-	protected void Restart()
+	// The object's tween of type T (added if missing), restarted over duration; the caller sets
+	// from and to before the first frame samples them.
+	protected static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
-		_factor = 0f;
-		enabled = true;
+		T tween = go.GetComponent<T>();
+		if (tween == null)
+		{
+			tween = go.AddComponent<T>();
+		}
+		tween.duration = duration;
+		tween._factor = 0f;
+		tween.enabled = true;
+		return tween;
 	}
 
 	protected abstract void Sample(float factor);
