@@ -71,8 +71,6 @@ public class ServicesTests
 	public void AGuestGemPurchaseTheStoreRefusesLeavesTheWalletAsItWas()
 	{
 		GameRun.GuestOnTheMap();
-		// The shop prefab's first gem row (the art is blank placeholders).
-		((GameObject)Resources.Load("Prefabs/00_UI_New/UI_GoodsShop")).transform.Find("TweenObject/UI_GoodsShop_Ruby/Sprite_Ruby_01/Button_Buy");
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Goods(Clone)/Sprite_CrystalBg/Button_Plus"));
 		Driver.Step();
 		string buy = "UI Root/MainMenu/UI_GoodsShop(Clone)/TweenObject/UI_GoodsShop_Ruby/Sprite_Ruby_01/Button_Buy";

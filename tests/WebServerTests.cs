@@ -57,6 +57,20 @@ public class WebServerTests
 		Assert.Contains("label=\"0\"", Driver.Tree(Goods + "/Sprite_CrystalBg"));
 	}
 
+	// The goods shop's first coin row (a row of the shop prefab) exchanges a new player's 10 gems
+	// for 5,000 coins on the server.
+	[Fact]
+	public void AGoodsShopCoinRowExchangesGemsForCoinsOnTheServer()
+	{
+		GameRun.SignInToTheMap("t16-coins-" + Guid.NewGuid().ToString("N"));
+		Assert.True(Driver.Click(Goods + "/Sprite_GoldBg/Button_Plus"));
+		Driver.RunSeconds(0.5f);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_GoodsShop(Clone)/TweenObject/UI_GoodsShop_Gold/Sprite_Gold_01/Button_Buy"));
+		Driver.RunSeconds(0.5f);
+		Assert.Equal(new[] { 0, 6000 }, new[] { Wallet().GetGem(), Wallet().GetCoin() });
+		Assert.Contains("label=\"6,000\"", Driver.Tree(Goods + "/Sprite_GoldBg"));
+	}
+
 	// A session the server did not issue: the mail box's request is refused with InvalidCookie and
 	// WebProtocolErrorManager's restart popup takes the player back to the title.
 	[Fact]

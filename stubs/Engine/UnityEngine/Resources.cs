@@ -1,4 +1,4 @@
-// Stands in for Unity's engine: Resources.Load over the data files in the Resources folder, and the asset types (missing art is a blank placeholder).
+// Stands in for Unity's engine: Resources.Load over the data files in the Resources folder, and the asset types (missing art is a blank placeholder; a prefab's own children come from its layout file).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,18 +16,25 @@ namespace UnityEngine
 			get { return Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
 		}
 
-		// A data file (any extension) gives a TextAsset; a sound path an AudioClip; an animation clip
-		// path an AnimationClip; anything else a blank prefab named after the path's last part.
+		// A data file (any extension but .prefab) gives a TextAsset; a sound path an AudioClip; an animation clip
+		// path an AnimationClip; anything else a blank prefab named after the path's last part, with the
+		// children that its layout file (<path>.prefab, one child path a line) lists.
 		public static Object Load(string path)
 		{
 			Object o;
 			if (cache.TryGetValue(path, out o) && o != null) return o;
 			string last = path.Substring(path.LastIndexOf('/') + 1);
 			string file = FindFile(path);
+			bool layout = file != null && file.EndsWith(".prefab");
 			if (path.StartsWith("Sounds/")) o = new AudioClip();
-			else if (file != null) o = new TextAsset(File.ReadAllBytes(file));
+			else if (file != null && !layout) o = new TextAsset(File.ReadAllBytes(file));
 			else if (last.StartsWith("Anim_")) o = new AnimationClip();
-			else o = GameObject.Placeholder(last, null, true);
+			else
+			{
+				GameObject prefab = GameObject.Placeholder(last, null, true);
+				if (layout) foreach (string child in File.ReadAllLines(file)) prefab.transform.Find(child);
+				o = prefab;
+			}
 			o.name = last;
 			cache[path] = o;
 			return o;
