@@ -15,6 +15,7 @@ static class Program
 		socket.Start();
 		Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + web.Port + "/");
 		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
+		Environment.SetEnvironmentVariable("GAME_DLC_SERVER", web.BaseUrl);
 
 		Scenes.Register();
 		Driver.RealTime = true;
@@ -54,6 +55,11 @@ static class Program
 				Until(max < 0 ? rest : rest.Substring(0, space), max < 0 ? 30 : max);
 				break;
 			}
+		case "load":
+			Driver.LoadScene(rest);
+			Driver.Step(); // the scene's first frame: its Start runs
+			Console.WriteLine("scene " + Application.loadedLevelName);
+			break;
 		case "click":
 			if (!Driver.Click(rest)) Console.WriteLine("no clickable object at " + rest);
 			Driver.Step();

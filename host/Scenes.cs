@@ -1,6 +1,7 @@
 // The scene table: what each Unity scene of the game holds (its root objects and the controllers
 // on them). Scenes are not written; their other content is made of placeholders on lookup.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,6 +37,32 @@ public static class Scenes
 			Add<StageSelectManager>("UI Root/StageSelect");
 		});
 		Driver.RegisterScene("StageLoadingScene", () => Build<SceneManager>("SceneManager"));
+		// Scenes no code loads, opened by the host's load command as a developer opens them in Unity.
+		Driver.RegisterScene("TitleScene", LegacyTitle);
+		Driver.RegisterScene("StageTestScene", StageTest);
+		Driver.RegisterScene("SocketTestScene", () => Build<TestSocketServer>("TestSocketServer"));
+	}
+
+	// The legacy title (logo, content download, device-id sign-in); the content server is
+	// GAME_DLC_SERVER where it is set.
+	static void LegacyTitle()
+	{
+		string dlc = Environment.GetEnvironmentVariable("GAME_DLC_SERVER");
+		if (!string.IsNullOrEmpty(dlc))
+			DownloadContentsManager.GetSharedInstance().SetDLCServerAddress(new Dictionary<string, string> { { "DLC_DNS", dlc.TrimEnd('/') } });
+		Build<TitleSceneController>("UI Root");
+	}
+
+	// The stage test tool: its Start, Up and Down buttons and the stage number label, set as its
+	// scene sets them in the inspector (before its Start).
+	static void StageTest()
+	{
+		Build<Component>(null);
+		CreateStageTestScript tool = Add<CreateStageTestScript>("UI Root/StageTest");
+		tool.start = Add<UISprite>("UI Root/StageTest/Button_Start");
+		tool.Up = Add<UISprite>("UI Root/StageTest/Button_Up");
+		tool.Down = Add<UISprite>("UI Root/StageTest/Button_Down");
+		tool.StageNumLabel = Add<UILabel>("UI Root/StageTest/Label_StageNum");
 	}
 
 	// The phone's plug-in bridges live in the first scene and stay (DontDestroyOnLoad).

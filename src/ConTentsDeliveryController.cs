@@ -125,7 +125,7 @@ public class ConTentsDeliveryController : MonoBehaviour {
 
 			_progressBar.value = progress;
 			_percentLabel.text = (int)(progress * 100) +  "%";
-			_progressLabel.text = TextManager.Instance.GetText(string.Format("NEW_RESOURCE_DOWN",currentCount,maxCount));
+			_progressLabel.text = TextManager.Instance.GetTextFormat("NEW_RESOURCE_DOWN",currentCount,maxCount);
 		
 			if (currentCount == maxCount) {
 				IsComplete = true;

@@ -47,4 +47,23 @@ public class HostTests
 		Assert.True(Driver.Click("Canvas/Button_Start"));
 		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewTitleScene", 20));
 	}
+
+	// The legacy title's content check: a file whose MD5 matches is kept, a missing and a changed
+	// one are downloaded from the web stand-in and checked; then the device-id sign-in goes on.
+	[Fact]
+	public void TheLegacyTitleKeepsAMatchingContentFileAndDownloadsTheOthers()
+	{
+		GameRun.Fresh();
+		string served = Path.Combine(AppContext.BaseDirectory, "dlc");
+		string kept = Path.Combine(GameRun.DataDir, "UI.unity3d");
+		File.Copy(Path.Combine(served, "UI.unity3d"), kept);
+		DateTime written = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		File.SetLastWriteTimeUtc(kept, written);
+		File.WriteAllText(Path.Combine(GameRun.DataDir, "StageBg.unity3d"), "changed");
+		Driver.LoadScene("TitleScene");
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "3.Prologue", 30));
+		Assert.Equal(written, File.GetLastWriteTimeUtc(kept));
+		foreach (string name in new[] { "Character", "StageBg" })
+			Assert.Equal(File.ReadAllBytes(Path.Combine(served, name + ".unity3d")), File.ReadAllBytes(Path.Combine(GameRun.DataDir, name + ".unity3d")));
+	}
 }

@@ -12,8 +12,17 @@ namespace UnityEngine
 		// A tap on the object at path: its tk2dUIItem gets OnDown, OnUp and OnClick (the pointer at the
 		// object), then its UIEventListener.onClick and uGUI Button.onClick run. Nothing happens on a
 		// missing or inactive object or a disabled UIButton. False when nothing handled the tap.
+		// "GUI:title" presses the OnGUI button of that title.
 		public static bool Click(string path)
 		{
+			if (path.StartsWith("GUI:"))
+			{
+				GUI.pressed = path.Substring(4);
+				GUI.answered = false;
+				Step();
+				GUI.pressed = null;
+				return GUI.answered;
+			}
 			GameObject go = FindPath(path);
 			if (go == null || !go.activeInHierarchy)
 			{

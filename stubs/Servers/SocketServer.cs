@@ -223,6 +223,8 @@ public class SocketServer
 			else if (main == (byte)HeaderType.GAME && sub == (byte)GameHeaderType.USEITEM) UseItem(s, body);
 			else if (main == (byte)HeaderType.GAME && sub == (byte)GameHeaderType.RESULT) ClientPrcComplete(s);
 			else if (main == (byte)HeaderType.ENDPROC && sub == (byte)EndHeaderType.ENDDISCONNECT) LoseCancle(s);
+			// The buffer test: a long packet under the same header, ten runs of the bytes 0 to 199.
+			else if (main == (byte)HeaderType.ERRORTEST && sub == (byte)ErrorHeaderType.BUFFER_OVERFLOW) Send(s, main, sub, Enumerable.Range(0, 2000).Select(i => (byte)(i % 200)).ToList());
 			else Error(s, main, sub, 0);
 		}
 		catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException)

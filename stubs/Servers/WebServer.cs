@@ -32,19 +32,22 @@ public class WebServer
 	readonly Dictionary<string, ulong> _sessions = new Dictionary<string, ulong>();
 	readonly Random _random = new Random();
 	JsonObject _state;
+	readonly string _dlcDir;
 	HttpListener _listener;
 	Thread _thread;
 
 	public int Port { get; private set; }
 	public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
 
-	/// <summary>The state file: env GAME_SERVER_STATE, else default-state.json beside this assembly.</summary>
+	/// <summary>The state file: env GAME_SERVER_STATE, else default-state.json beside this assembly; the
+	/// content files its "dlc" list names are in the folder "dlc" beside it.</summary>
 	public WebServer()
 	{
 		string statePath = Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
 		if (string.IsNullOrEmpty(statePath))
 			statePath = Path.Combine(Path.GetDirectoryName(typeof(WebServer).Assembly.Location), "default-state.json");
 		_state = JsonNode.Parse(File.ReadAllText(statePath)).AsObject();
+		_dlcDir = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(statePath)), "dlc");
 		Routes();
 	}
 
@@ -136,6 +139,11 @@ public class WebServer
 	void Handle(HttpListenerContext ctx)
 	{
 		string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
+		if (ctx.Request.HttpMethod == "GET")
+		{
+			ServeContent(ctx, path);
+			return;
+		}
 		int code = 0;
 		string message = "success";
 		JsonObject data = new JsonObject();
@@ -152,6 +160,8 @@ public class WebServer
 					data = Authorized(req, ctx.Response);
 				else if (path == "authorized/user_restore.php")
 					data = UserRestore(req);
+				else if (path == "authorized/check_dlc.php")
+					data = _routes[path](null, req);
 				else
 					data = _routes[path](CookieUser(ctx.Request.Headers["Cookie"]), req) ?? new JsonObject();
 			}
@@ -175,6 +185,26 @@ public class WebServer
 			ctx.Response.ContentType = "text/plain; charset=utf-8";
 			ctx.Response.ContentLength64 = bytes.Length;
 			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			ctx.Response.Close();
+		}
+		catch (Exception) { }
+	}
+
+	/// <summary>GET VERSION/Android/FILE.unity3d: a content file of the state's list, from the dlc folder.</summary>
+	void ServeContent(HttpListenerContext ctx, string path)
+	{
+		string prefix = Str(_state["dlc"]["version"]) + "/Android/";
+		string name = path.StartsWith(prefix) && path.EndsWith(".unity3d") ? path.Substring(prefix.Length, path.Length - prefix.Length - ".unity3d".Length) : null;
+		string file = name != null && _state["dlc"]["list"].AsArray().Any(n => Str(n) == name) ? Path.Combine(_dlcDir, name + ".unity3d") : null;
+		try
+		{
+			if (file == null || !File.Exists(file)) ctx.Response.StatusCode = 404;
+			else
+			{
+				byte[] bytes = File.ReadAllBytes(file);
+				ctx.Response.ContentLength64 = bytes.Length;
+				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			}
 			ctx.Response.Close();
 		}
 		catch (Exception) { }
@@ -486,7 +516,15 @@ public class WebServer
 	{
 		_routes["authorized/authorized.php"] = null;
 		_routes["authorized/user_restore.php"] = null;
-		_routes["authorized/check_dlc.php"] = (u, r) => new JsonObject { ["version"] = Str(_state["dlc"]["version"]), ["dlc"] = _state["dlc"]["list"].DeepClone() };
+		// Asked before sign-in, so without a session: each listed file with the MD5 of its bytes.
+		_routes["authorized/check_dlc.php"] = (u, r) => new JsonObject
+		{
+			["version"] = Str(_state["dlc"]["version"]),
+			["dlc"] = new JsonArray(_state["dlc"]["list"].AsArray().Select(n => (JsonNode)new JsonObject
+			{
+				["filename"] = Str(n), ["hash"] = Encoder.EncodingMd5Bytes(File.ReadAllBytes(Path.Combine(_dlcDir, Str(n) + ".unity3d"))),
+			}).ToArray()),
+		};
 		_routes["authorized/get_user_info.php"] = (u, r) => UserInfo(u);
 		_routes["authorized/get_friends_info.php"] = FriendsInfo;
 		_routes["authorized/get_stage_info.php"] = (u, r) => new JsonObject { ["stage_info"] = StageInfo() };

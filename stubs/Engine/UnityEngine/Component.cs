@@ -75,7 +75,7 @@ namespace UnityEngine
 	{
 		internal sealed class Messages
 		{
-			public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationQuit;
+			public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnDestroy, OnApplicationQuit;
 		}
 
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();

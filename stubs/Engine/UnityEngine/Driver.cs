@@ -55,7 +55,7 @@ namespace UnityEngine
 
 		#region frames
 
-		// One frame: Start of new components, FixedUpdate, Update, coroutines, LateUpdate,
+		// One frame: Start of new components, FixedUpdate, Update, coroutines, LateUpdate, OnGUI,
 		// end-of-frame coroutines, then deferred Destroy and a pending scene load.
 		// Frames at the pace of the clock on the wall, as a player's device runs them (the host: the
 		// socket server answers in real time).
@@ -83,6 +83,7 @@ namespace UnityEngine
 			Send(all, m => m.Update);
 			Coroutine.Run(false);
 			Send(all, m => m.LateUpdate);
+			Send(all, m => m.OnGUI);
 			Coroutine.Run(true);
 			while (destroyQueue.Count > 0)
 			{

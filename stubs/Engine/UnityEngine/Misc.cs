@@ -106,10 +106,18 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 	}
 
-	// Nothing is drawn, so no button is ever pressed.
+	// Nothing is drawn: a button is pressed only by the host (Driver.Click("GUI:title")), for one OnGUI pass.
 	public static class GUI
 	{
-		public static bool Button(Rect position, string text) { return false; }
+		internal static string pressed;
+		internal static bool answered;
+
+		public static bool Button(Rect position, string text)
+		{
+			if (pressed == null || text != pressed) return false;
+			answered = true;
+			return true;
+		}
 	}
 
 	public class UnityException : Exception
