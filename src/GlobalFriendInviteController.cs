@@ -75,6 +75,8 @@ public class GlobalFriendInviteController : SceneBehaviour {
         _sendTapButton = _TweenObject.transform.FindChild("Button_SendHeart").GetComponent<UIButton>();
         _inviteTapLabel = _TweenObject.transform.FindChild("Button_InviteFriend/Label").GetComponent<UILabel>();
         _sendTapLabel = _TweenObject.transform.FindChild("Button_SendHeart/Label").GetComponent<UILabel>();
+        _inviteTapLabel.text = TextManager.Instance.GetText("FRIEND_TAB_INVITE");
+        _sendTapLabel.text = TextManager.Instance.GetText("FRIEND_TAB_SEND_HEART");
 
         _InviteViewObject = _TweenObject.transform.FindChild("UI_Contents_InviteFriend").gameObject;
         _HeartSendViewObject = _TweenObject.transform.FindChild("UI_Contents_SendHeart").gameObject;

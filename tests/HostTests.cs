@@ -32,12 +32,18 @@ public class HostTests
 	}
 
 	// The prologue paged with Next: each press turns the book, so the sixth page shows Start in
-	// place of Next, and Start leads to the title.
+	// place of Next, and Start leads to the title. Each page shows its text, not its key.
 	[Fact]
 	public void PagingThePrologueWithNextReachesStartAndTheTitle()
 	{
 		GameRun.Fresh();
 		Driver.LoadScene("3.Prologue_New");
+		for (int i = 1; i <= 6; i++)
+		{
+			string text = Driver.FindPath("Canvas/Book/Page" + i + "/Text").GetComponent<UnityEngine.UI.Text>().text;
+			Assert.NotEmpty(text);
+			Assert.NotEqual("INTRO_0" + i, text);
+		}
 		for (int i = 0; i < 5; i++)
 		{
 			Assert.True(Driver.Click("Canvas/Button_Next"));
