@@ -33,9 +33,9 @@ public class WebServerTests
 	}
 
 	// A new player (10 gems, 5 hearts) spends a heart on stage 1, leaves it for the map and buys
-	// five hearts in the heart shop: the server takes 10 gems and gives the hearts.
+	// hearts in the heart shop: the server takes 10 gems and tops the hearts up to five.
 	[Fact]
-	public void TheHeartShopBuysFiveHeartsForTenGemsOnTheServer()
+	public void TheHeartShopTopsTheHeartsUpToFiveForTenGemsOnTheServer()
 	{
 		GameRun.SignInToTheMap("t5-hearts-" + Guid.NewGuid().ToString("N"));
 		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
@@ -52,9 +52,35 @@ public class WebServerTests
 		Driver.RunSeconds(0.5f);
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_HeartShop(Clone)/TweenObject/Button_BuyHeart"));
 		Driver.RunSeconds(0.5f);
-		Assert.Equal(new[] { 0, 9 }, new[] { Wallet().GetGem(), Wallet().GetHeart() });
-		Assert.Contains("label=\"9\"", Driver.Tree(Goods + "/Sprite_HeartBg/Sprite_Heart"));
+		Assert.Equal(new[] { 0, 5 }, new[] { Wallet().GetGem(), Wallet().GetHeart() });
+		Assert.Contains("label=\"5\"", Driver.Tree(Goods + "/Sprite_HeartBg/Sprite_Heart"));
 		Assert.Contains("label=\"0\"", Driver.Tree(Goods + "/Sprite_CrystalBg"));
+	}
+
+	// A new player spins the ad roulette and takes its prize; a second accept inside the cooldown
+	// is refused with InvalidTry, and the server's wallet stays as it was.
+	[Fact]
+	public void ASecondAdRouletteAcceptInsideTheCooldownIsRefusedAndPaysNothing()
+	{
+		GameRun.SignInToTheMap("t15-roulette-" + Guid.NewGuid().ToString("N"));
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_TopLeft/Button_Roulette"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Roulette(Clone)/TweenObject/Sprite_RouletteCenter_02"));
+		Driver.RunSeconds(7);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_Default(Clone)/TweenObject/Button_Ok"));
+		Func<WebProtocol.Request, WebProtocol.Response> send = request =>
+		{
+			WebProtocol.Response got = null;
+			Assert.True(WebServerManagerInstance.Instance().AsyncProcess(() => request, r => got = r));
+			Assert.True(Driver.RunUntil(() => got != null, 10));
+			return got;
+		};
+		Assert.Equal(0, send(new WebProtocol.ToServer.GetWallet()).code);
+		int[] paid = { Wallet().GetCoin(), Wallet().GetGem(), Wallet().GetHeart() };
+
+		Assert.Equal((int)WebProtocolErrorManager.ErrorCode.InvalidTry, send(new WebProtocol.ToServer.AcceptAdsRoulette()).code);
+		send(new WebProtocol.ToServer.GetWallet());
+		Assert.Equal(paid, new[] { Wallet().GetCoin(), Wallet().GetGem(), Wallet().GetHeart() });
 	}
 
 	// A session the server did not issue: the mail box's request is refused with InvalidCookie and

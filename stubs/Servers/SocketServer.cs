@@ -231,7 +231,7 @@ public class SocketServer
 		}
 	}
 
-	/// <summary>Login (1,0): u64 user, u8 length, auth, u8 ticket type, i32 rank. Answer (2,0): 1 ok, 0 refused.</summary>
+	/// <summary>Login (1,0): u64 user, u8 length, auth, u8 ticket type, i32 rank. Answer (2,0): 1 ok, 0 refused, or the state's socket_login.</summary>
 	void Login(Session s, byte[] body)
 	{
 		int index = 0;
@@ -240,9 +240,9 @@ public class SocketServer
 		string auth = Util.GetStringFromBuffer(body, ref index, length);
 		Util.GetByteFromBuffer(body, ref index);
 		Util.GetIntFromBuffer(body, ref index);
-		bool ok = _web.IsIssuedAuth(user, auth);
-		Send(s, 2, 0, Bytes((byte)(ok ? 1 : 0)));
-		if (!ok || s.Room != null) return;
+		int answer = _web.IsIssuedAuth(user, auth) ? Math.Max(1, _web.SocketLogin) : 0;
+		Send(s, 2, 0, Bytes((byte)answer));
+		if (answer != 1 || s.Room != null) return;
 		s.User = user;
 		s.Login = true;
 		s.Waiting = true;

@@ -72,6 +72,9 @@ public class WebServer
 	/// <summary>The packet seed GetUserInfo hands out; the socket stand-in seeds the Encoder with it.</summary>
 	public byte SocketSeed { get { return (byte)Int(_state["socket_seed"]); } }
 
+	/// <summary>The state's "socket_login": 0 answers a socket login by its auth; 2, 3 (maintenance) or 4 (data reset) is the answer to an issued auth.</summary>
+	public int SocketLogin { get { return Int(_state["socket_login"]); } }
+
 	/// <summary>True when authorized.php issued this auth (the cookie part after '-') to this user.</summary>
 	public bool IsIssuedAuth(ulong userIndex, string auth)
 	{
@@ -258,11 +261,11 @@ public class WebServer
 	static string Now() { return DateTime.Now.ToString(DateFormat); }
 	static DateTime Date(JsonNode n) { return DateTime.Parse(Str(n)); }
 
-	/// <summary>True while the time stored under key in the dictionary is less than a day old.</summary>
+	/// <summary>True while the time stored under key in the dictionary is less than a day old (a PvP ticket: 8 hours, as PvPRankListItem counts).</summary>
 	static bool SentToday(JsonObject user, string kind, string target)
 	{
 		var sent = user["sent"][kind] as JsonObject;
-		return sent != null && sent[target] != null && DateTime.Now - Date(sent[target]) < TimeSpan.FromDays(1);
+		return sent != null && sent[target] != null && DateTime.Now - Date(sent[target]) < TimeSpan.FromHours(kind == "ticket" ? 8 : 24);
 	}
 
 	static void MarkSent(JsonObject user, string kind, string target)
@@ -499,7 +502,11 @@ public class WebServer
 		_routes["consume/exchange2.php"] = (u, r) =>
 		{
 			var product = _state["exchange"][Str(r["product_name"])] ?? throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidParameter);
+			// "fill_heart" tops the hearts up to that count, as the game's heart shop says; at it, the buy is refused.
+			int fill = Int(product["fill_heart"]), heart = Int(Wallet(u)["heart"]);
+			if (fill > 0 && heart >= fill) throw new Refused(WebProtocolErrorManager.ErrorCode.AlreadyMaxCount);
 			Pay(u, product["price"]);
+			if (fill > 0) Give(u, (int)UserItemType.HEART, fill - heart);
 			foreach (var g in product["give"].AsObject()) Give(u, int.Parse(g.Key), Int(g.Value));
 			return WalletReply(u);
 		};
@@ -542,6 +549,7 @@ public class WebServer
 		};
 		_routes["fts/accept_ads_roulette.php"] = (u, r) =>
 		{
+			if (Str(u["ads_roulette_cool"]) != "0" && Date(u["ads_roulette_cool"]) > DateTime.Now) throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidTry);
 			u["ads_roulette_cool"] = DateTime.Now.AddMinutes(30).ToString(DateFormat);
 			if (u["ads_prize"] != null) Give(u, Int(u["ads_prize"]["type"]), Int(u["ads_prize"]["count"]));
 			u.Remove("ads_prize");
@@ -780,7 +788,7 @@ public class WebServer
 		return WalletReply(u);
 	}
 
-	/// <summary>option 1 raises the HP level, 2 the skill level, priced in coins by the game's own PvPScript table.</summary>
+	/// <summary>option 1 raises the HP level, 2 the skill level, priced by the game's own PvPScript table: in coins up to level 7, in gems from 8 (as CostumeUpgradeBarItem shows).</summary>
 	JsonObject CostumeUpgrade(JsonObject u, JsonNode r)
 	{
 		int idx = Int(r["costume_idx"]);
@@ -790,7 +798,7 @@ public class WebServer
 		var table = ResourceJson("StageData/PvPScript");
 		var price = table?["CostumeUpgrade"]?[idx.ToString()]?[level == "hp_level" ? "hp" : "skill"]?[(Int(own[level]) + 1).ToString()];
 		if (price == null) throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidTry);
-		Spend(u, "star", Int(price));
+		Spend(u, Int(own[level]) + 1 < 8 ? "star" : "gem", Int(price));
 		own[level] = Int(own[level]) + 1;
 		return new JsonObject { ["costume"] = u["costume"].DeepClone(), ["wallet"] = Wallet(u), ["pvp_info"] = PvPInfo(u) };
 	}
