@@ -1,6 +1,6 @@
 // The start: plays the Unity player's part. Starts the web and socket server stand-ins on free
-// loopback ports, points the game at them, loads the first scene and runs frames; then takes
-// commands on standard input (see README).
+// loopback ports (unless both settings name servers already), points the game at them, loads the
+// first scene and runs frames; then takes commands on standard input (see README).
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -9,12 +9,19 @@ static class Program
 {
 	static int Main(string[] args)
 	{
-		var web = new WebServer();
-		web.Start();
-		var socket = new SocketServer(web);
-		socket.Start();
-		Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + web.Port + "/");
-		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
+		// With both settings given (a second player's host), the game uses those servers and no stand-in starts.
+		WebServer web = null;
+		SocketServer socket = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_WEB_SERVER")) || string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SOCKET_SERVER")))
+		{
+			web = new WebServer();
+			web.Start();
+			socket = new SocketServer(web);
+			socket.Start();
+			Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + web.Port + "/");
+			Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
+			Console.WriteLine("servers GAME_WEB_SERVER=" + Environment.GetEnvironmentVariable("GAME_WEB_SERVER") + " GAME_SOCKET_SERVER=" + Environment.GetEnvironmentVariable("GAME_SOCKET_SERVER"));
+		}
 
 		Scenes.Register();
 		Driver.RealTime = true;
@@ -31,8 +38,8 @@ static class Program
 		{
 			if (!Run(line.Trim())) break;
 		}
-		socket.Stop();
-		web.Stop();
+		if (socket != null) socket.Stop();
+		if (web != null) web.Stop();
 		return 0;
 	}
 
@@ -61,7 +68,9 @@ static class Program
 		case "drag":
 			{
 				string[] a = rest.Split(' ');
-				if (a.Length < 3 || !Driver.Drag(string.Join(" ", a, 0, a.Length - 2), Number(a[a.Length - 2], 0), Number(a[a.Length - 1], 0)))
+				string path = a.Length < 3 ? "" : string.Join(" ", a, 0, a.Length - 2);
+				CardController card = BoardCard(path);
+				if (a.Length < 3 || !(card != null ? Driver.Drag(card.gameObject, Number(a[a.Length - 2], 0), Number(a[a.Length - 1], 0)) : Driver.Drag(path, Number(a[a.Length - 2], 0), Number(a[a.Length - 1], 0))))
 					Console.WriteLine("no draggable object at " + rest);
 				break;
 			}
@@ -70,6 +79,7 @@ static class Program
 			break;
 		case "tree":
 			Console.Write(Driver.Tree(rest.Length > 0 ? rest : null));
+			if (rest == "CardBoard") Console.Write(Board());
 			break;
 		case "quit":
 			return false;
@@ -78,6 +88,29 @@ static class Program
 			break;
 		}
 		return true;
+	}
+
+	// A card object keeps the name it got when made; CardBoard/CardX_Y means the card that stands at
+	// cell (X,Y) now in the game's own card array.
+	static CardController BoardCard(string path)
+	{
+		var m = System.Text.RegularExpressions.Regex.Match(path, @"^CardBoard/Card(\d+)_(\d+)$");
+		var board = GameCardManager.Instance != null ? GameCardManager.Instance._cardArray : null;
+		if (!m.Success || board == null) return null;
+		int x = int.Parse(m.Groups[1].Value), y = int.Parse(m.Groups[2].Value);
+		return x < board.GetLength(0) && y < board.GetLength(1) ? board[x, y] : null;
+	}
+
+	// Each cell of the game's card array: the card's type and level, or nothing.
+	static string Board()
+	{
+		var board = GameCardManager.Instance != null ? GameCardManager.Instance._cardArray : null;
+		var sb = new System.Text.StringBuilder();
+		for (int y = 0; board != null && y < board.GetLength(1); y++)
+			for (int x = 0; x < board.GetLength(0); x++)
+				if (board[x, y] != null)
+					sb.Append("  cell ").Append(x).Append(',').Append(y).Append(' ').Append(board[x, y].GetCardType()).Append(" level ").Append(board[x, y].GetCardLevel()).Append(board[x, y].GetIsLive() ? "" : " [cleared]").Append('\n');
+		return sb.ToString();
 	}
 
 	static void Until(string scene, float max)

@@ -55,6 +55,24 @@ public class SocketServerTests
 		Assert.Equal(new ulong[] { 1003, 900000001 }, PvPPlayManager.Instance.userinfo.info.Select(i => i._idx).OrderBy(i => i));
 	}
 
+	// The player's costume has an HP level the AI's lacks: the AI match gives the player its own
+	// costume's HP (30 + 1), whichever side moves first.
+	[Fact]
+	public void InAnAIBattleThePlayerHasItsOwnCostumesHP()
+	{
+		InThePvPLobby();
+		bool upgraded = false;
+		WebServerManagerInstance.Instance().AsyncProcess(() => new WebProtocol.ToServer.CostumeUpgrade { costumeindex = 0, upgradeType = 1 }, r => upgraded = r.code == 0);
+		Assert.True(Pump(() => upgraded));
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
+		Driver.RunSeconds(10);
+		Assert.True(Pump(() => Application.loadedLevelName == "StageScene" && GamePlayManager.Instance != null, 5));
+		Assert.True(GamePlayManager.Instance._isPlayerAI);
+		Assert.Equal(31, GamePlayManager.Instance.MyGameInfor._maxhp);
+		Assert.Equal(30, GamePlayManager.Instance.EnemyGameInfor._maxhp);
+	}
+
 	[Fact]
 	public void ALoginWithAnAuthTheWebServerDidNotIssueIsRefusedAndTheSearchIsCancelled()
 	{
@@ -94,6 +112,35 @@ public class SocketServerTests
 			do packet = friend.Read();
 			while (!(packet[0] == 1 && packet[1] == 6 && packet[2] == 0));
 			Assert.Equal((byte)Common.PvPEmoticonType.LIKE, packet[3]);
+			PvPPlayManager.Instance.PvPSocketDisconnect();
+		}
+	}
+
+	// The game (slot 0, first to move) swipes the first swap that makes a line on its board; the
+	// server's cascade (drawn from its seed) runs several steps, and PvPGameCardManager replays them
+	// all to the server's last board snapshot and comes to the end of the play.
+	[Fact]
+	public void AMoveWithACascadeIsReplayedByTheGameToTheServersBoard()
+	{
+		InThePvPLobby();
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
+		using (var friend = new RawClient("friend-user", 1002))
+		{
+			friend.ReadUntil(2, 1);
+			Assert.True(Pump(() => GameCardManager.Instance != null && GameCardManager.Instance._cardArray != null, 5));
+			friend.Send((byte)HeaderType.GAME, (byte)GameHeaderType.GAMELOADINGCOMPLETE);
+			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.MyTurn, 10));
+			var board = GameCardManager.Instance._cardArray;
+			var pick = Enumerable.Range(0, 49).Select(i => new CardPosition(i % 7, i / 7)).First(p => GameCardManager.Instance.GetSwapMatchingList(p, new CardPosition(p.x, p.y + 1)).Count != 0);
+			Assert.True(Driver.Drag(board[pick.x, pick.y].gameObject, 0, -80));
+			Driver.RunSeconds(0.3f);
+			friend.ReadUntil((byte)HeaderType.GAME, (byte)GameHeaderType.MOVE);
+			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.Wait && GameCardManager.Instance.GetGameCardMoveState() == Common.GameCardMoveState.NONE, 20));
+
+			var set = PvPPlayManager.Instance._CardSet;
+			Assert.True(set._EventCount >= 2);
+			Assert.Equal(set.CardTypeMapDictionary[set._EventCount - 1].Select(c => c.type), Enumerable.Range(0, 49).Select(i => board[i % 7, i / 7].GetCardType()));
 			PvPPlayManager.Instance.PvPSocketDisconnect();
 		}
 	}
@@ -141,6 +188,14 @@ public class SocketServerTests
 			byte[] packet = new byte[BitConverter.ToInt16(length)];
 			_stream.ReadExactly(packet);
 			Encoder.DecryptPacket(ref packet);
+			return packet;
+		}
+
+		public byte[] ReadUntil(byte main, byte sub)
+		{
+			byte[] packet;
+			do packet = Read();
+			while (!(packet[0] == main && packet[1] == sub));
 			return packet;
 		}
 

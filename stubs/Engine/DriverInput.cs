@@ -63,7 +63,11 @@ namespace UnityEngine
 		// then a release (OnUp). False on a missing or inactive object.
 		public static bool Drag(string path, float dx, float dy)
 		{
-			GameObject go = FindPath(path);
+			return Drag(FindPath(path), dx, dy);
+		}
+
+		public static bool Drag(GameObject go, float dx, float dy)
+		{
 			if (go == null || !go.activeInHierarchy)
 			{
 				return false;

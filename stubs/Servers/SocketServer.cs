@@ -47,6 +47,9 @@ public class SocketServer
 		public ulong Owner;
 		public Session[] Players = new Session[2];
 		public byte[] Types = new byte[Cells];
+		public byte[] Levels = new byte[Cells];
+		/// <summary>Boards and refills are drawn from the state's seed, so that a battle can be replayed.</summary>
+		public Random Random;
 		public int[] Hp = new int[2];
 		public int[] MaxHp = new int[2];
 		public int[] MaxDamage = new int[2];
@@ -64,7 +67,6 @@ public class SocketServer
 	readonly object _lock = new object();
 	readonly List<Session> _sessions = new List<Session>();
 	readonly Dictionary<int, Room> _friendRooms = new Dictionary<int, Room>();
-	readonly Random _random = new Random();
 	int _nextRoom = 1;
 	TcpListener _listener;
 	Timer _timer;
@@ -261,8 +263,8 @@ public class SocketServer
 		}
 		s.Waiting = false;
 		_web.SpendTicket(s.User);
-		byte myTurn = (byte)_random.Next(2);
-		Send(s, 1, 4, Bytes(Profile(_web.GetProfile(s.User), myTurn), Profile(_web.GetAiProfile(s.User), (byte)(1 - myTurn))));
+		// GamePlayManager reads the entry with turn 0 as the player's.
+		Send(s, 1, 4, Bytes(Profile(_web.GetProfile(s.User), 0), Profile(_web.GetAiProfile(s.User), 1)));
 	}
 
 	/// <summary>CreateFriendRoom (1,2) u64 user: answer (1,2) 1 and the room index, or 0.</summary>
@@ -317,6 +319,7 @@ public class SocketServer
 			_web.SpendTicket(p.User);
 			room.MaxHp[i] = room.Hp[i] = Int(profiles[i]["max_hp"]);
 		}
+		room.Random = new Random(_web.SocketSeed);
 		NewBoard(room);
 		var body = Bytes(Profile(profiles[0], 0), Profile(profiles[1], 1), room.Types);
 		SendBoth(room, 2, 1, body);
@@ -342,9 +345,10 @@ public class SocketServer
 	}
 
 	/// <summary>
-	/// MoveCardSet i32 pick, i32 target (flat index y*7+x): the swap must be of neighbours. No run of
-	/// three answers "no match"; runs are removed, the cards above fall and new ones fill in, until no
-	/// run is left, and the next turn waits for both sides' ClientPrcComplete. Either way the turn passes.
+	/// MoveCardSet i32 pick, i32 target (flat index y*7+x): the swap must be of neighbours. No line
+	/// through the two answers "no match"; otherwise the cascade runs as the client replays it, with
+	/// no bonus card (MAX, on no cell), and the next turn waits for both sides' ClientPrcComplete.
+	/// Either way the turn passes.
 	/// </summary>
 	void Move(Session s, byte[] body)
 	{
@@ -365,9 +369,9 @@ public class SocketServer
 		}
 		Swap(room, pick, target);
 		var reply = Bytes(pick, target, (byte)s.Slot);
-		bool[] runs = Runs(room);
+		var groups = Groups(room, new[] { target, pick });
 		room.Turn = 1 - room.Turn;
-		if (!runs.Contains(true))
+		if (groups.Count == 0)
 		{
 			// No match: the cards go back and the other side's clock starts at once.
 			Swap(room, pick, target);
@@ -376,8 +380,8 @@ public class SocketServer
 		}
 		else
 		{
-			reply.AddRange(Bytes((byte)1, (byte)Common.BonusCardType.MAX, (byte)0, (byte)0, pick));
-			reply.AddRange(Cascade(room, s.Slot, runs));
+			reply.AddRange(Bytes((byte)1, (byte)Common.BonusCardType.MAX, (byte)0, (byte)0, -1));
+			reply.AddRange(Cascade(room, s.Slot, null, groups));
 			AwaitAck(room);
 		}
 		SendBoth(room, (byte)HeaderType.GAME, (byte)GameHeaderType.MOVE, reply);
@@ -431,7 +435,7 @@ public class SocketServer
 		for (int p = 0; p < 2; p++)
 			reply.AddRange(Bytes(room.Sunche[p].Sum(), room.Sunche[p][0], room.Sunche[p][1], room.Sunche[p][2], room.Sunche[p][3], room.Sunche[p][4]));
 		reply.AddRange(Snapshot(room));
-		reply.AddRange(Cascade(room, slot, removed));
+		reply.AddRange(Cascade(room, slot, removed, null));
 		AwaitAck(room);
 		SendBoth(room, game, useItem, reply);
 		if (room.Over) EndRoom(room);
@@ -549,7 +553,8 @@ public class SocketServer
 		{
 			for (int i = 0; i < Cells; i++)
 			{
-				do room.Types[i] = (byte)_random.Next(Suits);
+				room.Levels[i] = 0;
+				do room.Types[i] = (byte)room.Random.Next(Suits);
 				while (Runs(room)[i]);
 			}
 		}
@@ -592,31 +597,101 @@ public class SocketServer
 		return false;
 	}
 
-	/// <summary>Each cell's type and level; no card here ever gains a level.</summary>
+	/// <summary>Each cell's type and level.</summary>
 	List<byte> Snapshot(Room room)
 	{
 		var list = new List<byte>();
-		for (int i = 0; i < Cells; i++) { list.Add(room.Types[i]); list.Add(0); }
+		for (int i = 0; i < Cells; i++) { list.Add(room.Types[i]); list.Add(room.Levels[i]); }
 		return list;
 	}
 
 	/// <summary>
-	/// The events of one play: each removes the marked cards (one match group, no spray), counts
-	/// them to the mover's suit counters, deals damage, drops the cards above toward higher y and
-	/// fills the top; then the shuffle flag (and board), both HPs, and the game end with the winner.
+	/// The match groups through the given cells, as GameCardManager.FindMatchingInfo makes them: a
+	/// cell with a line both ways roots a plus group (first pass), other lines straight groups rooted
+	/// at the first cell that finds them; a group that would share a cell with an earlier one is left.
 	/// </summary>
-	List<byte> Cascade(Room room, int mover, bool[] removed)
+	static List<MatchingInfo> Groups(Room room, IEnumerable<int> starts)
+	{
+		var list = new List<MatchingInfo>();
+		bool[] used = new bool[Cells];
+		for (int pass = 0; pass < 2; pass++)
+			foreach (int start in starts)
+			{
+				List<int> width = Line(room, start, 1), height = Line(room, start, Side);
+				bool plus = width.Count != 0 && height.Count != 0;
+				if (used[start] || (pass == 0) != plus || (width.Count == 0 && height.Count == 0)) continue;
+				var cells = new List<int>(width.Count != 0 ? width : height);
+				if (plus) cells.AddRange(height.Skip(1));
+				if (cells.Any(i => used[i])) continue;
+				cells.ForEach(i => used[i] = true);
+				list.Add(new MatchingInfo
+				{
+					_matchingPosition = cells.Select(i => new CardPosition(i % Side, i / Side)).ToList(),
+					_rootCtrlPosition = new IntDimension2 { x = start % Side, y = start / Side },
+					_IsplusMatching = plus, _IsWidth = !plus && width.Count != 0, _IsHeith = !plus && width.Count == 0,
+				});
+			}
+		return list;
+	}
+
+	/// <summary>CheckWidth (step 1) or CheckHeight (step 7): the start and its run both ways, when three or more.</summary>
+	static List<int> Line(Room room, int start, int step)
+	{
+		var list = new List<int> { start };
+		foreach (int dir in new[] { step, -step })
+			for (int i = start + dir; i >= 0 && i < Cells && (step == Side || i / Side == start / Side) && room.Types[i] == room.Types[start]; i += dir)
+				list.Add(i);
+		return list.Count >= 3 ? list : new List<int>();
+	}
+
+	/// <summary>
+	/// The cards one chain step clears, as GameCardManager.ProcessMatching plays it: a group of four
+	/// or more levels up the other cards of its root's row (width), column (height) or both (plus);
+	/// a straight five (or a larger group that IsProcess5Match takes) clears every card of the root's
+	/// type; then every group's cards.
+	/// </summary>
+	static bool[] Clear(Room room, List<MatchingInfo> groups)
+	{
+		bool[] cleared = new bool[Cells], matched = new bool[Cells];
+		foreach (var g in groups) foreach (var p in g._matchingPosition) matched[p.y * Side + p.x] = true;
+		foreach (var g in groups.Where(g => g._matchingPosition.Count >= 4))
+		{
+			var root = g._rootCtrlPosition;
+			for (int i = 0; i < Cells; i++)
+				if (!matched[i] && !cleared[i] && (((g._IsplusMatching || g._IsWidth) && i / Side == root.y) || ((g._IsplusMatching || g._IsHeith) && i % Side == root.x)))
+					room.Levels[i]++;
+			int count = g._matchingPosition.Count;
+			bool five = count == 5 ? !g._IsplusMatching : count > 5 && GameCardManager.IsProcess5Match(g._matchingPosition, root);
+			byte type = room.Types[root.y * Side + root.x];
+			if (five && !cleared[root.y * Side + root.x])
+				for (int i = 0; i < Cells; i++) cleared[i] |= room.Types[i] == type;
+		}
+		for (int i = 0; i < Cells; i++) cleared[i] |= matched[i];
+		return cleared;
+	}
+
+	/// <summary>
+	/// The events of one play (an item's removed cards, or a move's groups): each removes its cards
+	/// (one match group, no spray), counts them to the mover's suit counters, deals damage, drops the
+	/// cards above toward higher y and fills the top; the next step's groups are found from the
+	/// bottom row up, as GameCardManager.ProcessDropCard looks for a chain. Then the shuffle flag
+	/// (and board), both HPs, and the game end with the winner.
+	/// </summary>
+	List<byte> Cascade(Room room, int mover, bool[] removed, List<MatchingInfo> groups)
 	{
 		var events = new List<byte>();
 		int count = 0;
 		bool over = false;
-		while (removed.Contains(true) && count < 20 && !over)
+		var chainOrder = Enumerable.Range(0, Cells).OrderByDescending(i => i / Side).ToList();
+		// The client replays every line, so a move that ends the game still runs its cascade out.
+		while ((removed != null || groups.Count != 0) && count < 20)
 		{
+			removed = removed ?? Clear(room, groups);
 			count++;
 			var cells = Enumerable.Range(0, Cells).Where(i => removed[i]).ToList();
 			events.Add(1);
 			events.Add((byte)cells.Count);
-			foreach (int i in cells) events.AddRange(Bytes(i, (byte)0));
+			foreach (int i in cells) events.AddRange(Bytes(i, room.Levels[i]));
 			events.Add(0);
 			foreach (int i in cells)
 				if (room.Types[i] < Suits) room.Sunche[mover][room.Types[i]]++;
@@ -634,14 +709,19 @@ public class SocketServer
 					int from = y * Side + x;
 					if (removed[from]) continue;
 					room.Types[write * Side + x] = room.Types[from];
+					room.Levels[write * Side + x] = room.Levels[from];
 					write--;
 				}
 				for (; write >= 0; write--)
-					room.Types[write * Side + x] = (byte)_random.Next(Suits);
+				{
+					room.Types[write * Side + x] = (byte)room.Random.Next(Suits);
+					room.Levels[write * Side + x] = 0;
+				}
 			}
 			events.AddRange(Snapshot(room));
 			over = room.Hp[1 - mover] <= 0;
-			removed = Runs(room);
+			removed = null;
+			groups = Groups(room, chainOrder);
 		}
 		var reply = Bytes((byte)count, events);
 		bool shuffle = !over && !HasMove(room);
