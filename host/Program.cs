@@ -78,8 +78,7 @@ static class Program
 			Driver.Back();
 			break;
 		case "tree":
-			Console.Write(Driver.Tree(rest.Length > 0 ? rest : null));
-			if (rest == "CardBoard") Console.Write(Board());
+			Console.Write(rest == "CardBoard" && GameCardManager.Instance != null ? Board() : Driver.Tree(rest.Length > 0 ? rest : null));
 			break;
 		case "quit":
 			return false;
@@ -101,15 +100,15 @@ static class Program
 		return x < board.GetLength(0) && y < board.GetLength(1) ? board[x, y] : null;
 	}
 
-	// Each cell of the game's card array: the card's type and level, or nothing.
+	// Each cell of the game's card array: the card object there, its type and level.
 	static string Board()
 	{
-		var board = GameCardManager.Instance != null ? GameCardManager.Instance._cardArray : null;
-		var sb = new System.Text.StringBuilder();
+		var board = GameCardManager.Instance._cardArray;
+		var sb = new System.Text.StringBuilder("CardBoard\n");
 		for (int y = 0; board != null && y < board.GetLength(1); y++)
 			for (int x = 0; x < board.GetLength(0); x++)
 				if (board[x, y] != null)
-					sb.Append("  cell ").Append(x).Append(',').Append(y).Append(' ').Append(board[x, y].GetCardType()).Append(" level ").Append(board[x, y].GetCardLevel()).Append(board[x, y].GetIsLive() ? "" : " [cleared]").Append('\n');
+					sb.Append("  cell ").Append(x).Append(',').Append(y).Append(' ').Append(board[x, y].name).Append(' ').Append(board[x, y].GetCardType()).Append(" level ").Append(board[x, y].GetCardLevel()).Append(board[x, y].GetIsLive() ? "" : " [cleared]").Append('\n');
 		return sb.ToString();
 	}
 

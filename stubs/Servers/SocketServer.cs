@@ -553,7 +553,7 @@ public class SocketServer
 		{
 			for (int i = 0; i < Cells; i++)
 			{
-				room.Levels[i] = 0;
+				room.Levels[i] = 1;
 				do room.Types[i] = (byte)room.Random.Next(Suits);
 				while (Runs(room)[i]);
 			}
@@ -597,7 +597,7 @@ public class SocketServer
 		return false;
 	}
 
-	/// <summary>Each cell's type and level.</summary>
+	/// <summary>Each cell's type and level (a card starts at level 1, as CardController.SetCardType sets it).</summary>
 	List<byte> Snapshot(Room room)
 	{
 		var list = new List<byte>();
@@ -715,7 +715,7 @@ public class SocketServer
 				for (; write >= 0; write--)
 				{
 					room.Types[write * Side + x] = (byte)room.Random.Next(Suits);
-					room.Levels[write * Side + x] = 0;
+					room.Levels[write * Side + x] = 1;
 				}
 			}
 			events.AddRange(Snapshot(room));
