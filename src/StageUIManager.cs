@@ -962,8 +962,7 @@ public class StageUIManager : MonoBehaviour
     public void BuyMoveFivePopupOpen(bool ischance = false)
     {
         int moveFiveCount = GamePlayManager.Instance.GetMoveFiveCount();
-        // The extra-five-moves offer costs 10 gems. ProcessItemBuy repeats the same price, so both
-        // must change together.
+        // The extra-five-moves offer costs 10 gems; GlobalItemBuyController checks and takes it.
         int localprice = 10;
         var popup = GlobalItemBuyController.Instance(this.transform, Common.ItemType.MOVE5PLUS, ProcessItemBuy, OnExtra5ToShop);
         popup.SetPrice(localprice);
@@ -2244,34 +2243,22 @@ public class StageUIManager : MonoBehaviour
         {
 
             int moveFiveCount = GamePlayManager.Instance.GetMoveFiveCount();
-            int localprice = 10;
-            if (localprice <= UserInformationManager.GetSharedInstance().GetWallet().GetGem())
+            // GlobalItemBuyController has checked the 10 gems and taken them from the local wallet
+            // (or opened the gem shop instead). Guests get the moves and save that wallet. Members
+            // are charged through the server, whose answer sets the wallet and grants the moves.
+            if (UserInformationManager.GetSharedInstance().GetIsGuestMode() == true)
             {
-                // Guests get the moves first and then pay 10 gems from the local wallet. Members
-                // are charged through the server, which grants the moves on success.
-                if (UserInformationManager.GetSharedInstance().GetIsGuestMode() == true)
-                {
-                    //회원 비회원이 아이템 획득하는 함수를 다르게 하고한다
-                    //비회원은 로컬에 저장 회원은 서버에 저장
-                    ItemBuy5Sucess(true);
+                //회원 비회원이 아이템 획득하는 함수를 다르게 하고한다
+                //비회원은 로컬에 저장 회원은 서버에 저장
+                ItemBuy5Sucess(true);
 
-                    UserInformationManager.GetSharedInstance().GetWallet().AddGem(-localprice);
-                    if (GlobalTopGoodController.GetInstance() != null)
-                        GlobalTopGoodController.GetInstance().UpdateMoney();    // 재화 변경
-                    UserSaveDataManager.Instance.SaveWallet();  // 로컬에 저장
-                }
-                else
-                {
-                    SendWebServerUseItem();
-                }
+                if (GlobalTopGoodController.GetInstance() != null)
+                    GlobalTopGoodController.GetInstance().UpdateMoney();    // 재화 변경
+                UserSaveDataManager.Instance.SaveWallet();  // 로컬에 저장
             }
-            else // 만약 유료 재화가 부족하다면 충전 팝업 호출
+            else
             {
-
-                // Without enough gems the gem shop opens, and closing it reopens the extra-move
-                // offer.
-                GlobalGoodShopController.Instance(this.transform, GlobalGoodShopController.GlobalGoodShopType.Gem, 0).SetPoupEndCallBack(OpneGemShopClose);
-                
+                SendWebServerUseItem();
             }
 
 
@@ -2297,10 +2284,6 @@ public class StageUIManager : MonoBehaviour
         }
         // The half banner is hidden on every answer. OnExtra5ToShop may show it again.
         _admobHalfBanner.Hide();
-    }
-    private void OpneGemShopClose()
-    {
-        BuyMoveFivePopupOpen();
     }
 
     private void YesNoBuy(bool isto)

@@ -57,6 +57,34 @@ public class WebServerTests
 		Assert.Contains("label=\"0\"", Driver.Tree(Goods + "/Sprite_CrystalBg"));
 	}
 
+	// A member with 10 gems spends the last move of stage 1 and buys the "+5 moves" offer: the
+	// price is checked and taken once, by the server, and play goes on with five moves (issue 19).
+	[Fact]
+	public void TheExtraMovesOfferAfterTheLastMoveIsPaidOnceOnTheServer()
+	{
+		GameRun.SignInToTheMap("t19-moves-" + Guid.NewGuid().ToString("N"));
+		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "StageScene", 20));
+		// Stage 1's tutorial, as the README's session plays it; its swipe is the last move.
+		Driver.RunSeconds(5);
+		Assert.True(Driver.Click("UI Root/GameTutorialManager/PopUp/Button_Next"));
+		Driver.RunSeconds(2);
+		Assert.True(Driver.Click("UI Root/GameTutorialManager/PopUp/Button_Next"));
+		Driver.RunSeconds(2);
+		GamePlayManager.Instance.PlusMoveCount(1 - GamePlayManager.Instance.GetMoveCount());
+		Assert.True(Driver.Drag("CardBoard/Card2_2", 0, 80));
+		const string offer = "UI Root/UI_Popup_ItemBuy(Clone)";
+		Assert.True(Driver.RunUntil(() => Driver.FindPath(offer) != null, 20));
+		Driver.RunSeconds(0.5f);
+
+		Assert.True(Driver.Click(offer + "/TweenObject/Button_Buy"));
+		Driver.RunSeconds(1);
+		Assert.Equal(5, GamePlayManager.Instance.GetMoveCount());
+		Assert.Equal(0, Wallet().GetGem());
+	}
+
 	// A session the server did not issue: the mail box's request is refused with InvalidCookie and
 	// WebProtocolErrorManager's restart popup takes the player back to the title.
 	[Fact]
