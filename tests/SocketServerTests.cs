@@ -145,6 +145,35 @@ public class SocketServerTests
 		}
 	}
 
+	// The game (on its turn) takes the one-line item, taps the card at (3,3) and uses it: the
+	// server removes that row, drops and refills it (the answer's first board, which the game's
+	// drop reads), and the line that this makes chains; the game replays it to the last snapshot.
+	[Fact]
+	public void AnItemsCascadeIsReplayedByTheGameToTheServersBoard()
+	{
+		InThePvPLobby();
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
+		using (var friend = new RawClient("friend-user", 1002))
+		{
+			friend.ReadUntil(2, 1);
+			Assert.True(Pump(() => GameCardManager.Instance != null && GameCardManager.Instance._cardArray != null, 5));
+			friend.Send((byte)HeaderType.GAME, (byte)GameHeaderType.GAMELOADINGCOMPLETE);
+			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.MyTurn, 10));
+			var board = GameCardManager.Instance._cardArray;
+			Assert.True(Driver.Click("UI Root/AnchorCenter/UI_InGame_PVE(Clone)/Anchor_BottomRight/Bottom_Item/Button_Item_02"));
+			Assert.True(Driver.Drag(board[3, 3].gameObject, 0, 0));
+			Assert.True(Driver.Click("UI Root/Item_UseBottomBar(Clone)/Button_Use"));
+			friend.ReadUntil((byte)HeaderType.GAME, (byte)GameHeaderType.USEITEM);
+			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.Wait && GameCardManager.Instance.GetGameCardMoveState() == Common.GameCardMoveState.NONE, 20));
+
+			var set = PvPPlayManager.Instance._CardSet;
+			Assert.True(set._EventCount >= 1);
+			Assert.Equal(set.CardTypeMapDictionary[set._EventCount].Select(c => c.type), Enumerable.Range(0, 49).Select(i => board[i % 7, i / 7].GetCardType()));
+			PvPPlayManager.Instance.PvPSocketDisconnect();
+		}
+	}
+
 	// A second player's device: signed in on the web stand-in, then the socket framing as the game
 	// client speaks it ([i16 length][packet], the packet ciphered with the game's Encoder).
 	sealed class RawClient : IDisposable

@@ -383,7 +383,7 @@ public class SocketServer
 		else
 		{
 			reply.AddRange(Bytes((byte)1, (byte)Common.BonusCardType.MAX, (byte)0, (byte)0, -1));
-			reply.AddRange(Cascade(room, s.Slot, null, groups));
+			reply.AddRange(Cascade(room, s.Slot, groups));
 			AwaitAck(room);
 		}
 		SendBoth(room, (byte)HeaderType.GAME, (byte)GameHeaderType.MOVE, reply);
@@ -392,7 +392,9 @@ public class SocketServer
 
 	/// <summary>
 	/// Items by index: 7 (HP40) heals 40% of max HP; 4 (one card) removes the target card; 5 (one
-	/// line) removes the target's row and column. Answered in the UseItemComplete formats to both.
+	/// line) removes the target's row (widthheight 0, as GameItemManager sends and replays it) or
+	/// column. The removed cards drop and refill before the answer's first board, which the client's
+	/// drop reads; the events are the chain after it. Answered in the UseItemComplete formats to both.
 	/// </summary>
 	void UseItem(Session s, byte[] body)
 	{
@@ -428,16 +430,17 @@ public class SocketServer
 		}
 		bool[] removed = new bool[Cells];
 		for (int i = 0; i < Cells; i++)
-			removed[i] = i == target || (line && (i % Side == target % Side || i / Side == target / Side));
+			removed[i] = i == target || (line && (widthHeight == 0 ? i / Side == target / Side : i % Side == target % Side));
 		room.Hp[1 - slot] = Math.Max(0, room.Hp[1 - slot] - ItemDamage);
 		room.MaxDamage[slot] = Math.Max(room.MaxDamage[slot], ItemDamage);
 		var reply = Bytes(slot, item);
 		if (line) reply.Add(widthHeight);
 		reply.AddRange(Bytes(target, (byte)1, ItemDamage));
+		Remove(room, slot, removed);
 		for (int p = 0; p < 2; p++)
 			reply.AddRange(Bytes(room.Sunche[p].Sum(), room.Sunche[p][0], room.Sunche[p][1], room.Sunche[p][2], room.Sunche[p][3], room.Sunche[p][4]));
 		reply.AddRange(Snapshot(room));
-		reply.AddRange(Cascade(room, slot, removed, null));
+		reply.AddRange(Cascade(room, slot, Groups(room, ChainOrder)));
 		AwaitAck(room);
 		SendBoth(room, game, useItem, reply);
 		if (room.Over) EndRoom(room);
@@ -672,59 +675,68 @@ public class SocketServer
 		return cleared;
 	}
 
+	/// <summary>The order in which GameCardManager.ProcessDropCard looks for a chain: from the bottom row up.</summary>
+	static readonly int[] ChainOrder = Enumerable.Range(0, Cells).OrderByDescending(i => i / Side).ToArray();
+
 	/// <summary>
-	/// The events of one play (an item's removed cards, or a move's groups): each removes its cards
-	/// (one match group, no spray), counts them to the mover's suit counters, deals damage, drops the
-	/// cards above toward higher y and fills the top; the next step's groups are found from the
-	/// bottom row up, as GameCardManager.ProcessDropCard looks for a chain. Then the shuffle flag
+	/// Removes the cards: counts them to the mover's suit counters, deals their damage, drops the
+	/// cards above toward higher y and fills the top. Answers the damage.
+	/// </summary>
+	int Remove(Room room, int mover, bool[] removed)
+	{
+		var cells = Enumerable.Range(0, Cells).Where(i => removed[i]).ToList();
+		foreach (int i in cells)
+			if (room.Types[i] < Suits) room.Sunche[mover][room.Types[i]]++;
+		int damage = cells.Count * DamagePerCard;
+		room.Hp[1 - mover] = Math.Max(0, room.Hp[1 - mover] - damage);
+		room.MaxDamage[mover] = Math.Max(room.MaxDamage[mover], damage);
+		for (int x = 0; x < Side; x++)
+		{
+			int write = Side - 1;
+			for (int y = Side - 1; y >= 0; y--)
+			{
+				int from = y * Side + x;
+				if (removed[from]) continue;
+				room.Types[write * Side + x] = room.Types[from];
+				room.Levels[write * Side + x] = room.Levels[from];
+				write--;
+			}
+			for (; write >= 0; write--)
+			{
+				room.Types[write * Side + x] = (byte)room.Random.Next(Suits);
+				room.Levels[write * Side + x] = 1;
+			}
+		}
+		return damage;
+	}
+
+	/// <summary>
+	/// The chain events of one play: each step clears its groups' cards (one match group, no spray)
+	/// and removes them, and the next step's groups are found in ChainOrder. Then the shuffle flag
 	/// (and board), both HPs, and the game end with the winner.
 	/// </summary>
-	List<byte> Cascade(Room room, int mover, bool[] removed, List<MatchingInfo> groups)
+	List<byte> Cascade(Room room, int mover, List<MatchingInfo> groups)
 	{
 		var events = new List<byte>();
 		int count = 0;
-		bool over = false;
-		var chainOrder = Enumerable.Range(0, Cells).OrderByDescending(i => i / Side).ToList();
 		// The client replays every line, so a move that ends the game still runs its cascade out.
-		while ((removed != null || groups.Count != 0) && count < 20)
+		while (groups.Count != 0 && count < 20)
 		{
-			removed = removed ?? Clear(room, groups);
+			bool[] removed = Clear(room, groups);
 			count++;
 			var cells = Enumerable.Range(0, Cells).Where(i => removed[i]).ToList();
 			events.Add(1);
 			events.Add((byte)cells.Count);
 			foreach (int i in cells) events.AddRange(Bytes(i, room.Levels[i]));
 			events.Add(0);
-			foreach (int i in cells)
-				if (room.Types[i] < Suits) room.Sunche[mover][room.Types[i]]++;
-			int damage = cells.Count * DamagePerCard;
-			room.Hp[1 - mover] = Math.Max(0, room.Hp[1 - mover] - damage);
-			room.MaxDamage[mover] = Math.Max(room.MaxDamage[mover], damage);
+			int damage = Remove(room, mover, removed);
 			for (int p = 0; p < 2; p++)
 				foreach (int v in room.Sunche[p]) events.AddRange(Bytes(v));
 			events.AddRange(Bytes(damage));
-			for (int x = 0; x < Side; x++)
-			{
-				int write = Side - 1;
-				for (int y = Side - 1; y >= 0; y--)
-				{
-					int from = y * Side + x;
-					if (removed[from]) continue;
-					room.Types[write * Side + x] = room.Types[from];
-					room.Levels[write * Side + x] = room.Levels[from];
-					write--;
-				}
-				for (; write >= 0; write--)
-				{
-					room.Types[write * Side + x] = (byte)room.Random.Next(Suits);
-					room.Levels[write * Side + x] = 1;
-				}
-			}
 			events.AddRange(Snapshot(room));
-			over = room.Hp[1 - mover] <= 0;
-			removed = null;
-			groups = Groups(room, chainOrder);
+			groups = Groups(room, ChainOrder);
 		}
+		bool over = room.Hp[1 - mover] <= 0;
 		var reply = Bytes((byte)count, events);
 		bool shuffle = !over && !HasMove(room);
 		if (shuffle) NewBoard(room);
