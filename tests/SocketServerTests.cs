@@ -122,15 +122,8 @@ public class SocketServerTests
 	[Fact]
 	public void AMoveWithACascadeIsReplayedByTheGameToTheServersBoard()
 	{
-		InThePvPLobby();
-		Assert.True(Driver.Click(Start));
-		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
-		using (var friend = new RawClient("friend-user", 1002))
+		using (var friend = PairedBattleOnMyTurn())
 		{
-			friend.ReadUntil(2, 1);
-			Assert.True(Pump(() => GameCardManager.Instance != null && GameCardManager.Instance._cardArray != null, 5));
-			friend.Send((byte)HeaderType.GAME, (byte)GameHeaderType.GAMELOADINGCOMPLETE);
-			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.MyTurn, 10));
 			var board = GameCardManager.Instance._cardArray;
 			var pick = Enumerable.Range(0, 49).Select(i => new CardPosition(i % 7, i / 7)).First(p => GameCardManager.Instance.GetSwapMatchingList(p, new CardPosition(p.x, p.y + 1)).Count != 0);
 			Assert.True(Driver.Drag(board[pick.x, pick.y].gameObject, 0, -80));
@@ -138,9 +131,8 @@ public class SocketServerTests
 			friend.ReadUntil((byte)HeaderType.GAME, (byte)GameHeaderType.MOVE);
 			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.Wait && GameCardManager.Instance.GetGameCardMoveState() == Common.GameCardMoveState.NONE, 20));
 
-			var set = PvPPlayManager.Instance._CardSet;
-			Assert.True(set._EventCount >= 2);
-			Assert.Equal(set.CardTypeMapDictionary[set._EventCount - 1].Select(c => c.type), Enumerable.Range(0, 49).Select(i => board[i % 7, i / 7].GetCardType()));
+			Assert.True(PvPPlayManager.Instance._CardSet._EventCount >= 2);
+			AssertTheBoardIsSnapshot(PvPPlayManager.Instance._CardSet._EventCount - 1);
 			PvPPlayManager.Instance.PvPSocketDisconnect();
 		}
 	}
@@ -151,15 +143,8 @@ public class SocketServerTests
 	[Fact]
 	public void AnItemsCascadeIsReplayedByTheGameToTheServersBoard()
 	{
-		InThePvPLobby();
-		Assert.True(Driver.Click(Start));
-		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
-		using (var friend = new RawClient("friend-user", 1002))
+		using (var friend = PairedBattleOnMyTurn())
 		{
-			friend.ReadUntil(2, 1);
-			Assert.True(Pump(() => GameCardManager.Instance != null && GameCardManager.Instance._cardArray != null, 5));
-			friend.Send((byte)HeaderType.GAME, (byte)GameHeaderType.GAMELOADINGCOMPLETE);
-			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.MyTurn, 10));
 			var board = GameCardManager.Instance._cardArray;
 			Assert.True(Driver.Click("UI Root/AnchorCenter/UI_InGame_PVE(Clone)/Anchor_BottomRight/Bottom_Item/Button_Item_02"));
 			Assert.True(Driver.Drag(board[3, 3].gameObject, 0, 0));
@@ -167,11 +152,32 @@ public class SocketServerTests
 			friend.ReadUntil((byte)HeaderType.GAME, (byte)GameHeaderType.USEITEM);
 			Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.Wait && GameCardManager.Instance.GetGameCardMoveState() == Common.GameCardMoveState.NONE, 20));
 
-			var set = PvPPlayManager.Instance._CardSet;
-			Assert.True(set._EventCount >= 1);
-			Assert.Equal(set.CardTypeMapDictionary[set._EventCount].Select(c => c.type), Enumerable.Range(0, 49).Select(i => board[i % 7, i / 7].GetCardType()));
+			Assert.True(PvPPlayManager.Instance._CardSet._EventCount >= 1);
+			AssertTheBoardIsSnapshot(PvPPlayManager.Instance._CardSet._EventCount);
 			PvPPlayManager.Instance.PvPSocketDisconnect();
 		}
+	}
+
+	// The game logs in and is paired with a plain socket client; both have loaded, and the game
+	// (slot 0) is to move.
+	static RawClient PairedBattleOnMyTurn()
+	{
+		InThePvPLobby();
+		Assert.True(Driver.Click(Start));
+		Assert.True(Pump(() => PvPPlayManager.Instance.GetIsLogIn()));
+		var friend = new RawClient("friend-user", 1002);
+		friend.ReadUntil(2, 1);
+		Assert.True(Pump(() => GameCardManager.Instance != null && GameCardManager.Instance._cardArray != null, 5));
+		friend.Send((byte)HeaderType.GAME, (byte)GameHeaderType.GAMELOADINGCOMPLETE);
+		Assert.True(Pump(() => GamePlayManager.Instance.GetPvPTurn() == Common.Phase.MyTurn, 10));
+		return friend;
+	}
+
+	// The game's board is the server's board snapshot of that event.
+	static void AssertTheBoardIsSnapshot(int snapshot)
+	{
+		var board = GameCardManager.Instance._cardArray;
+		Assert.Equal(PvPPlayManager.Instance._CardSet.CardTypeMapDictionary[snapshot].Select(c => c.type), Enumerable.Range(0, 49).Select(i => board[i % 7, i / 7].GetCardType()));
 	}
 
 	// A second player's device: signed in on the web stand-in, then the socket framing as the game
