@@ -14,14 +14,8 @@ static class Program
 		SocketServer socket = null;
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_WEB_SERVER")) || string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SOCKET_SERVER")))
 		{
-			web = new WebServer();
-			web.Start();
-			socket = new SocketServer(web);
-			socket.Start();
-			Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + web.Port + "/");
-			Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
-			Environment.SetEnvironmentVariable("GAME_DLC_SERVER", web.BaseUrl);
-			Console.WriteLine("servers GAME_WEB_SERVER=" + Environment.GetEnvironmentVariable("GAME_WEB_SERVER") + " GAME_SOCKET_SERVER=" + Environment.GetEnvironmentVariable("GAME_SOCKET_SERVER") + " GAME_DLC_SERVER=" + web.BaseUrl);
+			(web, socket) = WebServer.StartBoth();
+			Console.WriteLine("servers GAME_WEB_SERVER=" + web.BaseUrl + " GAME_SOCKET_SERVER=127.0.0.1:" + socket.Port + " GAME_DLC_SERVER=" + web.BaseUrl);
 		}
 
 		Scenes.Register();

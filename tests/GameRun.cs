@@ -13,13 +13,7 @@ public static class GameRun
 
 	static GameRun()
 	{
-		Web = new WebServer();
-		Web.Start();
-		Socket = new SocketServer(Web);
-		Socket.Start();
-		Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + Web.Port + "/");
-		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + Socket.Port);
-		Environment.SetEnvironmentVariable("GAME_DLC_SERVER", Web.BaseUrl);
+		(Web, Socket) = WebServer.StartBoth();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
 	}
 

@@ -52,6 +52,20 @@ public class WebServer
 	}
 
 	#region - public API (host, tests, socket stand-in)
+	/// <summary>Starts the web and socket stand-ins on free loopback ports and points the game's settings
+	/// (GAME_WEB_SERVER, GAME_SOCKET_SERVER, GAME_DLC_SERVER) at them.</summary>
+	public static (WebServer web, SocketServer socket) StartBoth()
+	{
+		var web = new WebServer();
+		web.Start();
+		var socket = new SocketServer(web);
+		socket.Start();
+		Environment.SetEnvironmentVariable("GAME_WEB_SERVER", web.BaseUrl);
+		Environment.SetEnvironmentVariable("GAME_SOCKET_SERVER", "127.0.0.1:" + socket.Port);
+		Environment.SetEnvironmentVariable("GAME_DLC_SERVER", web.BaseUrl);
+		return (web, socket);
+	}
+
 	public void Start()
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
