@@ -932,6 +932,8 @@ public class GameTutorialManager : MonoBehaviour
 			_blackBoard.SetActive(false);
 			GamePlayManager.Instance._IsTutorialStage = false;
 			GamePlayManager.Instance.GetGameCardManager().SetEnableAllCards(true);
+			StageUIManager.GetSharedInstance().SetPauseButtonEnable(true);
+			StageUIManager.GetSharedInstance().GameItemSetting(false);
 			
 			if(_repeatTutorialtype){
 				PlayerPrefs.SetInt(tutorialKey + stageNum, 1);

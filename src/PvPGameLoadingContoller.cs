@@ -380,11 +380,9 @@ public class PvPGameLoadingContoller : MonoBehaviour
             UILabel winCount = _enemyInforObject.transform.FindChild("Badge/Label").GetComponent<UILabel>();
             winCount.text = string.Format(TextManager.Instance.GetText("TEXT_LIST_203"), info._winCount.ToString());
                        
-            // Spends a ticket and restarts the refill timer at a full 30 min, which discards any
-            // refill progress already made.
-            UserInformationManager.GetSharedInstance().GetWallet().AddHeart(-1);
+            // Spends a ticket as every heart spend does: the refill timer restarts only from five hearts.
+            UserInformationManager.GetSharedInstance().GetWallet().UseHeart();
             _ticketcountlabel.text = UserInformationManager.GetSharedInstance().GetWallet().GetHeart().ToString();
-            UserInformationManager.GetSharedInstance().GetWallet().SetHeartTimer(1800.0f);
             
             Debug.Log("info._kakaoPicUrl : " + info._kakaoPicUrl);
             // A profile picture is loaded only for a non-empty URL that contains neither "???" nor
