@@ -299,18 +299,18 @@ public class PvPPrevSeasonResultController : SceneBehaviour
     }
 
     /// <summary>
-    /// Grades 2 to 20 map to bands. Every other value, including 1, 0 and anything above 20, gets
+    /// Grades 2 to 10 map to bands. Every other value, including 1, 0 and anything above 10, gets
     /// the ranker badge.
     /// </summary>
     string GetBadgeName(int grade)
     {
-        if (grade >= 15 && grade <=20)
+        if (grade >= 8 && grade <=10)
             return "img_badge_green";
-        if (grade >= 10 && grade <=14)
+        if (grade >= 6 && grade <=7)
             return "img_badge_bronze";
-        if (grade >= 5 && grade <= 9)
+        if (grade >= 4 && grade <= 5)
             return "img_badge_silver";
-        if (grade >= 2 && grade <= 4)
+        if (grade >= 2 && grade <= 3)
             return "img_badge_gold";
         return "img_badge_ranker";
     }

@@ -240,11 +240,12 @@ public class PvPResultPanelController : MonoBehaviour {
         // successful GetPvPInfo response.
         gameObject.SetActive(false);
 
-        // Snapshot the grade, keys, win rate and win count before the server refresh overwrites
+        // Snapshot the grade, keys, win rate, win count and rank before the server refresh overwrites
         // the shared PvP info. Rank-up and key-loss animations compare against this snapshot.
         _originInfo.InitData(UserInformationManager.GetSharedInstance().GetPvpInfo().GetGrade(), UserInformationManager.GetSharedInstance().GetPvpInfo().GetGradeStar());
         _originInfo.Percent = UserInformationManager.GetSharedInstance().GetPvpInfo().Percent;
         _originInfo.WinCount = UserInformationManager.GetSharedInstance().GetPvpInfo().WinCount;
+        _originInfo.Ranking = UserInformationManager.GetSharedInstance().GetPvpInfo().Ranking;
 
         _isWin = isWin;
 

@@ -1251,8 +1251,7 @@ public class UserInformationManager : MonoBehaviour {
 	{
 		float percent = 0;
 		// Each section is updated only when its key is present, so a partial reply keeps earlier
-		// values. Previous-season rankers are appended, not replaced, so repeated calls can add
-		// duplicates.
+		// values.
 		if(data["coin_buff_event"] != null) {
 			if(data["coin_buff_event"].AsInt == 0) {
 				_pvpInfo.IsCoinBuff = false;
@@ -1288,6 +1287,7 @@ public class UserInformationManager : MonoBehaviour {
 		}
 		
 		if(data["ranker_prev_season"] != null) {
+			_pvpInfo.GetPrevSeasonRankerList().Clear();
 			for(int i = 0; i < data["ranker_prev_season"].Count; i++) {
 				PvPRankItem prevrankItem = new PvPRankItem();
 				prevrankItem._name = data["ranker_prev_season"][i]["extern_name"].AsString;
@@ -1360,6 +1360,7 @@ public class UserInformationManager : MonoBehaviour {
 			
 			if (data["pvp_info"]["alarm"] != null)
 			{
+				_pvpInfo.GetAlarmTextList().Clear();
 				for(int i=0; i<data["pvp_info"]["alarm"].Count;i++)
 				{
 					_pvpInfo.AddAlarmText(data["pvp_info"]["alarm"][i]["message"].AsString);
@@ -1428,6 +1429,7 @@ public class UserInformationManager : MonoBehaviour {
 
 		if (data["alarm"] != null)
 		{
+			_pvpInfo.GetAlarmTextList().Clear();
 			for(int i=0; i<data["alarm"].Count;i++)
 			{
 				_pvpInfo.AddAlarmText(data["alarm"][i]["message"].AsString);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -123,6 +124,24 @@ public class WebServerTests
 		Driver.RunSeconds(1);
 		Assert.Equal(5, GamePlayManager.Instance.GetMoveCount());
 		Assert.Equal(0, Wallet().GetGem());
+	}
+
+	// pvp-rival last visited the lobby a season ago (the index its visit stored) and comes back: the
+	// first visit of the new season shows its own result of last season (rank 3, grade 7: bronze)
+	// and that season's rankers once each, after the two PvP info replies of the way in (issue 23).
+	[Fact]
+	public void TheFirstLobbyVisitOfANewSeasonShowsLastSeasonsResultsOnce()
+	{
+		GameRun.SignInToTheMap("pvp-rival");
+		DefineManager.Instance().SetDefine(DefineType.PVPCURRENTSEASONINDEX, UserInformationManager.GetSharedInstance().GetPvpInfo().SeasonIndex - 1);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_BottomRight/Button_PVP"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "4.battle", 20));
+		Driver.RunSeconds(0.5f);
+		const string result = "UI Root/Camera/UI_PVP_SeasonResult(Clone)/TweenObject/";
+		string mine = Driver.Tree(result + "MyRank");
+		Assert.Contains("Sprite_RankTrophy sprite=img_rank_pvp_3", mine);
+		Assert.Contains("Sprite_Badge sprite=img_badge_bronze", mine);
+		Assert.Equal(new[] { "Tester", "Fighter", "Rival" }, System.Text.RegularExpressions.Regex.Matches(Driver.Tree(result + "RankScrollView"), "Label_UserName label=\"(.*)\"").Select(m => m.Groups[1].Value));
 	}
 
 	// A session the server did not issue: the mail box's request is refused with InvalidCookie and

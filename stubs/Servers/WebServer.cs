@@ -449,11 +449,19 @@ public class WebServer
 		};
 	}
 
-	/// <summary>Ladder order: lower grade first (grade 1 is the top), then more stars.</summary>
-	List<JsonObject> Ladder(IEnumerable<JsonObject> users)
+	/// <summary>Ladder order of a season's standings (a user's "pvp" now, "prev_season" last season): lower grade first (grade 1 is the top), then more stars.</summary>
+	List<JsonObject> Ladder(IEnumerable<JsonObject> users, string season = "pvp")
 	{
-		return users.Where(u => Int(u["dropped"]) == 0)
-			.OrderBy(u => Int(u["pvp"]["grade"])).ThenByDescending(u => Int(u["pvp"]["grade_star"])).ThenBy(u => Str(u["user_idx"])).ToList();
+		return users.Where(u => Int(u["dropped"]) == 0 && u[season] != null)
+			.OrderBy(u => Int(u[season]["grade"])).ThenByDescending(u => Int(u[season]["grade_star"])).ThenBy(u => Str(u["user_idx"])).ToList();
+	}
+
+	/// <summary>A user's result of last season at its rank on that season's ladder; a ranker's row also names the user.</summary>
+	JsonObject PrevSeason(JsonObject u, int rank, bool ranker)
+	{
+		var row = new JsonObject { ["rank"] = rank, ["grade"] = Int(u["prev_season"]["grade"]), ["grade_star"] = Int(u["prev_season"]["grade_star"]), ["selected_costume"] = Int(u["selected_costume"]) };
+		if (ranker) { row["extern_name"] = Str(u["name"]); row["extern_pic"] = Str(u["pic"]); }
+		return row;
 	}
 
 	int Rank(JsonObject user)
@@ -513,17 +521,22 @@ public class WebServer
 	JsonObject PvPInfo(JsonObject user)
 	{
 		var pvp = user["pvp"];
-		// A season that began this month and always has a week and half an hour left.
+		// The state's pvp_season, else one that began this month and always has a week and half an hour left;
+		// both bounds are "0" between seasons, as once its end has passed.
+		var season = _state["pvp_season"] ?? new JsonObject();
 		var now = DateTime.Now;
 		var begin = new DateTime(now.Year, now.Month, 1);
-		var end = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddDays(7).AddMinutes(30);
+		string seasonBegin = Str(season["season_begin"] ?? begin.ToString(DateFormat));
+		string seasonEnd = Str(season["season_end"] ?? new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddDays(7).AddMinutes(30).ToString(DateFormat));
+		if (seasonEnd != "0" && Date(seasonEnd) < now) seasonBegin = seasonEnd = "0";
 		return new JsonObject
 		{
 			["grade"] = Int(pvp["grade"]), ["grade_star"] = Int(pvp["grade_star"]), ["continue_win"] = Int(pvp["continue_win"]),
 			["maximum_cwin"] = Int(pvp["maximum_cwin"]), ["attend_count"] = Int(pvp["attend_count"]), ["play_count"] = Int(pvp["play_count"]),
 			["use_item_count"] = Int(pvp["use_item_count"]), ["win_count"] = Int(pvp["win_count"]), ["comment"] = Str(pvp["comment"]),
-			["max_damage"] = Int(pvp["max_damage"]), ["show_pic"] = Int(pvp["show_pic"]), ["season_idx"] = begin.Year * 100 + begin.Month,
-			["season_begin"] = begin.ToString(DateFormat), ["season_end"] = end.ToString(DateFormat), ["alarm"] = new JsonArray(),
+			["max_damage"] = Int(pvp["max_damage"]), ["show_pic"] = Int(pvp["show_pic"]), ["season_idx"] = season["season_idx"] != null ? Int(season["season_idx"]) : begin.Year * 100 + begin.Month,
+			["season_begin"] = seasonBegin, ["season_end"] = seasonEnd,
+			["alarm"] = new JsonArray(Values(season["alarm"]).Select(m => (JsonNode)new JsonObject { ["message"] = Str(m) }).ToArray()),
 		};
 	}
 	#endregion
@@ -908,7 +921,8 @@ public class WebServer
 		var ladder = Ladder(Users.Select(p => p.Value.AsObject()));
 		var first = ladder[0];
 		int rank = ladder.IndexOf(u) + 1;
-		return new JsonObject
+		var prev = Ladder(Users.Select(p => p.Value.AsObject()), "prev_season");
+		var reply = new JsonObject
 		{
 			["pvp_info"] = PvPInfo(u), ["wallet"] = Wallet(u), ["daily_mission"] = u["daily_mission"].DeepClone(),
 			["ladder_rank"] = rank, ["percent"] = (float)rank * 100f / ladder.Count, ["coin_buff_event"] = 0,
@@ -916,7 +930,10 @@ public class WebServer
 			{
 				["extern_name"] = Str(first["name"]), ["extern_pic"] = Str(first["pic"]), ["selected_costume"] = Int(first["selected_costume"]), ["keys"] = Int(first["pvp"]["grade_star"]),
 			},
+			["ranker_prev_season"] = new JsonArray(prev.Select((p, i) => (JsonNode)PrevSeason(p, i + 1, true)).ToArray()),
 		};
+		if (prev.Contains(u)) reply["my_prev_season"] = PrevSeason(u, prev.IndexOf(u) + 1, false);
+		return reply;
 	}
 
 	/// <summary>Free once every four hours (gacha_time), otherwise priced in coins; the reward is drawn by weight.</summary>

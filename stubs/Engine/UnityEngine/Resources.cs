@@ -18,7 +18,8 @@ namespace UnityEngine
 
 		// A data file (any extension but .prefab) gives a TextAsset; a sound path an AudioClip; an animation clip
 		// path an AnimationClip; anything else a blank prefab named after the path's last part, with the
-		// children that its layout file (<path>.prefab, one child path a line) lists.
+		// children that its layout file (<path>.prefab, one child path a line, "PATH:Component" with a game
+		// component on it) lists.
 		public static Object Load(string path)
 		{
 			Object o;
@@ -32,7 +33,12 @@ namespace UnityEngine
 			else
 			{
 				GameObject prefab = GameObject.Placeholder(last, null, true);
-				if (layout) foreach (string child in File.ReadAllLines(file)) prefab.transform.Find(child);
+				if (layout) foreach (string line in File.ReadAllLines(file))
+				{
+					string[] row = line.Split(':');
+					Transform child = prefab.transform.Find(row[0]);
+					if (row.Length > 1) child.gameObject.AddComponent(Type.GetType(row[1] + ", Game", true));
+				}
 				o = prefab;
 			}
 			o.name = last;
