@@ -113,12 +113,12 @@ public class GlobalGameClearController : SceneBehaviour
     {
         _score = UserInformationManager.GetSharedInstance().GetStagePlayResult().GetScore();
         
-        // if guest mode, current stage is 1, global stage data is empty, play first, first clear bonus
+        // current stage is 1, stage data holds only the uncleared entry 0, play first, first clear bonus
         bool firstPlay = false;
-        // A guest on stage 1 whose saved entry 0 has clear rate 0 counts as a first play. This
-        // holds even though the entry exists, so the first-clear branch below still pays out.
+        // On stage 1, an entry 0 with clear rate 0 (a guest's save, or the placeholder a member
+        // with no clears gets from GetUserInfo) counts as a first play. This holds even though
+        // the entry exists, so the first-clear branch below still pays out.
         if (_stageIndex == 1 && UserInformationManager.GetSharedInstance().GetStageClearInfos().ContainsKey(_stageIndex - 1) &&
-            UserInformationManager.GetSharedInstance().GetIsGuestMode() == true && 
             UserInformationManager.GetSharedInstance().GetStageClearInfos()[0].GetClearRate() == 0)
         {
             firstPlay = true;

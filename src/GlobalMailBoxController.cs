@@ -279,8 +279,8 @@ public class GlobalMailBoxController : SceneBehaviour
                                 }
                                 // The gate is treated as open once 3 slots are positive. Otherwise
                                 // a new gate-opened notice is set for registration time plus 12
-                                // hours per filled slot. For example, one slot gives +12 h and two
-                                // give +24 h.
+                                // hours per slot still empty. For example, one filled slot gives
+                                // +24 h and two give +12 h.
                                 LocalNotificationManager.GetSharedInstance().RemoveLocalNotification(LocalNotificationManager.LocalNotificationID.GateOpened);
                                 if (num == 3)
                                 {
@@ -289,7 +289,7 @@ public class GlobalMailBoxController : SceneBehaviour
                                 }
                                 else
                                 {
-                                    LocalNotificationManager.GetSharedInstance().RegistGateOpenedNotification(TimeZone.CurrentTimeZone.ToLocalTime(gatewayInfomation.GetRegDate()).AddHours((double)(12 * num)));
+                                    LocalNotificationManager.GetSharedInstance().RegistGateOpenedNotification(TimeZone.CurrentTimeZone.ToLocalTime(gatewayInfomation.GetRegDate()).AddHours((double)(12 * (3 - num))));
                                 }
                             }
                             break;

@@ -669,9 +669,15 @@ public class GlobalReadyController : SceneBehaviour
 
 		if (isdone == true) 
 		{
-			// The buy path always adds 3 to key index + 1, and refreshes the button from that same
-			// key. In online mode that is a different key from the one the button reads in Init.
-			UserInformationManager.GetSharedInstance ().AddItems (_CurrentselectItemIndex + 1, 3);
+            // The server identifies items by the online key: button 0 is 3, button 1 is 1, button
+            // 2 is 2. A guest's key is index + 1, as Init reads them.
+            int itemType = 0;
+            if (_CurrentselectItemIndex == 0) itemType = 3;
+            else if (_CurrentselectItemIndex == 1) itemType = 1;
+            else itemType = 2;
+
+			int itemKey = UserInformationManager.GetSharedInstance().GetIsGuestMode() ? _CurrentselectItemIndex + 1 : itemType;
+			UserInformationManager.GetSharedInstance ().AddItems (itemKey, 3);
 
 			if (GlobalTopGoodController.GetInstance () != null)
 				GlobalTopGoodController.GetInstance ().UpdateMoney ();
@@ -680,13 +686,6 @@ public class GlobalReadyController : SceneBehaviour
             UserSaveDataManager.Instance.SaveWallet();
 
             Dictionary<int, int> items = UserInformationManager.GetSharedInstance().GetItems();
-
-            // The server identifies items by the online key: button 0 is 3, button 1 is 1, button
-            // 2 is 2.
-            int itemType = 0;
-            if (_CurrentselectItemIndex == 0) itemType = 3;
-            else if (_CurrentselectItemIndex == 1) itemType = 1;
-            else itemType = 2;
 
             if (UserInformationManager.GetSharedInstance().GetIsGuestMode() == false)
             {
@@ -703,7 +702,7 @@ public class GlobalReadyController : SceneBehaviour
 
             // After a purchase, the item's selection is flipped, so an unselected item becomes
             // selected.
-            SelelctItemSetting(_CurrentselectItemIndex, !selectItemData[_CurrentselectItemIndex].AsBool, items[_CurrentselectItemIndex + 1]);
+            SelelctItemSetting(_CurrentselectItemIndex, !selectItemData[_CurrentselectItemIndex].AsBool, items[itemKey]);
         }
 
         // This runs whether or not the purchase went through, to hand input back to this popup

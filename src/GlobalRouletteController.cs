@@ -528,10 +528,14 @@ public class GlobalRouletteController : SceneBehaviour
                 type == UserItemType.WIND ||
                 type == UserItemType.ALLSTACK)
             {
-                // The item codes start at 300. The offset is mapped to the index AddItems expects,
-                // with 1 and 3 swapped. For example, code 301 becomes 3 and code 303 becomes 1.
+                // The item codes start at 300. The offset is mapped to the guest's key: code 301
+                // (Bat) becomes 2, 302 (3 Line) 3 and 303 (Move+3) 1, as the Ready popup reads them.
                 int itemIndex = (int)type - 300;
                 if (itemIndex == 1)
+                {
+                    itemIndex = 2;
+                }
+                else if (itemIndex == 2)
                 {
                     itemIndex = 3;
                 }

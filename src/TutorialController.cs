@@ -275,8 +275,8 @@ public class TutorialController : SceneBehaviour
 	
 	void EndCloseTween (object sender)
 	{					
-		// For tutorials 5, 22 and 32 the menu's UI manager is left as it is when the popup closes.
-		if(GlobalMainMenuManager.GetInstance() != null && _tutorialIndex != 5 && _tutorialIndex != 22 && _tutorialIndex != 32)
+		// For tutorials 5, 22 and 35 the menu's UI manager is left as it is when the popup closes.
+		if(GlobalMainMenuManager.GetInstance() != null && _tutorialIndex != 5 && _tutorialIndex != 22 && _tutorialIndex != 35)
 			GlobalMainMenuManager.GetInstance().SetEnableTkUIManager(true);
 
 		if(_tutorialIndex != 15)

@@ -86,6 +86,30 @@ public class ServicesTests
 		Assert.Equal(gems + 10, Gems());
 	}
 
+	// A guest's roulette prize is a Bat (the first entry of its saved roll): the Ready popup counts
+	// it on the Bat button, not on 3 Line (issue 22).
+	[Fact]
+	public void AGuestsBatPrizeFromTheRouletteCountsOnTheBatButton()
+	{
+		GameRun.GuestOnTheMap();
+		PlayerPrefs.SetString("GUSET_ROULETTE_LIST", "{\"\":{\"type\":\"301\",\"count\":\"1\"},\"\":{\"type\":\"101\",\"count\":\"30\"},\"\":{\"type\":\"303\",\"count\":\"1\"},\"\":{\"type\":\"201\",\"count\":\"2\"},"
+			+ "\"\":{\"type\":\"101\",\"count\":\"350\"},\"\":{\"type\":\"201\",\"count\":\"1\"},\"\":{\"type\":\"303\",\"count\":\"1\"},\"\":{\"type\":\"301\",\"count\":\"1\"}}");
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_TopLeft/Button_Roulette"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Roulette(Clone)/TweenObject/Sprite_RouletteCenter_02"));
+		Driver.RunSeconds(7);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_Default(Clone)/TweenObject/Button_Ok"));
+		Driver.RunSeconds(0.5f);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Roulette(Clone)/TweenObject/Button_Close"));
+		Driver.RunSeconds(0.5f);
+
+		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
+		Driver.RunSeconds(1);
+		const string items = "UI Root/Camera/UI_Ready(Clone)/TweenObject/Item/";
+		Assert.Contains("label=\"1\"", Driver.Tree(items + "Button_Item_02"));
+		Assert.Contains("label=\"0\"", Driver.Tree(items + "Button_Item_03"));
+	}
+
 	[Fact]
 	public void TheBackKeyClosesOnlyTheTopPopup()
 	{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,43 @@ public class WebServerTests
 	static Wallet Wallet()
 	{
 		return UserInformationManager.GetSharedInstance().GetWallet();
+	}
+
+	static WebProtocol.Response Send(WebProtocol.Request request)
+	{
+		WebProtocol.Response got = null;
+		Assert.True(WebServerManagerInstance.Instance().AsyncProcess(() => request, r => got = r));
+		Assert.True(Driver.RunUntil(() => got != null, 10));
+		return got;
+	}
+
+	// A request in the signed-in member's session, as the game's requests are sent (the answer's
+	// code 0 checked).
+	static void Post(string url, string request)
+	{
+		using (var http = new HttpClient(new HttpClientHandler { UseCookies = false }))
+		{
+			var message = new HttpRequestMessage(HttpMethod.Post, GameRun.Web.BaseUrl + url)
+			{
+				Content = new FormUrlEncodedContent(new Dictionary<string, string> { { "request", Encoder.AES_encrypt(request) } }),
+			};
+			message.Headers.Add("Cookie", (string)Cookie.Instance().GetCookie["Cookie"]);
+			Assert.Contains("\"code\":0,", Encoder.AES_decrypt(http.SendAsync(message).Result.Content.ReadAsStringAsync().Result));
+		}
+	}
+
+	// Stage 1 from the map's button through its tutorial, as the README's session plays it.
+	static void StartStageOne()
+	{
+		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "StageScene", 20));
+		Driver.RunSeconds(5);
+		Assert.True(Driver.Click("UI Root/GameTutorialManager/PopUp/Button_Next"));
+		Driver.RunSeconds(2);
+		Assert.True(Driver.Click("UI Root/GameTutorialManager/PopUp/Button_Next"));
+		Driver.RunSeconds(2);
 	}
 
 	[Fact]
@@ -82,18 +120,11 @@ public class WebServerTests
 		Assert.True(Driver.Click("UI Root/MainMenu/UI_Roulette(Clone)/TweenObject/Sprite_RouletteCenter_02"));
 		Driver.RunSeconds(7);
 		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_Default(Clone)/TweenObject/Button_Ok"));
-		Func<WebProtocol.Request, WebProtocol.Response> send = request =>
-		{
-			WebProtocol.Response got = null;
-			Assert.True(WebServerManagerInstance.Instance().AsyncProcess(() => request, r => got = r));
-			Assert.True(Driver.RunUntil(() => got != null, 10));
-			return got;
-		};
-		Assert.Equal(0, send(new WebProtocol.ToServer.GetWallet()).code);
+		Assert.Equal(0, Send(new WebProtocol.ToServer.GetWallet()).code);
 		int[] paid = { Wallet().GetCoin(), Wallet().GetGem(), Wallet().GetHeart() };
 
-		Assert.Equal((int)WebProtocolErrorManager.ErrorCode.InvalidTry, send(new WebProtocol.ToServer.AcceptAdsRoulette()).code);
-		send(new WebProtocol.ToServer.GetWallet());
+		Assert.Equal((int)WebProtocolErrorManager.ErrorCode.InvalidTry, Send(new WebProtocol.ToServer.AcceptAdsRoulette()).code);
+		Send(new WebProtocol.ToServer.GetWallet());
 		Assert.Equal(paid, new[] { Wallet().GetCoin(), Wallet().GetGem(), Wallet().GetHeart() });
 	}
 
@@ -103,16 +134,8 @@ public class WebServerTests
 	public void TheExtraMovesOfferAfterTheLastMoveIsPaidOnceOnTheServer()
 	{
 		GameRun.SignInToTheMap("t19-moves-" + Guid.NewGuid().ToString("N"));
-		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage1/StageButton(Clone)"));
-		Driver.RunSeconds(1);
-		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
-		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "StageScene", 20));
-		// Stage 1's tutorial, as the README's session plays it; its swipe is the last move.
-		Driver.RunSeconds(5);
-		Assert.True(Driver.Click("UI Root/GameTutorialManager/PopUp/Button_Next"));
-		Driver.RunSeconds(2);
-		Assert.True(Driver.Click("UI Root/GameTutorialManager/PopUp/Button_Next"));
-		Driver.RunSeconds(2);
+		StartStageOne();
+		// The README's swipe is the last move.
 		GamePlayManager.Instance.PlusMoveCount(1 - GamePlayManager.Instance.GetMoveCount());
 		Assert.True(Driver.Drag("CardBoard/Card2_2", 0, 80));
 		const string offer = "UI Root/UI_Popup_ItemBuy(Clone)";
@@ -123,6 +146,56 @@ public class WebServerTests
 		Driver.RunSeconds(1);
 		Assert.Equal(5, GamePlayManager.Instance.GetMoveCount());
 		Assert.Equal(0, Wallet().GetGem());
+	}
+
+	// A new member clears stage 1's fixed board in seven swaps: the clear popup shows the first
+	// clear's reward, 100 coins and a heart, as the server pays it (issue 22).
+	[Fact]
+	public void AMembersFirstClearOfStageOneShowsTheFirstClearReward()
+	{
+		GameRun.SignInToTheMap("t22-clear-" + Guid.NewGuid().ToString("N"));
+		StartStageOne();
+		foreach (int[] swap in new[] { new[] { 2, 2, 80, 0 }, new[] { 1, 0, 0, -80 }, new[] { 1, 1, 80, 0 }, new[] { 4, 2, 0, -80 }, new[] { 3, 2, 80, 0 }, new[] { 3, 2, 0, -80 }, new[] { 4, 3, 0, -80 } })
+		{
+			Assert.True(Driver.Drag(GameCardManager.Instance._cardArray[swap[0], swap[1]].gameObject, swap[2], swap[3]));
+			Driver.RunSeconds(5);
+		}
+		const string reward = "UI Root/UI_Clear(Clone)/TweenObject/Popup/Sprite_RewardBg";
+		Assert.True(Driver.RunUntil(() => Driver.FindPath(reward) != null, 30));
+		Driver.RunSeconds(1);
+		Assert.Contains("Sprite_Reward_02 label=\"x100\"", Driver.Tree(reward));
+		Assert.True(Driver.FindPath(reward + "/Sprite_Reward_01").activeSelf);
+	}
+
+	// A member whose stages 1-21 are cleared on the server (posted in its session as its plays are, the gate
+	// after 15 opened with gems) gets stage 22's three bats on its Ready popup and buys Move+3 there:
+	// the Move+3 button counts the 3 bought on its own key, the bats stay 3 (issue 22).
+	[Fact]
+	public void AMembersPurchaseOnTheReadyPopupCountsOnTheItemBought()
+	{
+		string member = "t22-buy-" + Guid.NewGuid().ToString("N");
+		GameRun.SignInToTheMap(member);
+		for (int stage = 1; stage <= 21; stage++)
+		{
+			Post("stage/begin_stage.php", "{\"stage_idx\":" + stage + "}");
+			Post("stage/end_stage.php", "{\"stage_idx\":" + stage + ",\"clear\":1,\"clear_rate\":1,\"clear_score\":0}");
+			if (stage == 15) Post("main/send_gateway_help.php", "{\"type\":2}");
+		}
+		GameRun.SignInToTheMap(member);
+		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_2/Stage22/StageButton(Clone)"));
+		Driver.RunSeconds(1);
+		for (int page = 0; page < 2; page++)
+		{
+			Assert.True(Driver.Click("UI Root/Camera/Tutorial_Popup(Clone)/PopUp/Button_Next"));
+			Driver.RunSeconds(0.5f);
+		}
+		const string items = "UI Root/Camera/UI_Ready(Clone)/TweenObject/Item/";
+		Assert.True(Driver.Click(items + "Button_Item_01"));
+		Driver.RunSeconds(0.5f);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_ItemBuy(Clone)/TweenObject/Button_Buy"));
+		Driver.RunSeconds(0.5f);
+		Assert.Contains("label=\"3\"", Driver.Tree(items + "Button_Item_01"));
+		Assert.Contains("label=\"3\"", Driver.Tree(items + "Button_Item_02"));
 	}
 
 	// A session the server did not issue: the mail box's request is refused with InvalidCookie and
