@@ -10,7 +10,7 @@ namespace UnityEngine
 		const int DragFrames = 5;
 
 		// A tap on the object at path: its tk2dUIItem gets OnDown, OnUp and OnClick (the pointer at the
-		// object), then its UIEventListener.onClick and uGUI Button.onClick run. Nothing happens on a
+		// object) while the scene's tk2dUIManager, which hands touches to the items, is enabled; then its UIEventListener.onClick and uGUI Button.onClick run. Nothing happens on a
 		// missing or inactive object or a disabled UIButton. False when nothing handled the tap.
 		// "GUI:title" presses the OnGUI button of that title.
 		public static bool Click(string path)
@@ -39,7 +39,7 @@ namespace UnityEngine
 			{
 				Vector3 pos = go.transform.position;
 				tk2dUIItem item = go.Existing<tk2dUIItem>();
-				if (item != null && item.HasHandlers)
+				if (item != null && item.HasHandlers && tk2dUIManager.Instance.enabled)
 				{
 					SetPointer(pos, true, false);
 					item.RaiseDown();
@@ -68,7 +68,7 @@ namespace UnityEngine
 			return handled;
 		}
 
-		// A press on the object at path (its tk2dUIItem gets OnDown), a move by dx,dy over a few frames,
+		// A press on the object at path (its tk2dUIItem gets OnDown while the tk2dUIManager is enabled), a move by dx,dy over a few frames,
 		// then a release (OnUp). False on a missing or inactive object.
 		public static bool Drag(string path, float dx, float dy)
 		{
@@ -81,7 +81,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			tk2dUIItem item = go.Existing<tk2dUIItem>();
+			tk2dUIItem item = tk2dUIManager.Instance.enabled ? go.Existing<tk2dUIItem>() : null;
 			Vector3 start = go.transform.position;
 			SetPointer(start, true, false);
 			if (item != null) item.RaiseDown();
