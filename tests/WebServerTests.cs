@@ -186,8 +186,8 @@ public class WebServerTests
 		Assert.True(Driver.FindPath(reward + "/Sprite_Reward_01").activeSelf);
 	}
 
-	// A member whose stages 1-21 are cleared on the server (posted in its session as its plays are, the gate
-	// after 15 opened with gems) gets stage 22's three bats on its Ready popup and buys Move+3 there:
+	// A member whose stages 1-21 are cleared on the server (posted in its session as its plays are, stage 5's
+	// three Move+3 used on stages 6-8, the gate after 15 opened with gems) gets stage 22's three bats on its Ready popup and buys Move+3 there:
 	// the Move+3 button counts the 3 bought on its own key, the bats stay 3 (issue 22).
 	[Fact]
 	public void AMembersPurchaseOnTheReadyPopupCountsOnTheItemBought()
@@ -196,7 +196,7 @@ public class WebServerTests
 		GameRun.SignInToTheMap(member);
 		for (int stage = 1; stage <= 21; stage++)
 		{
-			Post("stage/begin_stage.php", "{\"stage_idx\":" + stage + "}");
+			Post("stage/begin_stage.php", "{\"stage_idx\":" + stage + (stage >= 6 && stage <= 8 ? ",\"use_items\":{\"0\":3}" : "") + "}");
 			Post("stage/end_stage.php", "{\"stage_idx\":" + stage + ",\"clear\":1,\"clear_rate\":1,\"clear_score\":0}");
 			if (stage == 15) Post("main/send_gateway_help.php", "{\"type\":2}");
 		}
@@ -215,6 +215,32 @@ public class WebServerTests
 		Driver.RunSeconds(0.5f);
 		Assert.Contains("label=\"3\"", Driver.Tree(items + "Button_Item_01"));
 		Assert.Contains("label=\"3\"", Driver.Tree(items + "Button_Item_02"));
+	}
+
+	// Stage 5's tutorial (issue 27): a member with no Move+3 is given three on the phone, picks one
+	// and starts; the server tops the item up as the game does, so the stage starts with 22 + 3
+	// moves and the loading scene's GetUserInfo brings back the server's two.
+	[Fact]
+	public void AMemberFollowingStageFivesTutorialStartsWithMovePlusThree()
+	{
+		string member = "t27-move3-" + Guid.NewGuid().ToString("N");
+		GameRun.SignInToTheMap(member);
+		for (int stage = 1; stage <= 4; stage++)
+		{
+			Post("stage/begin_stage.php", "{\"stage_idx\":" + stage + "}");
+			Post("stage/end_stage.php", "{\"stage_idx\":" + stage + ",\"clear\":1,\"clear_rate\":1,\"clear_score\":0}");
+		}
+		GameRun.SignInToTheMap(member);
+		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_0/Stage5/StageButton(Clone)"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/Tutorial_Popup(Clone)/PopUp/Button_Next"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Item/Button_Item_01"));
+		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "StageScene", 20));
+		Driver.RunSeconds(5);
+		Assert.Equal(25, GamePlayManager.Instance.GetMoveCount());
+		Assert.Equal(2, UserInformationManager.GetSharedInstance().GetItems()[3]);
 	}
 
 	// A session the server did not issue: the mail box's request is refused with InvalidCookie and

@@ -954,12 +954,18 @@ public class WebServer
 		};
 	}
 
+	// The item each tutorial hands out while its stage is not cleared (GlobalReadyController.AddItem, GameTutorialManager.Init).
+	static readonly Dictionary<int, int> TutorialItems = new Dictionary<int, int> { [5] = 3, [8] = 4, [11] = 5, [22] = 1, [27] = 6, [35] = 2 };
+
 	/// <summary>A stage is open up to one past the highest clear; it takes a heart and the items the player took in.</summary>
 	JsonObject BeginStage(JsonObject u, JsonNode r)
 	{
 		int stage = Int(r["stage_idx"]);
 		int open = u["stage_clear"].AsArray().Select(c => Int(c["stage_idx"])).DefaultIfEmpty(0).Max() + 1;
 		if (stage < 1 || stage > open) throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidTry);
+		// As the game does, a tutorial's item is topped up to 3 on an uncleared stage.
+		if (TutorialItems.TryGetValue(stage, out int given) && !u["stage_clear"].AsArray().Any(c => Int(c["stage_idx"]) == stage))
+			AddItem(u, given, Math.Max(0, 3 - Int(u["item"][given.ToString()])));
 		foreach (var item in Values(r["use_items"]))
 			if (Int(u["item"][Str(item)]) <= 0) throw new Refused(WebProtocolErrorManager.ErrorCode.InvalidTryItem);
 		Spend(u, "heart", 1);
