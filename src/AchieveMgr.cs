@@ -19,11 +19,11 @@ public class AchievementData
     public bool[] send;
     public double[] progress;
 
-    private int buyRubyCount = 0;
-    private int pvpWinCount = 0;
-    private int pvpLoseCount = 0;
-    private int viewADCount = 0;
-    private int pvpCount = 0;
+    [SerializeField] private int buyRubyCount = 0;
+    [SerializeField] private int pvpWinCount = 0;
+    [SerializeField] private int pvpLoseCount = 0;
+    [SerializeField] private int viewADCount = 0;
+    [SerializeField] private int pvpCount = 0;
 
     public AchievementData()
     {
@@ -186,6 +186,8 @@ public class AchieveMgr : Singleton<AchieveMgr>
         if (!isSuccess || unSendingList.Count == 0)
         {
             isLock = false;
+            if (waitList.Count > 0)
+                UnlockAchievement(waitList.Dequeue());
         }
         else
         {
@@ -297,6 +299,7 @@ public class AchieveMgr : Singleton<AchieveMgr>
         int[] rubyCount = { 10, 100, 500 };
         AchievementKey[] keys = { AchievementKey.VIP, AchievementKey.VVIP, AchievementKey.VVVIP };
         data.AddRubyCount(addRuby);
+        Save();
         
         for (int i = 0; i < rubyCount.Length; i++)
         {
@@ -314,6 +317,7 @@ public class AchieveMgr : Singleton<AchieveMgr>
     public void AddPVPResult(bool isWin)
     {
         data.AddPVPResult(isWin);
+        Save();
         Debug.LogWarning("PVP Update");
         Debug.LogWarning(isWin);
 
@@ -340,6 +344,7 @@ public class AchieveMgr : Singleton<AchieveMgr>
         int[] viewCount = { 1, 100 };
         AchievementKey[] keys = { AchievementKey.RouletteBeginner, AchievementKey.RouletteMania };
         data.AddADCount();
+        Save();
 
         for (int i = 0; i < viewCount.Length; i++)
         {

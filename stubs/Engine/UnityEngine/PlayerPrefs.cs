@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
@@ -69,7 +71,25 @@ namespace UnityEngine
 	// Public fields (and [SerializeField] ones) as JSON.
 	public static class JsonUtility
 	{
-		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions
+		{
+			IncludeFields = true,
+			TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { AddSerializeFields } }
+		};
+
+		// As in Unity, a private field marked [SerializeField] is written and read too.
+		static void AddSerializeFields(JsonTypeInfo info)
+		{
+			if (info.Kind != JsonTypeInfoKind.Object) return;
+			foreach (FieldInfo f in info.Type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			{
+				if (!f.IsDefined(typeof(SerializeField), false)) continue;
+				JsonPropertyInfo p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
+				p.Get = f.GetValue;
+				p.Set = f.SetValue;
+				info.Properties.Add(p);
+			}
+		}
 
 		public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
 
