@@ -1584,6 +1584,7 @@ public class CardController : MonoBehaviour
 			 	if (!_IsLock && GamePlayManager.Instance.GetGameCardManager().GetGameCardMoveState() == Common.GameCardMoveState.NONE && cardPressResult && _isEnable)
 				{
 					_isSwipe = cardPressResult;
+					_isAuto = false;
 					GamePlayManager.Instance.GetGameCardManager().AllSetIsSelectCard(false);
 					if(GamePlayManager.Instance.GetGameCardManager().CheckMoveCardType(_cardType))
 					{
@@ -2715,7 +2716,7 @@ public class CardController : MonoBehaviour
 			CardController tempary = Cardarray[Emptycard.x, Emptycard.y];
 			GamePlayManager.Instance.GetGameCardManager()._cardArray[Emptycard.x, Emptycard.y] = this;
 			GamePlayManager.Instance.GetGameCardManager()._cardArray[_cardPosition.x, _cardPosition.y] = tempary;
-			GamePlayManager.Instance.GetGameCardManager()._cardArray[Emptycard.x, Emptycard.y].SetCardPosition(temp);
+			tempary.SetCardPosition(temp);
 			SetCardPosition(Emptycard);
 			
 			_dropPositionList.Add(GamePlayManager.Instance.GetGameCardManager().IndexToPosition( new Vector2 (Emptycard.x, Emptycard.y) ));
