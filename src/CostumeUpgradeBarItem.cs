@@ -336,7 +336,8 @@ public class CostumeUpgradeBarItem : MonoBehaviour
 							var _res = r as WebProtocol.ToClient.CostumeUpgrade;
 
 							// On success the row is redrawn from UserInformationManager data. With
-							// any other code the button stays disabled.
+							// any other code an error popup is shown; the button is re-enabled unless
+							// that popup retries the request.
 							if(_res.code == 0)
 							{
 									Settting();
@@ -347,12 +348,21 @@ public class CostumeUpgradeBarItem : MonoBehaviour
 											SelectCostume(_costumeIndex);
 									}
 							}
+							else
+							{
+									if (!WebProtocolErrorManager.ManagingWebWebProtocolError (UICamera.mainCamera.transform, _res.code, RetryConnect)) {
+											_upgradeButton.isEnabled = true;
+											PopUpController.InstanceUnknownError (UICamera.mainCamera.transform);
+									}
+							}
 					};
 
-					// When the request cannot be queued, only the progress indicator is closed.
+					// When the request cannot be queued, the progress indicator is closed and a
+					// network-error popup retries it; the button stays disabled until that ends.
 					if(!webServerManager.AsyncProcess(requeset, res))
 					{
 						ProtocolProgressManager.GetSharedInstance(UICamera.mainCamera.transform).End();
+						PopUpController.Instance (UICamera.mainCamera.transform, TextManager.Instance.GetText ("ERR_POP_TITLE_NETWORK_ERROR"), StageTextScirptController.Instance.GetTextIndex (66), false, RetryConnect);
 					}
 
 			}
