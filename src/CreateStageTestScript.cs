@@ -15,6 +15,8 @@ public class CreateStageTestScript : MonoBehaviour
 
     public int _stageNum = 120;
 
+    private bool _startPressed = false;
+
     // Use this for initialization
     void Start()
     {
@@ -68,6 +70,7 @@ public class CreateStageTestScript : MonoBehaviour
     /// </summary>
     void StatGame(GameObject go){
 
+        _startPressed = true;
         Authorized();
     }
 
@@ -99,10 +102,13 @@ public class CreateStageTestScript : MonoBehaviour
         
          
                 // _stageNum is read when the response runs, not when the request was built. So the
-                // level stored is the one shown on the label at that moment, even for the sign-in
-                // started from Start before the saved value was loaded.
-                DefineManager.Instance().SetDefine(DefineType.CURRENT_STAGE, _stageNum);
-                LoadingSceneManager.GetSharedInstance().LoadingScene(SceneType.Play, SceneType.Title);
+                // level stored is the one shown on the label at that moment. The sign-in started
+                // from Start only authorizes; gameplay loads after the start button is pressed.
+                if (_startPressed)
+                {
+                    DefineManager.Instance().SetDefine(DefineType.CURRENT_STAGE, _stageNum);
+                    LoadingSceneManager.GetSharedInstance().LoadingScene(SceneType.Play, SceneType.Title);
+                }
             }
             else {
 
