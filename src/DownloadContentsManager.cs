@@ -143,6 +143,11 @@ public class DownloadContentsManager : SceneBehaviour {
 		if (www.isDone) {
 			Debug.Log ("[[DDLLCC]] " + contentsName);
 
+			if (www.error != null || www.assetBundle == null) {
+				callback (null);
+				yield break;
+			}
+
 			UnityEngine.Object[] testobjs = www.assetBundle.LoadAllAssets ();
 			for (int k = 0; k < testobjs.Length; k++) {
 				Debug.Log (">> " + testobjs [k].name +" "+ testobjs [k].GetType ());
