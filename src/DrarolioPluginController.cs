@@ -93,7 +93,7 @@ public class DrarolioPluginController : MonoBehaviour
     {
 		DateTime baseDt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     	JSONArray arrayJson = new JSONArray();
-    	arrayJson.Add((time - baseDt).TotalMilliseconds.ToString());
+    	arrayJson.Add((time.ToUniversalTime() - baseDt).TotalMilliseconds.ToString());
     	arrayJson.Add (title);
 		arrayJson.Add (message);
 
