@@ -26,6 +26,7 @@ public class FaceBookController : MonoBehaviour
 
     bool[] isApiSuccess = new bool[2] { false, false };
     bool isLoginError = false;
+    bool isFriendPaging = false;
 
     void Awake()
     {
@@ -71,9 +72,20 @@ public class FaceBookController : MonoBehaviour
 
     }
 
+    private void OnLoginApiError()
+    {
+        if (isLoginError == false && _LogInCompleteEventDelgate != null)
+        {
+            _LogInCompleteEventDelgate(false);
+        }
+        isLoginError = true;
+        _TweenObject.gameObject.SetActive(false);
+    }
+
     public void FaceBookLogIn(Common.NvoidEventSetBoolHandler hdr = null)
     {
         _LogInCompleteEventDelgate = hdr;
+        isLoginError = false;
 
         if (FB.IsLoggedIn == false)
         {
@@ -192,7 +204,7 @@ public class FaceBookController : MonoBehaviour
             }
             else
             {
-                isLoginError = true;
+                OnLoginApiError();
             }
         });
     }
@@ -215,6 +227,7 @@ public class FaceBookController : MonoBehaviour
                 print(" COunt : " + _lResult["data"].Count);
                 if (_lResult["data"].Count != 0)
                 {
+                    isFriendPaging = paging != string.Empty;
                     FriendFromjson(_lResult["data"], false);
                 }
                 if (_lResult["paging"] != null)
@@ -226,18 +239,20 @@ public class FaceBookController : MonoBehaviour
                     else
                     {
                         _TweenObject.gameObject.SetActive(false);
+                        isApiSuccess[(int)COMMAPISUCCESS.MYFRINED] = true;
+                        SendDelegate();
                     }
                 }
                 else
                 {
                     _TweenObject.gameObject.SetActive(false);
+                    isApiSuccess[(int)COMMAPISUCCESS.MYFRINED] = true;
+                    SendDelegate();
                 }
-                isApiSuccess[(int)COMMAPISUCCESS.MYFRINED] = true;
-                SendDelegate();
             }
             else
             {
-                isLoginError = true;
+                OnLoginApiError();
             }
         }, dic);
         return;
@@ -289,7 +304,7 @@ public class FaceBookController : MonoBehaviour
     {
         if (UserInformationManager.GetSharedInstance() != null)
         {
-            if (UserInformationManager.GetSharedInstance().GetGameFriendsList().Count != 0)
+            if (isFriendPaging == false && UserInformationManager.GetSharedInstance().GetGameFriendsList().Count != 0)
             {
                 return;
             }
