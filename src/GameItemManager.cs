@@ -116,7 +116,7 @@ public class GameItemManager : MonoBehaviour
             ItemStateBarUpDown(type,true);
             _UseItemBottomLabel.text = StageTextScirptController.Instance.GetTextIndex(142);
 
-            // The back button cancels the item until CancelItem removes this handler.
+            // The back button cancels the item until CancelItem or SuccessItem removes this handler.
             AndroidBackButtonManager.GetSharedInstance().SetBackButtonEvent(BackButtonEvent);
 
         }
@@ -895,6 +895,7 @@ public class GameItemManager : MonoBehaviour
         // WebSerVerSuccess clears it. In guest mode it is never set, so this guard does not apply
         // there.
         if (isServerSend) return;
+        AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent(BackButtonEvent);
         if (GamePlayManager.Instance.GetGameType() == GameType.PVP)
         {
             GamePlayManager.Instance.GetGameCardManager().SetEnableAllCards(false);
