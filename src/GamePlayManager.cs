@@ -52,8 +52,8 @@ public class GamePlayManager : MonoBehaviour {
 
     public Phase PvpTurn;
     /// <summary>
-    /// Which seat this client holds in PVP. PvPHPSync and ResultPopUpOpen read it to map player1
-    /// and player2 onto MyGameInfor and EnemyGameInfor.
+    /// Which seat this client holds in PVP. PvPHPSync reads it to map player1 and player2 onto
+    /// MyGameInfor and EnemyGameInfor.
     /// </summary>
     public Phase PvpMyurn;
 
@@ -697,8 +697,8 @@ public class GamePlayManager : MonoBehaviour {
     int _SkillMaxCount = 15;
 
     /// <summary>
-    /// Checks types 1–4 against type 0's total only. compareCount is never updated, so it returns
-    /// the last of types 1–4 that beats type 0, or Blank if none does.
+    /// Checks types 1–4 against type 0's total only. compareCount follows the largest total found,
+    /// so it returns the largest of types 1–4 that beats type 0, or Blank if none does.
     /// </summary>
     public CardType GetPvPSuncheMaxCard()
     {
@@ -721,6 +721,7 @@ public class GamePlayManager : MonoBehaviour {
                 if (MyGameInfor._CardTotalDictionary[(CardType)i] > compareCount)
                 {
                     max = (CardType)i;
+                    compareCount = MyGameInfor._CardTotalDictionary[(CardType)i];
                 }
             }
         }
@@ -737,6 +738,7 @@ public class GamePlayManager : MonoBehaviour {
                 if (EnemyGameInfor._CardTotalDictionary[(CardType)i] > compareCount)
                 {
                     max = (CardType)i;
+                    compareCount = EnemyGameInfor._CardTotalDictionary[(CardType)i];
                 }
             }
         }
@@ -906,7 +908,7 @@ public class GamePlayManager : MonoBehaviour {
 	public bool _IsTutorialStage = false;
 
     /// <summary>
-    /// In PVP, a PvpMyurn of EnemyTurn makes the win/lose panel inverted compared with MyTurn.
+    /// In PVP, MyGameInfor already holds the local side, so both seats show the same win/lose panel.
     /// </summary>
     public void ResultPopUpOpen()
     {
@@ -938,11 +940,11 @@ public class GamePlayManager : MonoBehaviour {
             {
                 if (MyGameInfor._hp <= 0)
                 {
-                    StageUIManager.GetSharedInstance().ResultPanelShow(true);
+                    StageUIManager.GetSharedInstance().ResultPanelShow(false);
                 }
                 else if (EnemyGameInfor._hp <= 0)
                 {
-                    StageUIManager.GetSharedInstance().ResultPanelShow(false);
+                    StageUIManager.GetSharedInstance().ResultPanelShow(true);
                 }
             }
         }
@@ -1451,7 +1453,14 @@ public class GamePlayManager : MonoBehaviour {
 			}
 		};
 
-		ws.AsyncProcess(requestPacket, responsePacket);
+		bool isSuccessRequst = ws.AsyncProcess(requestPacket, responsePacket);
+
+		if (isSuccessRequst == false)
+		{
+			// 네트워크 에러 안내 UI출력
+			PopUpController.Instance(_uiRoot, TextManager.Instance.GetText("ERR_POP_TITLE_NETWORK_ERROR"), StageTextScirptController.Instance.GetTextIndex(66)
+			, false, RetryWebServerPlayLog);
+		}
 	}
 
 	void RetryWebServerPlayLog(bool isBool)
