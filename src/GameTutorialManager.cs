@@ -766,10 +766,10 @@ public class GameTutorialManager : MonoBehaviour
 			for (int i=0; i<missionlist.Count; i++) {
 				UIWidget[] objlist = missionlist[i].GetComponentsInChildren<UIWidget>();				
 				for (int j=0; j<objlist.Length; j++) {
-					// Only j indexes tempDepthList, so with more than one mission object every
-					// object gets the first object's saved depths. The list was filled across all
-					// objects in sequence.
-					objlist[j].depth = tempDepthList[j];
+					// Saved depths are taken from the front of tempDepthList, in the order the
+					// list was filled across all mission objects.
+					objlist[j].depth = tempDepthList[0];
+					tempDepthList.RemoveAt(0);
 				}
 			}
 			tempDepthList.Clear();
@@ -855,10 +855,13 @@ public class GameTutorialManager : MonoBehaviour
 		}
 
 		// Mission popup steps advance here and return early, closing the popup without calling
-		// TutorialPlay. Whatever code handles the popup close has to show the next step.
+		// TutorialPlay. Whatever code handles the popup close has to show the next step. An end
+		// step (a skip) closes the popup and goes on to the end path.
 		if(item.timing == TutorialTimingType.MissionPopup)
 		{
-			TutorialStepPlay ++;
+			if (!item.end) {
+				TutorialStepPlay ++;
+			}
 			_PopUpObject.SetActive(false);
 			_blackBoard.SetActive(false);
 			
@@ -870,7 +873,13 @@ public class GameTutorialManager : MonoBehaviour
 				StageGoalPopUpController.Instance.PopupEnd();
 			}
 		
-			return;
+			if (!item.end) {
+				return;
+			}
+		} else if (item.timing == TutorialTimingType.BackCard && item.end) {
+			if (_backCardHdr != null) {
+				_backCardHdr();
+			}
 		} else if (item.timing == TutorialTimingType.BackCard) {
 			// With no handler registered, the click does nothing and the step stays the same.
 			if (_backCardHdr != null) {
@@ -908,7 +917,9 @@ public class GameTutorialManager : MonoBehaviour
 
 			TutorialGamePlay(true);
 			
-			return;
+			if (!item.end) {
+				return;
+			}
 		}
 		else if(item.timing == TutorialTimingType.PVEAttackEnd)
 		{
