@@ -101,8 +101,7 @@ public class GlobalBottomRankController : SceneBehaviour
 
     void InitRank(List<StageRank> list)
     {
-        // A fresh item is added on each call and the previous ones are never removed, so a
-        // repeated refresh stacks new items over the old.
+        // The previous items are removed and a fresh item is added for each entry on each call.
         int tmpStageIndex = _stageIndex - 1;
 
         RankInfolist = list;
@@ -111,6 +110,13 @@ public class GlobalBottomRankController : SceneBehaviour
         {
             return;
         }
+
+        foreach (RankItem oldItem in _rankItemList)
+        {
+            if (oldItem != null)
+                Destroy(oldItem.gameObject);
+        }
+        _rankItemList.Clear();
 
         for (int i = 0; i < RankInfolist.Count; i++)
         {
