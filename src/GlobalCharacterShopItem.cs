@@ -78,8 +78,8 @@ public class GlobalCharacterShopItem : MonoBehaviour
 
 			CostumeInfo a = UserInformationManager.GetSharedInstance().GetCostumesInfo().Find(istype => istype.GetCostumeIndex() == costumeindex);
 
-			// This compares the wallet against GetUnlockPrice, while the coin price shown on the
-			// button comes from GetPrice in SetCostumeIndex. The two can differ for coin costumes.
+			// Both currencies compare the wallet against GetUnlockPrice, the price that
+			// SetCostumeIndex shows on the button.
 			if (a.GetUnlockPriceType() == (int)CostumeInfo.CostumePriceType.Gem && a.GetUnlockPrice() <= UserInformationManager.GetSharedInstance().GetWallet().GetGem())
 			{
 				BuyCostume(true);
@@ -142,7 +142,7 @@ public class GlobalCharacterShopItem : MonoBehaviour
 			{
 				UserInformationManager.GetSharedInstance().BuyCostume(costumeindex);
 				// Guest purchases always deduct gems, whatever the costume's price type. For
-				// example, a coin costume with GetPrice 500 still removes 500 gems here.
+				// example, a coin costume priced 500 still removes 500 gems here.
 				UserInformationManager.GetSharedInstance().GetWallet().AddGoods(WalletItemType.Gem, -_price);
 				Refresh();
 
@@ -333,8 +333,7 @@ public class GlobalCharacterShopItem : MonoBehaviour
 		_characterSprite.MakePixelPerfect();
 		_characterSprite.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
 		_buyGemButton.transform.FindChild("Label").GetComponent<UILabel>().text = a.GetUnlockPrice().ToString();
-		// The default price is the unlock price. Coin costumes overwrite it below with GetPrice,
-		// and the label is rewritten once _price is final.
+		// The price is the unlock price, also for coin costumes, which change only the icon below.
 		_price = (UserInformationManager.GetSharedInstance().GetCostumesInfo().Find(istype => istype.GetCostumeIndex() == costumeindex).GetUnlockPrice());
 
 		_gradeCardSprite.spriteName = a.GetGradeSpriteName();
@@ -343,7 +342,6 @@ public class GlobalCharacterShopItem : MonoBehaviour
 		if (a.GetUnlockPriceType() == (int)CostumeInfo.CostumePriceType.Coin)
 		{
 			_buyGemButton.transform.FindChild("Sprite_Goods").GetComponent<UISprite>().spriteName = string.Format("ic_gold_s");
-			_price = (UserInformationManager.GetSharedInstance().GetCostumesInfo().Find(istype => istype.GetCostumeIndex() == costumeindex).GetPrice());
 		}
 		_buyGemButton.transform.FindChild("Label").GetComponent<UILabel>().text = _price.ToString();
 
