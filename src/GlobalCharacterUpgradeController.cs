@@ -138,7 +138,6 @@ public class GlobalCharacterUpgradeController : SceneBehaviour
 		if (_costumeInfo.GetUnlockPriceType() == 3)
 		{
 			_buyButton.transform.FindChild("Sprite_Goods").GetComponent<UISprite>().spriteName = "ic_gold_s";
-			_price = UserInformationManager.GetSharedInstance().GetCostumesInfo().Find(istype => istype.GetCostumeIndex() == _costumeindex).GetPrice();
 		}
 
 		// This label is written on every open, even for owned costumes whose buy button Init has
@@ -409,7 +408,8 @@ public class GlobalCharacterUpgradeController : SceneBehaviour
                             GlobalCharacterShopController.GetInstance().CostumeListRefresh();
 
                             // Destroys the popup at once, skipping the close tween. The
-                            // back-button handler registered in Start is not removed on this path.
+                            // back-button handler registered in Start is removed first.
+                            AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent(BackButtonEvent);
                             EndCloseTween(null);
                         }
                         else if (buyCostume.code                                                                == 9)
