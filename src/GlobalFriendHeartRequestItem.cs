@@ -56,6 +56,8 @@ public class GlobalFriendHeartRequestItem : MonoBehaviour
 
     void InitFriendSetting()
 	{
+		StopAllCoroutines();
+
 		_profileNameLabel.color = CheckbeforeColor;
 
 		_profileNameLabel.text = _friend.friendFriendNickName;
