@@ -120,6 +120,8 @@ public class GlobalFriendKeyRequestItem : MonoBehaviour
 		//  친구 사진과 이름을 세팅해주기
 		
 
+		StopAllCoroutines();
+
 		_profileNameLabel.color = CheckbeforeColor;
 		_profileNameLabel.text = _friend.friendFriendNickName;
 

@@ -67,6 +67,12 @@ namespace UnityEngine
 				if (c.owner == this && c.routine == routine) c.done = true;
 		}
 
+		public void StopAllCoroutines()
+		{
+			foreach (Coroutine c in Coroutine.running)
+				if (c.owner == this) c.done = true;
+		}
+
 		public static void print(object message) { Debug.Log(message); }
 	}
 
