@@ -181,8 +181,9 @@ public class GlobalGamePauseController : SceneBehaviour
             GamePlayManager.Instance.SetGameState(Common.GameState.GameResult);
             GlobalTopGoodController.Instance(UICamera.mainCamera.transform);
             GlobalReadyController.Instance(UICamera.mainCamera.transform, GamePlayManager.Instance._stage);
-            // The pause popup is destroyed directly, without the slide-out tween and without
+            // The pause popup is destroyed directly, without the slide-out tween, after
             // removing its back button event.
+            AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent(BackButtonEvent);
             close(null);
         }
     }
