@@ -110,7 +110,7 @@ public class GlobalHeartShopController : SceneBehaviour
         int heart = UserInformationManager.GetSharedInstance().GetWallet().GetHeart();
 
         // With a full five hearts the buy button is turned off and nothing is spent.
-        if (heart == 5)
+        if (heart >= 5)
         {
             obj.GetComponent<UIButton>().isEnabled = false;
             return;
@@ -211,7 +211,10 @@ public class GlobalHeartShopController : SceneBehaviour
                     LocalNotificationManager.GetSharedInstance().RemoveLocalNotification( LocalNotificationManager.LocalNotificationID.HeartRecharge );
 				}
 
-                GlobalTopGoodController.GetInstance().UpdateMoney();
+                if (GlobalTopGoodController.GetInstance() != null)
+                {
+                    GlobalTopGoodController.GetInstance().UpdateMoney();
+                }
 
                 Debug.Log("Heart Buy : true");
                 Analytics.CustomEvent("Heart Buy", new Dictionary<string, object>()
