@@ -200,6 +200,7 @@ public class GlobalItemBuyController : SceneController
 
             TweenManager.GetSharedInstance().PositionEase( _tweenObject, TweenManager.EaseType.EaseInExpo, new Vector3( 0f, 1000f, 0f ), 0.3f, true, new EventHandler( EndCloseTween ), null );
             UISoundManager.GetShardInstance().PlayEffect( UISoundManager.SoundType.Popup );
+            AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent( BackButtonEvent );
             _callback( true );
         }
     }

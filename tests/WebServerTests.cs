@@ -147,6 +147,10 @@ public class WebServerTests
 		Driver.RunSeconds(1);
 		Assert.Equal(5, GamePlayManager.Instance.GetMoveCount());
 		Assert.Equal(0, Wallet().GetGem());
+		// The offer's back key handler went with it: a back press in play does not decline it.
+		Driver.Back();
+		Driver.RunSeconds(1);
+		Assert.Null(Driver.FindPath("UI Root/UI_Fail(Clone)"));
 	}
 
 	// pvp-rival last visited the lobby a season ago (the index its visit stored) and comes back: the
