@@ -165,6 +165,10 @@ public class GlobalMapGateButton : MonoBehaviour
         }
         else
         {
+            if (GlobalMainMenuManager.GetInstance() != null)
+            {
+                GlobalMainMenuManager.GetInstance().SetEnableTkUIManager(true);
+            }
         }
     }
     void RetryGetGatewayInfo(bool isBool)
