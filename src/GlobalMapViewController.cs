@@ -197,13 +197,13 @@ public class GlobalMapViewController : MonoBehaviour
 				Vector3 newPosition = Vector3.zero;
 
 				// Each gate follows 15 stages, so a value of 0 means no gate has been passed yet.
-				// A lookup only happens when the index is at least the known gate count and not 0,
+				// A lookup only happens when the index equals the known gate count and is not 0,
 				// and it reads entry thisGateIndex - 1.
 				int thisGateIndex = (lastindex + 1) / 15;
 				bool isGateWayOpen = false;
 
 				Debug.Log("GATE INDEX;; " + thisGateIndex + ", " + UserInformationManager.GetSharedInstance().GetGateInfomation().Count);
-				if(thisGateIndex >= UserInformationManager.GetSharedInstance().GetGateInfomation().Count && thisGateIndex != 0)
+				if(thisGateIndex == UserInformationManager.GetSharedInstance().GetGateInfomation().Count && thisGateIndex != 0)
 				{
 					GatewayInfomation gateInfo = UserInformationManager.GetSharedInstance().GetGateInfomation()[thisGateIndex - 1];
 					if(gateInfo != null)
@@ -341,7 +341,7 @@ public class GlobalMapViewController : MonoBehaviour
 		// been reached. If that gate is closed, the picture is pinned to the last stage before it.
 		// For example, gateCount 2 gives index 2 * 15 - 1 = 29.
 		int gateCount = (lastindex + 1) / 15;
-		if(UserInformationManager.GetSharedInstance().GetGateInfomation().Count > 0 && gateCount > 0)
+		if(UserInformationManager.GetSharedInstance().GetGateInfomation().Count >= gateCount && gateCount > 0)
 		{
 			GatewayInfomation gateInfo = UserInformationManager.GetSharedInstance().GetGateInfomation()[gateCount - 1];
 			if(gateInfo != null)
