@@ -99,7 +99,7 @@ public class GlobalPvPItemReadyController : SceneBehaviour
         _selectItemIndex = _item;
 
         Dictionary<int, int> _userItems = UserInformationManager.GetSharedInstance().GetItems();
-        if (_userItems[_item] <= 0)
+        if (!_userItems.ContainsKey(_item) || _userItems[_item] <= 0)
         {
             if (_buttonIndex == 1)//블록 1개 파괴
             {
