@@ -187,6 +187,8 @@ public class GlobalTitleSceneController : MonoBehaviour {
 		_gamePlayButton.gameObject.SetActive( false );
 		if( FaceBookController.GetSharedInstance().IsFaceBookLoggedin() == false )
 		FaceBookController.GetSharedInstance().FaceBookLogIn( FaceBookLoginComplete );
+		else
+		FaceBookLoginComplete( true );
 	}
 	
 	void FaceBookLoginComplete( bool isSuccess )
