@@ -156,10 +156,10 @@ public class LoadingSceneManager : SceneController {
 
 			if( ! _isPvp ) {
 				message = _mainToTitleMessage;
-				SetLoadingCount( 1 );
+				SetLoadingCount( 0 );
 			} else {
 				message = _mainToPVPMessage;
-				SetLoadingCount( 1 );
+				SetLoadingCount( 0 );
 			}
 		}
 		else if( _loadScene == SceneType.Pvp)
@@ -518,6 +518,7 @@ public class LoadingSceneManager : SceneController {
 		
 		if (!webInstance.AsyncProcess(requstFunc, responseFunc))
 		{
+			CatchNetworkError();
 		}
 	}
 
@@ -550,6 +551,7 @@ public class LoadingSceneManager : SceneController {
 		
 		if (!webInstance.AsyncProcess(requstFunc, responseFunc))
 		{
+			CatchNetworkError();
 		}
 	}
 
@@ -581,6 +583,7 @@ public class LoadingSceneManager : SceneController {
 		
 		if (!webInstance.AsyncProcess(requstFunc, responseFunc))
 		{
+			CatchNetworkError();
 		}
 	}
 
@@ -612,6 +615,7 @@ public class LoadingSceneManager : SceneController {
 		
 		if (!webInstance.AsyncProcess(requstFunc, responseFunc))
 		{
+			CatchNetworkError();
 		}
 	}
 
