@@ -530,7 +530,7 @@ public class NextEpisodeController : SceneBehaviour
 			_keyTimerLabelList[0].text = string.Format("{0:0#}", 23 - t.Hours) + ":" + string.Format("{0:0#}", 59 - t.Minutes) + ":" + string.Format("{0:0#}", 59 - t.Seconds);
 		}else if (openCount == 1) {
 			
-			if (t.Hours == 0 && t.Minutes == 0 && t.Seconds == 0) {
+			if (t.Hours == 0 && t.Minutes == 0 && t.Seconds == 0 && _gateInfo.GetHelpList()[0] == 0) {
 				_gateInfo.SetHelpList(0, 1);
 				InitGateUI();
 				_keyTimerLabelList[0].text = "00:00:00";
@@ -539,7 +539,7 @@ public class NextEpisodeController : SceneBehaviour
 			_keyTimerLabelList[1].text = string.Format("{0:0#}", 23 - t.Hours) + ":" + string.Format("{0:0#}", 59 - t.Minutes) + ":" + string.Format("{0:0#}", 59 - t.Seconds);
 		}else if (openCount == 2) {
 			
-			if (t.Hours == 0 && t.Minutes == 0 && t.Seconds == 0) {
+			if (t.Hours == 0 && t.Minutes == 0 && t.Seconds == 0 && _gateInfo.GetHelpList()[1] == 0) {
 				_gateInfo.SetHelpList(1, 1);
 				InitGateUI();
 				_keyTimerLabelList[1].text = "00:00:00";
