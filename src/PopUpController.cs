@@ -43,6 +43,8 @@ public class PopUpController : SceneController
 
 	bool _isNoAnimation;
 
+	bool _isClosing;
+
 	/// <summary>
 	/// Alert with title and body. With isEmpty no buttons are wired, so only the back button can
 	/// close it. Also disables the main menu UI manager, which is re-enabled on close.
@@ -279,6 +281,11 @@ public class PopUpController : SceneController
     /// </summary>
     void ProcessCloseButton (GameObject sender)
     {
+        if (_isClosing)
+        {
+            return;
+        }
+        _isClosing = true;
         if (GlobalMainMenuManager.GetInstance() != null)
         {
             GlobalMainMenuManager.GetInstance().SetEnableTkUIManager(true);
@@ -342,6 +349,7 @@ public class PopUpController : SceneController
         _callback = callback;
         _popUp = go;
         _titleLabel.text = title;
+        _messageLabel2.text = body;
         _imageSpriteObject.SetActive(true);
         _imageSprite2.gameObject.SetActive(false);
         _imageSprite3.gameObject.SetActive(false);

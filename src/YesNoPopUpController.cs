@@ -22,6 +22,7 @@ public class YesNoPopUpController : SceneController
     UIButton						_closeButton;
     UIButton                         _noButton;
     UISprite                        _backgroundSprite;
+    bool                            _isClosing;
     #region Public Unity method
 
 
@@ -108,6 +109,9 @@ public class YesNoPopUpController : SceneController
     // Process Close Button
     void ProcessCloseButton(GameObject sender)
     {
+        if (_isClosing)
+            return;
+        _isClosing = true;
         // The callback runs before the closing tween starts, while the popup still exists.
         if (_callback != null)
         {

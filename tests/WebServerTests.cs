@@ -108,6 +108,23 @@ public class WebServerTests
 		Driver.RunSeconds(0.5f);
 		Assert.Equal(new[] { 0, 6000 }, new[] { Wallet().GetGem(), Wallet().GetCoin() });
 		Assert.Contains("label=\"6,000\"", Driver.Tree(Goods + "/Sprite_GoldBg"));
+
+		// The coins pay for the rabbit's first HP upgrade (500) in the character shop: a double tap
+		// on the confirm popup's OK during its closing slide upgrades and pays once.
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_GoodsShop(Clone)/TweenObject/Button_Close"));
+		Driver.RunSeconds(0.5f);
+		Assert.True(Driver.Click("UI Root/MainMenu/UI_Map_Menus(Clone)/Anchor_TopLeft/Button_Character"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Character_Shop(Clone)/TweenObject/Scroll View/Costume_0/Button_Upgrade"));
+		Driver.RunSeconds(1);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Character_Upgrade(Clone)/TweenObject/Scroll View/Item_Character_Upgrade(Clone)/Button_Upgrade"));
+		Driver.RunSeconds(0.5f);
+		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_Default(Clone)/TweenObject/Button_Ok"));
+		Driver.Step();
+		Assert.True(Driver.Click("UI Root/Camera/UI_Popup_Default(Clone)/TweenObject/Button_Ok"));
+		Driver.RunSeconds(1);
+		Assert.Equal(5500, Wallet().GetCoin());
+		Assert.Equal(1, UserInformationManager.GetSharedInstance().GetCostumesDictionary()[0].HPLevel);
 	}
 
 	// A new player spins the ad roulette and takes its prize; a second accept inside the cooldown
