@@ -488,6 +488,7 @@ public class PvPGameLoadingContoller : MonoBehaviour
         SetCharacterInfo();
         _SearchingTextObject.SetActive (false);
         _CancelButtonObject.SetActive (false);
+        AndroidBackButtonManager.GetSharedInstance().ClearBackButtonEvent();
         StartCoroutine(DelayGameLoadingComplete());
     }
     #endregion

@@ -48,6 +48,10 @@ public class SocketServerTests
 		Assert.Equal("4.battle", Application.loadedLevelName);
 
 		Driver.RunSeconds(0.5f);
+		// Once matched (Cancel gone, ticket spent), a back press for each screen below (Ready, the
+		// rank list, the lobby) still lets the battle load.
+		Assert.True(Pump(() => !Driver.FindPath("UI Root/UI_PVP_Loading(Clone)/Button_Cancel").activeSelf));
+		for (int i = 0; i < 3; i++) Driver.Back();
 		Assert.True(Pump(() => Application.loadedLevelName == "StageScene" && GamePlayManager.Instance != null, 5));
 		Assert.Equal(VersusMode.AI, UserInformationManager.GetSharedInstance().GetVersusInfo().GetMode());
 		Assert.Equal(Common.GameType.PVE, GamePlayManager.Instance.GetGameType());
