@@ -114,6 +114,10 @@ public class PvPGuideBookController  : SceneBehaviour
 
     private void BackButtonEvent()
     {
+        if (!_closeButton.isEnabled)
+        {
+            return;
+        }
         CloseButton(null);
     }
 
