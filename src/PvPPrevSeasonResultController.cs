@@ -178,8 +178,8 @@ public class PvPPrevSeasonResultController : SceneBehaviour
                 {
                     // A row whose rank matches the next row is held in tied. The first row with a
                     // different rank closes the run, and so does the last row. That closing row
-                    // takes the same label and counts itself, so the label shows the held count.
-                    // For example, ranks 2, 2, 2 show "Tied 2" on all three.
+                    // is added to the run before counting, so the label shows the full count.
+                    // For example, ranks 2, 2, 2 show "Tied 3" on all three.
                     if (rList[i]._rank ==rList[i+1]._rank)
                     {
                         tied.Add(tiedLabel);
@@ -188,6 +188,7 @@ public class PvPPrevSeasonResultController : SceneBehaviour
                     {
                         if (tied.Count >0)
                         {
+                            tied.Add(tiedLabel);
                             for (int j=0; j<tied.Count; j++)
                             {
                                 tied[j].text = "Tied "+tied.Count;
@@ -203,6 +204,7 @@ public class PvPPrevSeasonResultController : SceneBehaviour
                 {
                     if (tied.Count > 0)
                     {
+                        tied.Add(tiedLabel);
                         for (int j = 0; j < tied.Count; j++)
                         {
                             tied[j].text = "Tied " + tied.Count;
