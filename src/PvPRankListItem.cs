@@ -233,11 +233,11 @@ public class PvPRankListItem : MonoBehaviour
     }
     /// <summary>
     /// Ranks 1 to 3 show a trophy sprite named "img_rank_pvp_" plus the rank, and higher ranks show
-    /// the formatted text. The formatted text is appended without clearing the builder, so it
-    /// relies on the caller having cleared it.
+    /// the formatted text. The builder is cleared before the formatted text is appended.
     /// </summary>
     void SetRank(int rank)
 	{
+        sb.Remove(0, sb.Length);
         sb.Append(string.Format(TextManager.Instance.GetText("PVP_RANK_FORMAT"), rank));
 
 		if (rank < 4)
@@ -441,6 +441,7 @@ public class PvPRankListItem : MonoBehaviour
 
             if (castingData.code == 0)
             {
+                ProtocolProgressManager.GetSharedInstance(this.gameObject.transform.parent).End();
                 SendComplete();
             }
             else if (castingData.code == 16)
