@@ -598,7 +598,7 @@ public class PvPResultPanelController : MonoBehaviour {
             }
             else
             {
-                if (!WebProtocolErrorManager.ManagingWebWebProtocolError(transform.parent, response.code, RetryConnect))
+                if (!WebProtocolErrorManager.ManagingWebWebProtocolError(transform.parent, response.code, (bool isBool) => GetPvPInfo(open)))
                 {
                     PopUpController.InstanceUnknownError(transform.parent);
                 }
@@ -615,12 +615,8 @@ public class PvPResultPanelController : MonoBehaviour {
             ProtocolProgressManager.GetSharedInstance(transform.parent).End();
 
             PopUpController.Instance(transform.parent, TextManager.Instance.GetText("ERR_POP_TITLE_NETWORK_ERROR"),
-                                        StageTextScirptController.Instance.GetTextIndex(66), false, RetryConnect);
+                                        StageTextScirptController.Instance.GetTextIndex(66), false, (bool isBool) => GetPvPInfo(open));
         }
-    }
-    private void RetryConnect(bool isBool)
-    {
-        GetPvPInfo();
     }
 
     private void GetPvPAIResult()
