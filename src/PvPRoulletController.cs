@@ -151,7 +151,7 @@ public class PvPRoulletController : SceneBehaviour {
 	void FreeChargeRolettButton (GameObject obj) 
 	{
 			// The shared ischargeButton flag blocks a second spin request, free or paid, until the
-			// server replies with success.
+			// server replies.
 			if (ischargeButton)
 			{
 					return;
@@ -252,10 +252,14 @@ public class PvPRoulletController : SceneBehaviour {
 					else if (response.code == 23)
 					{
 							//코인이 없다
+							ischargeButton = false;
+							_closeButton.isEnabled = true;
 							PopUpController.Instance(this.transform.parent, TextManager.Instance.GetText("ERR_POP_TITLE_NETWORK_ERROR"), StageTextScirptController.Instance.GetTextIndex(73), false, OpenCoinShop, false);
 					}
 					else
 					{
+							ischargeButton = false;
+							_closeButton.isEnabled = true;
 							if(WebProtocolErrorManager.ManagingWebWebProtocolError(this.transform.parent, response.code, RetryConnect))
 							{
 							}
@@ -284,6 +288,8 @@ public class PvPRoulletController : SceneBehaviour {
 
 	void RetryConnect(bool isBool)
 	{
+			ischargeButton = true;
+			_closeButton.isEnabled = false;
 			WebServerCharge();
 	}
 
