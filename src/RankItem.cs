@@ -8,6 +8,7 @@ public class RankItem : MonoBehaviour
     private UIButton _heartButton;
     private UILabel _rankLabel;
     private UISprite _rankSprite;
+    private string _normalSpriteName;
     private int _rank;
     private GameObject _medal;
     private GameObject _normalMedal;
@@ -86,6 +87,7 @@ public class RankItem : MonoBehaviour
         _scoreLabel = transform.FindChild("Label_Score").GetComponent<UILabel>();
         _heartButton = transform.FindChild("Button_Send").GetComponent<UIButton>();
         _checkMark = transform.FindChild("Button_Send/Sprite_Check").gameObject;
+        _normalSpriteName = transform.FindChild("Sprite_Rank_Normal").GetComponent<UISprite>().spriteName;
 
         _boxCollider = transform.GetComponent<BoxCollider>();
         _boxCollider.center = new Vector3(60, 0, 0);
@@ -153,6 +155,25 @@ public class RankItem : MonoBehaviour
         _rankLabel.gameObject.SetActive(true);
 
         _rank = rank + 1;
+        Transform normalRank = transform.FindChild("Sprite_Rank_Normal");
+        Transform medalRank = transform.FindChild("Sprite_Rank_Medal");
+        normalRank.gameObject.SetActive(_rank != 1);
+        medalRank.gameObject.SetActive(_rank == 1);
+        _rankLabel = (_rank == 1 ? medalRank : normalRank).FindChild("Label_Rank").GetComponent<UILabel>();
+        _rankSprite = (_rank == 1 ? medalRank : normalRank).GetComponent<UISprite>();
+        if (_rank == 2)
+        {
+            _rankSprite.spriteName = "img_ready_medal3";
+        }
+        else if (_rank == 3)
+        {
+            _rankSprite.spriteName = "img_ready_medal2";
+        }
+        else if (_rank > 3)
+        {
+            _rankSprite.spriteName = _normalSpriteName;
+        }
+        _rankLabel.text = _rank.ToString();
         if (rankInfo.GetUserIndex() == UserInformationManager.GetSharedInstance().GetUserIndex())
         {
             _IsMyRank = true;
@@ -160,6 +181,8 @@ public class RankItem : MonoBehaviour
         else
         {
             _friend = UserInformationManager.GetSharedInstance().GetGameFriendsList().Find(istype => istype.user_idx == rankInfo.GetUserIndex());
+            _heartButton.isEnabled = !_friend.isSendHeart;
+            _checkMark.SetActive(_friend.isSendHeart);
         }
 
         _rankInfo = rankInfo;
