@@ -80,9 +80,11 @@ public class ServerConfig
             }
         }
 
-		// Runs after the branch above, so GetWebServerAddress returns this address whatever the
-		// dictionary held.
-		_instance._stageServerAddress = "http://test.drarolio.example/gp/";
+		else
+		{
+			// Used only when the dictionary lacks the web host or port.
+			_instance._stageServerAddress = "http://test.drarolio.example/gp/";
+		}
     }
 
 	public string GetWebServerAddress()
