@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using SimpleJSON;
 
 /// <summary>
@@ -139,10 +140,10 @@ public class StageData {
 			// Position and scale are space-separated; scale uses its second value for both y and
 			// z.
 			string[] posArray =  BossJson["BossList"][Stage.ToString()]["position"].AsString.Split(' ');
-			bossinfo.position = new Vector3(float.Parse(posArray[0]),float.Parse(posArray[1]));
+			bossinfo.position = new Vector3(float.Parse(posArray[0], CultureInfo.InvariantCulture),float.Parse(posArray[1], CultureInfo.InvariantCulture));
 
 			string[] scaleArray = BossJson["BossList"][Stage.ToString()]["scale"].AsString.Split(' ');
-			bossinfo.scale = new Vector3(float.Parse(scaleArray[0]),float.Parse(scaleArray[1]),float.Parse(scaleArray[1]));
+			bossinfo.scale = new Vector3(float.Parse(scaleArray[0], CultureInfo.InvariantCulture),float.Parse(scaleArray[1], CultureInfo.InvariantCulture),float.Parse(scaleArray[1], CultureInfo.InvariantCulture));
 
 		}
 
@@ -281,9 +282,9 @@ public class StageDataManager : MonoBehaviour {
 		WWW www = new WWW(sb.ToString());
 		yield return www;
 		
-		// After the yield the request has finished, so this branch also runs on a failed request,
-		// with whatever text came back.
-		if (www.isDone)
+		// After the yield the request has finished; a failed request, one with an error, skips
+		// this branch.
+		if (www.isDone && string.IsNullOrEmpty(www.error))
 		{
 			print(www.text);
 			_stageData = new StageData(www.text);
