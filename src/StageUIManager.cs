@@ -165,9 +165,11 @@ public class StageUIManager : MonoBehaviour
     void OnDestroy()
     {
         Debug.Log("OnDestroy");
-        // Only the bottom banner is destroyed here.
+        // Both banners are destroyed here.
         _admobBanner.Destroy();
         _admobRequest = null;
+        _admobHalfBanner.Destroy();
+        _admobHarfBannerRequest = null;
     }
 
 
