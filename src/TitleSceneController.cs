@@ -214,11 +214,10 @@ public class TitleSceneController : SceneBehaviour
             {
 				WebProtocol.ToClient.UserRestore response = (WebProtocol.ToClient.UserRestore)res;
 				
-				// Success does nothing further here, so the title flow does not move on after a
-				// restore.
+				// Success retries sign-in so the title flow moves on after a restore.
 				if( response.code == 0 ) // 성공
 				{
-
+					WebServerAuthorized();
 				}
 				else
 				{
@@ -340,15 +339,36 @@ public class TitleSceneController : SceneBehaviour
         {
             WebProtocol.ToClient.SetReview response = (WebProtocol.ToClient.SetReview)res;
 
-            // Only success calls NextScene; on any other code, or if the request fails to send,
-            // the title screen stays put with no popup.
+            // Only success calls NextScene; any other code, or a failed send, shows an error popup.
             if (response.code == 0)
             {
                NextScene();
                Debug.Log("SetReview Success");
             }
+            else
+            {
+                if (WebProtocolErrorManager.ManagingWebWebProtocolError(_cameraTransform, response.code, RetrySendReviewInfo))
+                {
+                    // 공통처리
+                }
+                else
+                {
+                    // 개별처리
+                    PopUpController.InstanceUnknownError(_cameraTransform);
+                }
+            }
         };
-        webServer.AsyncProcess(requestObject, responseObject);
+        if (!webServer.AsyncProcess(requestObject, responseObject))
+        {
+            // 모두 처리 로직
+            ProtocolProgressManager.GetSharedInstance(transform.parent).End();
+            PopUpController.Instance(transform.parent, TextManager.Instance.GetText("ERR_POP_TITLE_NETWORK_ERROR"), StageTextScirptController.Instance.GetTextIndex(66), false, RetrySendReviewInfo);
+        }
+    }
+
+    private void RetrySendReviewInfo(bool isBool)
+    {
+        SendReviewInfo();
     }
     
     // 다시 연결 요청 처리	
