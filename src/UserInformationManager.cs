@@ -388,8 +388,8 @@ public class UserInformationManager : MonoBehaviour {
 			int star = data[i]["clear_rate"].AsInt;
 			int score = data[i]["score"].AsInt;
 
-			// Entries here are keyed by the server's stage_idx. GetLastStageClearIndex, however,
-			// walks keys 0 to Count-1, so a gap in the keys makes it throw KeyNotFoundException.
+			// Entries here are keyed by the server's stage_idx. GetLastStageClearIndex walks the
+			// stored keys in ascending order.
 			if(!_stageClearInfo.ContainsKey(stageIndex))
 				_stageClearInfo[stageIndex] = new StageClearInfo(stageIndex, star, score, true);
 			else
@@ -437,14 +437,17 @@ public class UserInformationManager : MonoBehaviour {
 	public int GetLastStageClearIndex() {
 		int cIndex = 0;
 		int lastIndex = 0;
-		for(int i = 0; i < _stageClearInfo.Count; i++) {
+		List<int> keys = new List<int>(_stageClearInfo.Keys);
+		keys.Sort();
+		for(int k = 0; k < keys.Count; k++) {
+			int i = keys[k];
 			if(!_stageClearInfo[i].IsClearStage()) {
 				cIndex = i;
 				break;
 			}
 			lastIndex = i;
 		}
-		if(cIndex == 0 && lastIndex != 0) cIndex = _stageClearInfo.Count - 1;
+		if(cIndex == 0 && lastIndex != 0) cIndex = keys[keys.Count - 1];
 		return cIndex;
 	}
 
@@ -1567,8 +1570,8 @@ public class UserInformationManager : MonoBehaviour {
 	public void ClearData() {
 		_isMonthFirstPuchase = false;
 		// Resets every area for a fresh login. The SDK-init flag is set to true rather than false,
-		// and the bundled costume tables are emptied without being reloaded because Awake does not
-		// run again. _maxStage becomes 0, so it ends up as the highest stage index the next stage
+		// and the bundled costume tables are emptied and reloaded from resources, because Awake
+		// does not run again. _maxStage becomes 0, so it ends up as the highest stage index the next stage
 		// load reads.
 		_nortatorSDKInit = true;
 		_isAuthorized = false;
@@ -1599,6 +1602,8 @@ public class UserInformationManager : MonoBehaviour {
 		_selectedCostume = 0;
 		_costumeInfoList.Clear();
 		_costumeDictionary.Clear();
+		TextAsset guideText = (TextAsset)Resources.Load("StageData/CostumeInfo");
+		SetCostumeInfo(JSONNode.Parse(guideText.text));
 		_playResult = null;
 		_rouletteRewardType.Clear();
 		_rouletteRewardAmount.Clear();
