@@ -300,7 +300,10 @@ public class UserSaveDataManager : MonoBehaviour {
 			}
 			catch(Exception ex)
 			{
-				
+				Debug.LogError(ex);
+				DeleteFile();
+				InitSetData(onlyLoad);
+				return;
 			}
 			
 			char[] valueArray = value.ToCharArray();

@@ -97,5 +97,16 @@ public class DataFileTests
 		Assert.Equal(1234, clear.GetClearScore());
 		string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "puzzleSaveData.data"));
 		Assert.DoesNotContain("bestScore", file);
+
+		// A save file spoiled on the phone does not stop guest play: the guest starts over on the
+		// map with a new save of five hearts and no stage cleared.
+		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "puzzleSaveData.data"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 });
+		UserSaveDataManager.Instance.Delete();
+		UserInformationManager.GetSharedInstance().Delete();
+		Driver.Step();
+		PlayAsGuest();
+		Assert.Equal(5, UserInformationManager.GetSharedInstance().GetWallet().GetHeart());
+		Assert.False(UserInformationManager.GetSharedInstance().GetStageClearInfos()[0].IsClearStage());
+		Assert.Equal(5, UserSaveDataManager.Instance.GetWallet()["heart"].AsInt);
 	}
 }
