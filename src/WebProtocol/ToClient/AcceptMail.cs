@@ -27,7 +27,7 @@ namespace WebProtocol.ToClient
             if (data["error"] != null)
             {
                 // Error 1 sets the old-key flag; any other error value sets the already-used flag.
-                if (data["error"] == 1)
+                if (data["error"].AsInt == 1)
                 {
                     _isOldKeyMail = true;
                 }
