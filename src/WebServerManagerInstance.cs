@@ -52,6 +52,8 @@ public class WebServerManagerInstance : MonoBehaviour
 					}
 					catch(UnityException)
 					{							
+						_responseDelegate	= null;
+						_requset			= null;
 						return false;
 					}
 				}
@@ -74,8 +76,8 @@ public class WebServerManagerInstance : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// If the request data is null, this logs and returns without starting the coroutine, so the
-	/// callback never runs.
+	/// If the request data is null, this logs and throws without starting the coroutine, so the
+	/// callback never runs and AsyncProcess returns false.
 	/// </summary>
 	void Send()
 	{
@@ -84,7 +86,7 @@ public class WebServerManagerInstance : MonoBehaviour
 		if(postData == null)
 		{
 			Debug.LogError("Request [ " + _requset.ToString() + " ] :: require datas are null or empty");
-			return;
+			throw new UnityException("Request datas are null or empty");
 		}
 		
 		string sendData = Encoder.JsonEncode(postData);
@@ -176,6 +178,8 @@ public class WebServerManagerInstance : MonoBehaviour
 				}
 				catch (UnityException)
 				{
+					response.code = -100;
+					response.message = "invalid response";
 				}
 			}
 		}
