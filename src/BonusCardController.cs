@@ -4,7 +4,7 @@ using Common;
 /// <summary>
 /// The bonus card of a versus turn: the server names its kind (PlusOne with a card type, or
 /// PlusTwo, Double, BbukCard, AllOne) and its cell. It appears at the board's top, flies onto the
-/// cell, and the turn's match is then resolved with it (GameCardManager.3 ProcessMatching).
+/// cell, and the turn's match is then resolved with it (GameCardManager.Matching.cs, ProcessMatching).
 /// </summary>
 public class BonusCardController : MonoBehaviour
 {
