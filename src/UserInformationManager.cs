@@ -110,11 +110,11 @@ public class UserInformationManager : MonoBehaviour {
 
 	/// <summary>
 	/// Loads the bundled costume and package tables once when the component is added. The resources
-	/// must exist, because a missing TextAsset makes guideText.text throw.
+	/// must exist, because a missing TextAsset makes costumeText.text throw.
 	/// </summary>
 	private void Awake() {
-		TextAsset guideText = (TextAsset)Resources.Load("StageData/CostumeInfo");
-		JSONNode costumeInfo = JSONNode.Parse(guideText.text);
+		TextAsset costumeText = (TextAsset)Resources.Load("StageData/CostumeInfo");
+		JSONNode costumeInfo = JSONNode.Parse(costumeText.text);
 		SetCostumeInfo(costumeInfo);
 		TextAsset packageText = (TextAsset)Resources.Load("StageData/PackageItemInfo");
 		JSONNode packageInfo = JSONNode.Parse(packageText.text);
@@ -1602,8 +1602,8 @@ public class UserInformationManager : MonoBehaviour {
 		_selectedCostume = 0;
 		_costumeInfoList.Clear();
 		_costumeDictionary.Clear();
-		TextAsset guideText = (TextAsset)Resources.Load("StageData/CostumeInfo");
-		SetCostumeInfo(JSONNode.Parse(guideText.text));
+		TextAsset costumeText = (TextAsset)Resources.Load("StageData/CostumeInfo");
+		SetCostumeInfo(JSONNode.Parse(costumeText.text));
 		_playResult = null;
 		_rouletteRewardType.Clear();
 		_rouletteRewardAmount.Clear();
