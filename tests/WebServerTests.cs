@@ -222,6 +222,12 @@ public class WebServerTests
 			if (stage == 15) Post("main/send_gateway_help.php", "{\"type\":2}");
 		}
 		GameRun.SignInToTheMap(member);
+		// Stage 15's roulette prize may be a Move+3: it is spent on stage 21, so Ready offers the purchase.
+		if (UserInformationManager.GetSharedInstance().GetItems()[3] == 1)
+		{
+			Post("stage/begin_stage.php", "{\"stage_idx\":21,\"use_items\":{\"0\":3}}");
+			GameRun.SignInToTheMap(member);
+		}
 		Assert.True(Driver.Click("GlobalMapViewController/AllMap/map_2/Stage22/StageButton(Clone)"));
 		Driver.RunSeconds(1);
 		for (int page = 0; page < 2; page++)
