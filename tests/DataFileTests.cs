@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The data files under src/Resources/StageData (issue 7), read through the game's own loaders.
+// The data files under src/Resources/StageData, read through the game's own loaders.
 public class DataFileTests
 {
 	// The start (logo, prologue skipped, title), then the title's GamePlay button: a guest goes

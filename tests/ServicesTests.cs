@@ -87,7 +87,7 @@ public class ServicesTests
 	}
 
 	// A guest's roulette prize is a Bat (the first entry of its saved roll): the Ready popup counts
-	// it on the Bat button, not on 3 Line (issue 22).
+	// it on the Bat button, not on 3 Line.
 	[Fact]
 	public void AGuestsBatPrizeFromTheRouletteCountsOnTheBatButton()
 	{

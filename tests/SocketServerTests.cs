@@ -8,7 +8,7 @@ using SocketProtocol;
 using UnityEngine;
 using Xunit;
 
-// PvP over the socket stand-in (issue 10): a player signed in through the title's Facebook button
+// PvP over the socket stand-in: a player signed in through the title's Facebook button
 // as pvp-user (15 stages cleared) opens the PvP lobby and presses Ready, then Start.
 public class SocketServerTests
 {

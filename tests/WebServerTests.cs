@@ -5,7 +5,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-// The web stand-in (issue 9) as a signed-in player meets it: the title's Facebook button signs in
+// The web stand-in as a signed-in player meets it: the title's Facebook button signs in
 // the Facebook stand-in's user (GAME_FB_USER_ID), then Authorized, and the loading scene's
 // GetUserInfo and the rest bring the player to the map.
 public class WebServerTests
@@ -147,7 +147,7 @@ public class WebServerTests
 	}
 
 	// A member with 10 gems spends the last move of stage 1 and buys the "+5 moves" offer: the
-	// price is checked and taken once, by the server, and play goes on with five moves (issue 19).
+	// price is checked and taken once, by the server, and play goes on with five moves.
 	[Fact]
 	public void TheExtraMovesOfferAfterTheLastMoveIsPaidOnceOnTheServer()
 	{
@@ -172,7 +172,7 @@ public class WebServerTests
 
 	// pvp-rival last visited the lobby a season ago (the index its visit stored) and comes back: the
 	// first visit of the new season shows its own result of last season (rank 3, grade 7: bronze)
-	// and that season's rankers once each, after the two PvP info replies of the way in (issue 23).
+	// and that season's rankers once each, after the two PvP info replies of the way in.
 	[Fact]
 	public void TheFirstLobbyVisitOfANewSeasonShowsLastSeasonsResultsOnce()
 	{
@@ -189,7 +189,7 @@ public class WebServerTests
 	}
 
 	// A new member clears stage 1's fixed board in seven swaps: the clear popup shows the first
-	// clear's reward, 100 coins and a heart, as the server pays it (issue 22).
+	// clear's reward, 100 coins and a heart, as the server pays it.
 	[Fact]
 	public void AMembersFirstClearOfStageOneShowsTheFirstClearReward()
 	{
@@ -209,7 +209,7 @@ public class WebServerTests
 
 	// A member whose stages 1-21 are cleared on the server (posted in its session as its plays are, stage 5's
 	// three Move+3 used on stages 6-8, the gate after 15 opened with gems) gets stage 22's three bats on its Ready popup and buys Move+3 there:
-	// the Move+3 button counts the 3 bought on its own key, the bats stay 3 (issue 22).
+	// the Move+3 button counts the 3 bought on its own key, the bats stay 3.
 	[Fact]
 	public void AMembersPurchaseOnTheReadyPopupCountsOnTheItemBought()
 	{
@@ -244,7 +244,7 @@ public class WebServerTests
 		Assert.Contains("label=\"3\"", Driver.Tree(items + "Button_Item_02"));
 	}
 
-	// Stage 5's tutorial (issue 27): a member with no Move+3 is given three on the phone, picks one
+	// Stage 5's tutorial: a member with no Move+3 is given three on the phone, picks one
 	// and starts; the server tops the item up as the game does, so the stage starts with 22 + 3
 	// moves and the loading scene's GetUserInfo brings back the server's two.
 	[Fact]
