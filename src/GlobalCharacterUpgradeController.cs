@@ -135,7 +135,7 @@ public class GlobalCharacterUpgradeController : SceneBehaviour
 		_price = UserInformationManager.GetSharedInstance().GetCostumesInfo().Find(istype => istype.GetCostumeIndex() == _costumeindex).GetUnlockPrice();
 
 		// gold
-		if (_costumeInfo.GetUnlockPriceType() == 3)
+		if (_costumeInfo.GetUnlockPriceType() == (int)CostumeInfo.CostumePriceType.Coin)
 		{
 			_buyButton.transform.FindChild("Sprite_Goods").GetComponent<UISprite>().spriteName = "ic_gold_s";
 		}
@@ -231,7 +231,7 @@ public class GlobalCharacterUpgradeController : SceneBehaviour
         {
             _label.text                                                     = costumeInfo.GetUnlockPrice().ToString();
             // Type 3 shows the gold icon and anything else shows the ruby icon.
-            _sprite.spriteName                                              = (costumeInfo.GetUnlockPriceType() == 3) ? "ic_gold" : "ic_ruby";
+            _sprite.spriteName                                              = (costumeInfo.GetUnlockPriceType() == (int)CostumeInfo.CostumePriceType.Coin) ? "ic_gold" : "ic_ruby";
             _sprite.MakePixelPerfect();
             _sprite.transform.localScale                                    = new Vector3(1.1f, 1.1f, 1.1f);
         }
