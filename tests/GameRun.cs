@@ -36,13 +36,20 @@ public static class GameRun
 	public static void SignInToTheMap(string externId)
 	{
 		Fresh();
+		Driver.LoadScene(Scenes.First);
+		Driver.RunSeconds(0.1f);
+		Driver.LoadScene("NewTitleScene");
+		Driver.RunSeconds(0.5f);
+		SignInFromTheTitle(externId);
+		Driver.RunSeconds(0.2f);
+	}
+
+	// On the title, the Facebook button signs externId in and the map loads.
+	public static void SignInFromTheTitle(string externId)
+	{
 		Environment.SetEnvironmentVariable("GAME_FB_USER_ID", externId);
 		try
 		{
-			Driver.LoadScene(Scenes.First);
-			Driver.RunSeconds(0.1f);
-			Driver.LoadScene("NewTitleScene");
-			Driver.RunSeconds(0.5f);
 			Assert.True(Driver.Click("UI Root/Camera/FaceBook"));
 			Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
 		}
@@ -50,7 +57,6 @@ public static class GameRun
 		{
 			Environment.SetEnvironmentVariable("GAME_FB_USER_ID", null);
 		}
-		Driver.RunSeconds(0.2f);
 	}
 
 	// The first scene makes the phone's bridges; then a guest plays from the title to the map.

@@ -289,16 +289,7 @@ public class WebServerTests
 		// Signing in again over a spoiled guest save on the phone brings the server's wallet back.
 		System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "puzzleSaveData.data"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 });
 		Driver.RunSeconds(0.5f);
-		Environment.SetEnvironmentVariable("GAME_FB_USER_ID", "test-user");
-		try
-		{
-			Assert.True(Driver.Click("UI Root/Camera/FaceBook"));
-			Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "NewMapScene", 20));
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_FB_USER_ID", null);
-		}
+		GameRun.SignInFromTheTitle("test-user");
 		Assert.Equal(new[] { 50, 5000 }, new[] { Wallet().GetGem(), Wallet().GetCoin() });
 	}
 }
