@@ -609,7 +609,8 @@ public partial class GameCardManager : MonoBehaviour
     }
     /// <summary>
     /// Called when a drop finishes. It records the Go chain, then branches on game type. In both
-    /// battle modes the turn is set to Wait before the end-of-turn coroutine starts.
+    /// battle modes the turn is set to Wait before the end-of-turn coroutine starts; that coroutine
+    /// adds the Go chain to the damage and then clears it.
     /// </summary>
     void ProcessItemDropEnd()
     {
@@ -618,9 +619,9 @@ public partial class GameCardManager : MonoBehaviour
         {
             GamePlayManager.Instance._maxGo = _GoCount;
         }
-        _GoCount = 0;
         if (GamePlayManager.Instance.GetGameType() == Common.GameType.Stage)
         {
+            _GoCount = 0;
             SetEnableAllCards(true);
             CheckStageGameResult();
         }
