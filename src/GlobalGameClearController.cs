@@ -145,8 +145,7 @@ public class GlobalGameClearController : SceneBehaviour
             // Shifts the coin icon into the space left by the hidden heart.
             _bonusCoin.transform.localPosition = new Vector3(-20f, 0f, 0f);
             _bonusCoin.transform.GetComponentInChildren<UILabel>().text = "x15";
-            // This coin grant is separate from the AddGoods coin grant in ResultCoroutine. When
-            // the top bar exists, the wallet receives both amounts.
+            // The one coin grant of a replay; ResultCoroutine only shows it on the top bar.
             UserInformationManager.GetSharedInstance().GetWallet().AddCoin(15);
 			UserSaveDataManager.Instance.SaveWallet();
         }
@@ -345,17 +344,9 @@ public class GlobalGameClearController : SceneBehaviour
     {
         yield return new WaitForSeconds(0.3f);
 
-        // Local variable that hides the _bonusCoin field. The amounts 100 and 15 mirror the ones
-        // granted in Start.
-        int _bonusCoin = 100;
-        if(!_firstClear)
-        {
-            _bonusCoin = 15;
-        }
-
+        // The coins were granted and saved in Start; the top bar only shows the wallet.
         if(GlobalTopGoodController.GetInstance() != null)
         {
-            UserInformationManager.GetSharedInstance().GetWallet().AddGoods(Common.WalletItemType.Coin, _bonusCoin);
             GlobalTopGoodController.GetInstance().UpdateMoney();
         }
 
