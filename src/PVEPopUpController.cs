@@ -87,8 +87,10 @@ public class PVEPopUpController : MonoBehaviour
         if (GamePlayManager.Instance._IsTutorialStage == false)
         {
             // Outside the tutorial the callback fires when the popup finishes opening, not on
-            // close; CloseTweenEnd calls it again, so it runs twice per open.
-            _hdr();
+            // close; it is cleared once run, so CloseTweenEnd does not call it again.
+            if (_hdr != null)
+                _hdr();
+            _hdr = null;
             _okbutton.SetActive(true);
         }
         else
