@@ -59,7 +59,8 @@ public class ConTentsDeliveryController : MonoBehaviour {
 	{
 		_progressBar.value = 0f;
 		CurrentTipIndex = UnityEngine.Random.Range(0,_tipList.Count);
-		_tipLabel.text = _tipList[CurrentTipIndex];
+		if( _tipList.Count > 0 )
+			_tipLabel.text = _tipList[CurrentTipIndex];
 
 		CheckDownloadContents ();
 	}
