@@ -1000,7 +1000,8 @@ public class GlobalReadyController : SceneBehaviour
                 if (this.selectItemData[i].AsBool == true)
                 {
                     Debug.Log("check 1 Item" + (i + 1) + "   Use");
-                    UserInformationManager.GetSharedInstance().AddItems(i + 1, -1);
+                    // A guest's key is index + 1; online, button 0 is 3, as Init reads them.
+                    UserInformationManager.GetSharedInstance().AddItems(UserInformationManager.GetSharedInstance().GetIsGuestMode() ? i + 1 : (i == 0 ? 3 : i), -1);
                 }
             }
             UserSaveDataManager.Instance.SaveItem();

@@ -245,8 +245,9 @@ public class WebServerTests
 	}
 
 	// Stage 5's tutorial: a member with no Move+3 is given three on the phone, picks one
-	// and starts; the server tops the item up as the game does, so the stage starts with 22 + 3
-	// moves and the loading scene's GetUserInfo brings back the server's two.
+	// and starts, which spends one of them on the phone; the server tops the item up as the game
+	// does, so the stage starts with 22 + 3 moves and the loading scene's GetUserInfo brings back
+	// the server's two.
 	[Fact]
 	public void AMemberFollowingStageFivesTutorialStartsWithMovePlusThree()
 	{
@@ -264,6 +265,8 @@ public class WebServerTests
 		Driver.RunSeconds(1);
 		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Item/Button_Item_01"));
 		Assert.True(Driver.Click("UI Root/Camera/UI_Ready(Clone)/TweenObject/Button_Start"));
+		Assert.True(Driver.RunUntil(() => Application.loadedLevelName != "NewMapScene", 20));
+		Assert.Equal(new[] { 0, 2 }, new[] { UserInformationManager.GetSharedInstance().GetItems()[1], UserInformationManager.GetSharedInstance().GetItems()[3] });
 		Assert.True(Driver.RunUntil(() => Application.loadedLevelName == "StageScene", 20));
 		Driver.RunSeconds(5);
 		Assert.Equal(25, GamePlayManager.Instance.GetMoveCount());
