@@ -91,6 +91,11 @@ public class SocketServerManagerInstance : MonoBehaviour
 		if (ServerConfig.Instance().GetIsLog())
             Debug.Log("Connect to server ( " + addressPort.address + " : " + addressPort.port + " ) .. ");
 		
+		// A TcpClient cannot connect again once it has connected, or been closed after a failed
+		// attempt, so a new one takes its place; this component stays, as its Update hands on the
+		// result.
+		_socket.Close();
+		_socket = new TcpClient();
 		var connect = _socket.BeginConnect( addressPort.address, addressPort.port, CallConnectEnd, _socket );
 	}
 
@@ -113,13 +118,6 @@ public class SocketServerManagerInstance : MonoBehaviour
 
 	public void Connect()
 	{
-		if( _socket.Connected )
-		{
-			Close();
-			// A closed TcpClient cannot connect again, so a new one takes its place.
-			_socket = new TcpClient();
-		}
-		
 		var _address = ServerConfig.Instance().GetSocketServerAddressPort();
         Connect( _address );
 
@@ -225,13 +223,16 @@ public class SocketServerManagerInstance : MonoBehaviour
 			// Read blocks and may return part of a packet or several packets, so framing is left
 			// to Update.
 			int receiveSize = stream.Read( receiveBuffer, 0, BUFFSIZE );
+			if( receiveSize == 0 )
+				break;
 			stream.Flush();
 						
 			byte []receiveCopy = new byte[ receiveSize ];
 			System.Array.Copy(receiveBuffer, receiveCopy, receiveSize );
 
 			Debug.Log ( "Recevie 0size : " + receiveSize );
-			_bufferQueue.AddRange( receiveCopy );
+			lock( _bufferQueue )
+				_bufferQueue.AddRange( receiveCopy );
 		}
 	}
 

@@ -162,6 +162,39 @@ public class SocketServerTests
 		}
 	}
 
+	// The socket test screen: a Connect after a failed attempt (a port nothing listens on) and a
+	// Connect while connected each connect the one manager again, whose Update hands on the result;
+	// then Test gets its reply.
+	[Fact]
+	public void TheSocketTestScreenConnectsAgainAfterAFailedAttemptAndWhileConnected()
+	{
+		GameRun.Fresh();
+		Driver.LoadScene("SocketTestScene");
+		Driver.Step();
+		var manager = SocketServerManagerInstance.Instance();
+		var connects = new List<bool>();
+		SocketProtocol.Response reply = null;
+		manager._connectingDelegate += connects.Add;
+		var unused = new TcpListener(System.Net.IPAddress.Loopback, 0);
+		unused.Start();
+		int port = ((System.Net.IPEndPoint)unused.LocalEndpoint).Port;
+		unused.Stop();
+		manager.Connect(new AddressPort("127.0.0.1", port), r => reply = r);
+		Assert.True(Pump(() => connects.Count == 1));
+		Assert.False(connects[0]);
+
+		for (int i = 2; i <= 3; i++)
+		{
+			Assert.True(Driver.Click("GUI:Connect"));
+			Assert.True(Pump(() => connects.Count == i));
+			Assert.True(connects[i - 1]);
+			Assert.Same(manager, SocketServerManagerInstance.Instance());
+		}
+		Assert.True(Driver.Click("GUI:Test"));
+		Assert.True(Pump(() => reply != null));
+		manager.Close();
+	}
+
 	// The game logs in and is paired with a plain socket client; both have loaded, and the game
 	// (slot 0) is to move.
 	static RawClient PairedBattleOnMyTurn()
