@@ -31,7 +31,6 @@ public class GlobalGameClearController : SceneBehaviour
     private GameObject _bonusHeart;
     private GameObject _bonusCoin;
 
-    private bool _firstClear;
     private int _stageIndex;
     private int _score;
 
@@ -157,7 +156,6 @@ public class GlobalGameClearController : SceneBehaviour
             UserInformationManager.GetSharedInstance().GetWallet().AddCoin(100);
 			UserSaveDataManager.Instance.SaveWallet(); 
             Debug.Log(UserInformationManager.GetSharedInstance().GetWallet().GetHeart());
-            _firstClear = true;
 
             // Guests get a new roulette reward every 15th stage on first clear. SetRouletteTypes
             // uses richer counts on every 30th.
